@@ -11,6 +11,11 @@ public class RotateObject : MonoBehaviour {
 	int i_direction = 1;
 	float f_steps = 0f;
 	public GarageController GarageController;
+
+	void Update()
+	{
+		Rotate();
+	}
 	public void Rotate()
 	{
 		if(Input.GetMouseButtonDown(0))

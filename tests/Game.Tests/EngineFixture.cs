@@ -25,3 +25,26 @@ public abstract class EngineTest : IDisposable
 		File.Delete(PlayerPrefs.Path);
 	}
 }
+
+/// <summary>Starts the game as examples/Player does and drives it with its commands.</summary>
+public abstract class PlayerTest : EngineTest
+{
+	protected PlayerTest()
+	{
+		Player.Start();
+	}
+
+	protected string Run(params string[] lines)
+	{
+		string output = "";
+		foreach (string line in lines) output += Player.Run(line);
+		Xunit.Assert.DoesNotContain("error:", output);
+		return output;
+	}
+
+	protected static GameObject Obj(string path) { return Player.Find(path); }
+
+	protected static T Get<T>(string path) where T : Component { return Player.Find(path).GetComponent<T>(); }
+
+	protected static string Scene { get { return Application.loadedLevelName; } }
+}
