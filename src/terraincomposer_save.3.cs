@@ -609,7 +609,7 @@ for (int i = 0; i < terrains.Count; i++) {
 terrains[i].heightmap_resolution = terrains[i].terrain.terrainData.heightmapResolution;
 terrains[i].splatmap_resolution = terrains[i].terrain.terrainData.alphamapResolution;
 terrains[i].detail_resolution = terrains[i].terrain.terrainData.detailResolution;
-if (terrains[i].prearea.resolution_mode == preareaclass.res.automatic) { select_automatic_step_resolution (terrains[i], terrains[i].prearea); }
+if (terrains[i].prearea.resolution_mode == resolution_mode_enum.Automatic) { select_automatic_step_resolution (terrains[i], terrains[i].prearea); }
 set_area_resolution (terrains[i], terrains[i].prearea);
 
 terrains[i].prearea.round_area_to_step (terrains[i].prearea.area);

@@ -280,7 +280,7 @@ range_y=UnityEngine.Random.Range(-prelayer3.prearea.step.y/2,prelayer.prearea.st
 float height_target=preterrain.terrain.terrainData.GetInterpolatedHeight((local_x_rot+range_x)/preterrain.size.x,(local_y_rot+range_y)/preterrain.size.z);
 position=new Vector3(local_x_rot+range_x,height_target+current_tree.height,local_y_rot+range_y);
 //########DISTANCE########
-if(current_tree.distance_level!=distance_level_enum.None||current_tree.min_distance.x!=0||current_tree.min_distance.z!=0||current_tree.min_distance.y!=0){
+if(current_tree.distance_level!=distance_level_enum.This||current_tree.min_distance.x!=0||current_tree.min_distance.z!=0||current_tree.min_distance.y!=0){
 object_info.position=position+new Vector3(preterrain.rect.x,0,preterrain.rect.y);
 object_info.min_distance=current_tree.min_distance;
 if(current_tree.distance_include_scale==true){
@@ -292,7 +292,7 @@ object_info.min_distance=object_info.min_distance*current_layer.tree_output.scal
 object_info.distance_rotation=current_tree.distance_rotation_mode;
 object_info.distance_mode=current_tree.distance_mode;
 switch(current_tree.distance_level){
-case distance_level_enum.None:
+case distance_level_enum.This:
 place_tree=check_object_distance(current_tree.objects_placed);
 break;
 case distance_level_enum.Layer:
@@ -308,7 +308,7 @@ break;
 }
 //########RAYCAST########
 if(current_tree.raycast ){
-if(current_tree.raycast_mode==raycast_mode_enum.Sphere){
+if(current_tree.raycast_mode==raycast_mode_enum.Hit){
 if(Physics.SphereCast(new Vector3(x+range_x+prelayer.prearea.step.x/2,height*preterrain.size.y+current_tree.cast_height,prelayer.counter_y+range_y),current_tree.ray_radius,current_tree.ray_direction,out hit,current_tree.ray_length,current_tree.layerMask)){
 layerHit=(int)Mathf.Pow(2,hit.transform.gameObject.layer);
 if((layerHit & current_tree.layerMask)!=0){
@@ -529,7 +529,7 @@ unlink_range_start_z=current_object.scale_end.z;
 scale.z=UnityEngine.Random.Range(unlink_range_end_z,unlink_range_start_z);
 //########RAYCAST########
 if(current_object.raycast ){
-if(current_object.raycast_mode==raycast_mode_enum.Sphere){
+if(current_object.raycast_mode==raycast_mode_enum.Hit){
 if(Physics.SphereCast(new Vector3(x+prelayer.prearea.step.x/2,height*preterrain.size.y+current_object.cast_height,prelayer.counter_y),current_object.ray_radius,current_object.ray_direction,out hit,current_object.ray_length,current_object.layerMask)){
 layerHit=(int)Mathf.Pow(2,hit.transform.gameObject.layer);
 if((layerHit & current_object.layerMask)!=0){
@@ -549,7 +549,7 @@ if(current_object.pivot_center ){
 position.y=position.y+scale.y/2;
 }
 bool distancecheck=false;
-if(current_object.distance_level!=distance_level_enum.None||current_object.min_distance.x!=0||current_object.min_distance.z!=0||current_object.min_distance.y!=0){
+if(current_object.distance_level!=distance_level_enum.This||current_object.min_distance.x!=0||current_object.min_distance.z!=0||current_object.min_distance.y!=0){
 distancecheck=true;
 object_info.position=position;
 object_info.rotation=rot.eulerAngles;
@@ -566,7 +566,7 @@ object_info.min_distance=Vector3.Scale(object_info.min_distance,current_object.o
 object_info.distance_rotation=current_object.distance_rotation_mode;
 object_info.distance_mode=current_object.distance_mode;
 switch(current_object.distance_level){
-case distance_level_enum.None:
+case distance_level_enum.This:
 place_object=check_object_distance(current_object.objects_placed);
 break;
 case distance_level_enum.Layer:

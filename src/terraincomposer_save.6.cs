@@ -65,7 +65,7 @@ public partial class terraincomposer_save : MonoBehaviour
 		// Filter Devices
 		// ======================================
 		
-		if (filter.device == filter_devices_enum.Terrain) {
+		if (filter.device == filter_devices_enum.Standard) {
 			
 			// =================
 			// Sources	
@@ -78,11 +78,11 @@ public partial class terraincomposer_save : MonoBehaviour
 			else if (filter.type == condition_type_enum.Current) {
 				// filter value
 				// change mode
-				if (filter.change_mode == change_mode_enum.Filter) {
+				if (filter.change_mode == change_mode_enum.filter) {
 					filter_input = filter_value;
 				}
 				// height change
-				else if (current_layer.output == layer_output_enum.height) {
+				else if (current_layer.output == layer_output_enum.heightmap) {
 					filter_input = filter_value + heights[heightmap_y,heightmap_x];
 				}
 				
@@ -174,7 +174,7 @@ public partial class terraincomposer_save : MonoBehaviour
 			
 			else if (filter.type == condition_type_enum.RayCast) {
 				// Condition RayCast
-				if (filter.raycast_mode == raycast_mode_enum.SphereCast) {
+				if (filter.raycast_mode == raycast_mode_enum.Hit) {
 					if (Physics.SphereCast(new Vector3(x + prelayer.prearea.step.x/2, height * preterrain.size.y + filter.cast_height, prelayer.counter_y),
 	                                         prelayer.prearea.step.x/2 * filter.ray_radius,
 	                                         filter.ray_direction,
@@ -218,10 +218,10 @@ public partial class terraincomposer_save : MonoBehaviour
 		
 			// Math	
 			device2_type_enum type2 = filter.type2;
-			if (type2 == device2_type_enum.Sinus) {
+			if (type2 == device2_type_enum.Sin) {
 			filter_input = (Mathf.Sin(x*1f/20f));
 			}
-			else if (type2 == device2_type_enum.Sinus) {
+			else if (type2 == device2_type_enum.Sin) {
 			filter_input = (Mathf.Cos(x*1f/20f));
 			}
 		}
@@ -375,7 +375,7 @@ public partial class terraincomposer_save : MonoBehaviour
 		{
 			// address filter_value
 			// filter output height
-			if (current_layer.output == layer_output_enum.height) {
+			if (current_layer.output == layer_output_enum.heightmap) {
 				filter_value += filter_input * filter_strength * subfilter_value;
 			} else {
 				filter_value += filter_input;
@@ -431,7 +431,7 @@ public partial class terraincomposer_save : MonoBehaviour
 		else if (filter.output == condition_output_enum.subtract) 
 		// filter output subtract
 		{	
-			if (current_layer.output == layer_output_enum.height) {
+			if (current_layer.output == layer_output_enum.heightmap) {
 				filter_value -= filter_input * filter_strength * subfilter_value;
 			} else {
 				filter_value -= filter_input;
@@ -482,9 +482,9 @@ public partial class terraincomposer_save : MonoBehaviour
 		// filter output change
 		else if (filter.output == condition_output_enum.change)
 		{
-			if (current_layer.output == layer_output_enum.height) {
+			if (current_layer.output == layer_output_enum.heightmap) {
 				// address filter_value
-				if (filter.change_mode == change_mode_enum.Filter) {
+				if (filter.change_mode == change_mode_enum.filter) {
 					filter_value = filter_value * (1 - subfilter_value * filter_strength) + filter_input * (subfilter_value * filter_strength);
 
 				} else {
@@ -515,7 +515,7 @@ public partial class terraincomposer_save : MonoBehaviour
 					if (filter.type == condition_type_enum.Current) {
 						// filter value
 						// change mode
-						if (filter.change_mode == change_mode_enum.Filter) {
+						if (filter.change_mode == change_mode_enum.filter) {
 							for (count_value = 0; count_value < 3; count_value++) {
 							preterrain.color[count_value] = preterrain.color[count_value] - preterrain.color[count_value] * (1 - subfilter_value) * current_layer.strength * filter_strength;
 							}
@@ -537,7 +537,7 @@ public partial class terraincomposer_save : MonoBehaviour
 					if (filter.type == condition_type_enum.Current) {
 							// filter value
 							// change mode
-							if (filter.change_mode == change_mode_enum.Filter) {
+							if (filter.change_mode == change_mode_enum.filter) {
 								for (count_value = 0; count_value < preterrain.splat.Length; count_value++) {
 								preterrain.splat[count_value] = preterrain.splat[count_value] - preterrain.splat[count_value] * (1 - subfilter_value) * current_layer.strength * filter_strength;
 								}
@@ -547,7 +547,7 @@ public partial class terraincomposer_save : MonoBehaviour
 								}
 							}
 					} else {
-						if (filter.change_mode == change_mode_enum.Filter) {
+						if (filter.change_mode == change_mode_enum.filter) {
 						
 							// calc substitution not used
 							if (!edge_blur_splatmap) {
@@ -600,7 +600,7 @@ public partial class terraincomposer_save : MonoBehaviour
 		else if (filter.output == condition_output_enum.multiply) 
 		{
 			
-			if (current_layer.output == layer_output_enum.height) {
+			if (current_layer.output == layer_output_enum.heightmap) {
 				filter_value *= filter_input * filter_strength * subfilter_value;
 			} else {
 				filter_value *= filter_input;
@@ -652,7 +652,7 @@ public partial class terraincomposer_save : MonoBehaviour
 		// filter output divide
 		else if (filter.output == condition_output_enum.divide) 
 		{
-			if (current_layer.output == layer_output_enum.height) {
+			if (current_layer.output == layer_output_enum.heightmap) {
 				if (filter_input * filter_strength * subfilter_value != 0) {
 				filter_value /= filter_input * filter_strength * subfilter_value;
 				}
@@ -718,7 +718,7 @@ public partial class terraincomposer_save : MonoBehaviour
 		// average
 		else if (filter.output == condition_output_enum.average) 
 		{
-			if (current_layer.output == layer_output_enum.height) {
+			if (current_layer.output == layer_output_enum.heightmap) {
 				filter_value += filter_input * filter_strength * subfilter_value / current_layer.prefilter.filter_index.Count;
 			} else {
 				filter_value += filter_input / current_layer.prefilter.filter_index.Count;
@@ -772,7 +772,7 @@ public partial class terraincomposer_save : MonoBehaviour
 		else if (filter.output == condition_output_enum.difference) 
 		{	
 			
-			if (current_layer.output == layer_output_enum.height) {
+			if (current_layer.output == layer_output_enum.heightmap) {
 				filter_value = Mathf.Abs(filter_value - filter_input * filter_strength * subfilter_value);
 			} else {
 				filter_value = Mathf.Abs(filter_value - filter_input);
@@ -827,7 +827,7 @@ public partial class terraincomposer_save : MonoBehaviour
 			
 			if (filter_input * filter_strength * subfilter_value > filter_value) {
 				
-				if (current_layer.output == layer_output_enum.height) {
+				if (current_layer.output == layer_output_enum.heightmap) {
 					filter_value = filter_input * filter_strength * subfilter_value;
 				}
 				
@@ -882,7 +882,7 @@ public partial class terraincomposer_save : MonoBehaviour
 			
 			if (filter_input * filter_strength * subfilter_value < filter_value) {
 				
-				if (current_layer.output == layer_output_enum.height) {
+				if (current_layer.output == layer_output_enum.heightmap) {
 					filter_value = filter_input * filter_strength * subfilter_value;
 				} else {
 					filter_value = filter_input;

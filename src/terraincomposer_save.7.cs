@@ -26,7 +26,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 				p = r;
 				break;
 
-			case condition_type_enum.height :
+			case condition_type_enum.Height :
 				p = height;
 				break;
 
@@ -48,7 +48,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 						tree_color[2] = color[2] * subfilter.strength;
 						for(b = 0; b < subfilter.precurve_list.Count; b++){
 							switch(subfilter.precurve_list[b].type){				
-								case curve_type_enum.Curve :
+								case curve_type_enum.Normal :
 									tree_color[0] = subfilter.precurve_list[b].curve.Evaluate(tree_color[0]);
 									tree_color[1] = subfilter.precurve_list[b].curve.Evaluate(tree_color[1]);
 									tree_color[2] = subfilter.precurve_list[b].curve.Evaluate(tree_color[2]);
@@ -95,7 +95,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 
 			case condition_type_enum.RayCast:
 				switch(subfilter.raycast_mode){					
-					case raycast_mode_enum.Sphere:
+					case raycast_mode_enum.Hit:
 						if (Physics.SphereCast (new Vector3 (x + prelayer.prearea.step.x / 2f, height * preterrain.size.y + subfilter.cast_height, prelayer.counter_y), prelayer.prearea.step.x / 2f * subfilter.ray_radius, subfilter.ray_direction, out hit, subfilter.ray_length, subfilter.layerMask)) {
 							layerHit = (int)Mathf.Pow (2f, hit.transform.gameObject.layer);
 							if ((layerHit & subfilter.layerMask) != 0) {
@@ -125,7 +125,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 		}
 		for(b = 0; b < subfilter.precurve_list.Count; b++){
 			switch(subfilter.precurve_list[b].type){				
-			case curve_type_enum.Curve :
+			case curve_type_enum.Normal :
 				p = subfilter.precurve_list[b].curve.Evaluate(p);
 				break;
 			case curve_type_enum.Random :
@@ -154,7 +154,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 			}
 		}
 
-		if (subfilter.mode != subfilter_mode_enum.add) {
+		if (subfilter.mode != subfilter_mode_enum.strength) {
 			int cur_x;
 			float output_x = filter_input;
 			float output_y = filter_input;
@@ -268,7 +268,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 				coord.x = Mathf.Round (((local_x / raw.conversion_step.x + tileOffsetX) * flip_x - raw.tile_offset_x + offset_x) / raw.tile_x);
 				coord.y = Mathf.Round (((local_y / raw.conversion_step.y + tileOffsetY) * flip_y - raw.tile_offset_y + offset_y) / raw.tile_y);
 			}
-		}else if (raw.raw_mode == image_mode_enum.Local) {
+		}else if (raw.raw_mode == image_mode_enum.Terrain) {
 			if (settings.showMeshes) {
 				coord.x = Mathf.Round (((raw_files [raw.file_index [raw.raw_number]].resolution.x - 1) / premesh.area.width * (prelayer.x - premesh.area.xMin) * flip_x - raw.tile_offset_x + offset_x) / raw.tile_x);
 				coord.y = Mathf.Round (((raw_files [raw.file_index [raw.raw_number]].resolution.y - 1) / premesh.area.height * (prelayer.counter_y - premesh.area.yMin) * flip_y - raw.tile_offset_y + offset_y) / raw.tile_y);
@@ -439,7 +439,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 				imagePosition.y = Mathf.Round (((preimage.image [preimage.image_number].height) / premesh.area.height * (prelayer.counter_y - premesh.area.yMin) * flip_y - preimage.tile_offset_y + offset_y) / preimage.tile_y);
 			}
 		}else{
-			if (preimage.image_mode == image_mode_enum.Local) {
+			if (preimage.image_mode == image_mode_enum.Terrain) {
 				imagePosition.x = Mathf.Round ((local_x / preimage.conversion_step.x * flip_x - preimage.tile_offset_x + offset_x) / preimage.tile_x);
 				imagePosition.y = Mathf.Round ((local_y / preimage.conversion_step.y * flip_y - preimage.tile_offset_y + offset_y) / preimage.tile_y);
 			}else if(preimage.image_mode == image_mode_enum.MultiTerrain) {
@@ -484,7 +484,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 					Color color_start = preimage.precolor_range.color_range [count_color_range].color_start;
 					Color color_end = preimage.precolor_range.color_range [count_color_range].color_end;
 
-					if (preimage.select_mode == condition_select_mode_enum.Layer) {
+					if (preimage.select_mode == select_mode_enum.free) {
 						layer = preimage.precolor_range.color_range [count_color_range].output;
 					} else {
 						switch (current_layer.output) {
@@ -517,7 +517,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 						}
 					} else if (color_in_range (alpha, color_start, color_end)) {
 						if (!preimage.precolor_range.color_range [count_color_range].invert) {
-							if (preimage.select_mode == condition_select_mode_enum.Layer) {
+							if (preimage.select_mode == select_mode_enum.free) {
 								preimage.output_pos = preimage.precolor_range.color_range [count_color_range].curve.Evaluate (calc_color_pos (alpha, color_start, color_end));
 							} else {
 								preimage.output_pos = layer;
@@ -527,7 +527,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 							preimage.output = true;
 						}
 					} else if (preimage.precolor_range.color_range [count_color_range].invert) {
-						if (preimage.select_mode == condition_select_mode_enum.Layer) {
+						if (preimage.select_mode == select_mode_enum.free) {
 							preimage.output_pos = 1 - preimage.precolor_range.color_range [count_color_range].curve.Evaluate (calc_color_pos (alpha, color_start, color_end));
 							preimage.output = true;
 						} else {
@@ -573,7 +573,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 					count_color_range = 0;
 					while(count_color_range < preimage.precolor_range.color_range.Count){
 						if(average[s] == preimage.precolor_range.color_range[count_color_range].color_start){
-							if(preimage.select_mode == condition_select_mode_enum.Layer){
+							if(preimage.select_mode == select_mode_enum.free){
 								c = (int)preimage.precolor_range.color_range[count_color_range].output;
 							}else{
 								c = preimage.precolor_range.color_range[count_color_range].select_output;

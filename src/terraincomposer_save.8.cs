@@ -71,7 +71,7 @@ public partial class terraincomposer_save : MonoBehaviour
 			{
 				if (settings.showTerrains)
 				{
-					if (prelayers[count_prelayer].prearea.resolution_mode == resolution_mode_enum.Unchangeable) { select_automatic_step_resolution(terrains[0], prelayers[count_prelayer].prearea); }
+					if (prelayers[count_prelayer].prearea.resolution_mode == resolution_mode_enum.Automatic) { select_automatic_step_resolution(terrains[0], prelayers[count_prelayer].prearea); }
 					set_area_resolution(terrains[0], prelayers[count_prelayer].prearea);
 					prelayers[count_prelayer].prearea.area_old = prelayers[count_prelayer].prearea.area;
 					prelayers[count_prelayer].prearea.step_old = prelayers[count_prelayer].prearea.step;
@@ -495,10 +495,10 @@ public partial class terraincomposer_save : MonoBehaviour
 								else current_subfilter1.preimage.set_image_auto_scale(terrains[0], prelayers[count_prelayer].prearea.area_old, 0);
 							}
 
-					if (current_subfilter1.mode == subfilter_mode_enum.Set_Strength) { current_filter1.sub_strength_set = true; }
+					if (current_subfilter1.mode == subfilter_mode_enum.strength) { current_filter1.sub_strength_set = true; }
 
 					if (store_last_values)
-						if (current_subfilter1.mode != subfilter_mode_enum.Set_Strength)
+						if (current_subfilter1.mode != subfilter_mode_enum.strength)
 							if (!current_filter.last_value_declared)
 							{
 								current_filter1.last_value_x = new float[1];

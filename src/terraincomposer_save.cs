@@ -798,7 +798,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 
 		public void erase_layers(prelayer_class prelayer1)
 		{
-			for(var i=prelayer1.layer.Count,j=0;j<i;++j)
+			for(int i=prelayer1.layer.Count,j=0;j<i;++j)
 			{
 				erase_layer(prelayer1,0,0,0,false,true,false);	// loop from layer 0
 			}
@@ -1101,7 +1101,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 	
 		public void erase_filters(prefilter_class prefilter)
 		{
-			for(var i=prefilter.filter_index.Count,j=0;j<i;++j)
+			for(int i=prefilter.filter_index.Count,j=0;j<i;++j)
 			{
 				erase_filter(0,prefilter);
 			}

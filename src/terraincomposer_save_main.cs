@@ -601,9 +601,9 @@ public partial class terraincomposer_save:MonoBehaviour
 		pos=0;
 		freq=heightmap_tool.perlin.frequency;
 
-		if(mode==export_mode_enum.Texture)
+		if(mode==export_mode_enum.Image)
 		{
-			if(mode==export_mode_enum.Texture)
+			if(mode==export_mode_enum.Image)
 			{
 				map=new Color[arrmax];
 			}
@@ -697,7 +697,7 @@ public partial class terraincomposer_save:MonoBehaviour
 			}
 			else
 			{
-				if(heightmap_tool.raw_save_file.mode==raw_mode_enum.IBM)
+				if(heightmap_tool.raw_save_file.mode==raw_mode_enum.Windows)
 				{
 					for(z=0;z<resolution;z++)
 					{
@@ -908,7 +908,7 @@ public partial class terraincomposer_save:MonoBehaviour
 
 							switch(pattern_tool.current_pattern.output)
 							{
-							case condition_output_enum.addition:
+							case condition_output_enum.add:
 							{
 								color=color+previewcolor;
 								break;

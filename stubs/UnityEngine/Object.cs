@@ -65,7 +65,9 @@ namespace UnityEngine
 				if (type.IsAssignableFrom(typeof(GameObject))) found.Add(g);
 				foreach (Component c in g.components) if (type.IsInstanceOfType(c)) found.Add(c);
 			}
-			return found.ToArray();
+			Array typed = Array.CreateInstance(type, found.Count);
+			Array.Copy(found.ToArray(), typed, found.Count);
+			return (Object[])typed;
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -320,12 +322,24 @@ namespace UnityEngine
 				bool engine = EngineType(f.DeclaringType);
 				if (!engine && ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null))) continue;
 				if (engine && f.FieldType == typeof(bool) && (f.Name == "awoken" || f.Name == "started")) continue;
-				f.SetValue(to, Copy(f.GetValue(from), map, engine, 0));
+				f.SetValue(to, Copy(f.GetValue(from), f.FieldType, map, engine, 0));
 			}
 		}
 
-		static object Copy(object v, Dictionary<Object, Object> map, bool engine, int depth)
+		static bool Serializable(Type t)
 		{
+			return t.IsClass && !typeof(Object).IsAssignableFrom(t) && t.Namespace != "System" && t.GetCustomAttribute<SerializableAttribute>() != null;
+		}
+
+		// A null list, array or serializable class comes out of the serializer empty, not null.
+		static object Copy(object v, Type declared, Dictionary<Object, Object> map, bool engine, int depth)
+		{
+			if (v == null && !engine && depth < 10)
+			{
+				if (declared.IsArray && declared.GetArrayRank() == 1) return Array.CreateInstance(declared.GetElementType(), 0);
+				if (declared.IsGenericType && declared.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(declared);
+				if (Serializable(declared) && !declared.IsAbstract && declared.GetConstructor(Type.EmptyTypes) != null) v = Activator.CreateInstance(declared);
+			}
 			if (v == null) return null;
 			if (v is Object)
 			{
@@ -340,17 +354,17 @@ namespace UnityEngine
 				Array a = (Array)v;
 				if (a.Rank > 1) return a.Clone();
 				Array n = Array.CreateInstance(t.GetElementType(), a.Length);
-				for (int i = 0; i < a.Length; i++) n.SetValue(Copy(a.GetValue(i), map, engine, depth + 1), i);
+				for (int i = 0; i < a.Length; i++) n.SetValue(Copy(a.GetValue(i), t.GetElementType(), map, engine, depth + 1), i);
 				return n;
 			}
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				IList l = (IList)v, n = (IList)Activator.CreateInstance(t);
-				foreach (object o in l) n.Add(Copy(o, map, engine, depth + 1));
+				foreach (object o in l) n.Add(Copy(o, t.GetGenericArguments()[0], map, engine, depth + 1));
 				return n;
 			}
 			if (t.IsValueType && (EngineType(t) || t.IsPrimitive)) return v;
-			if (t.GetCustomAttribute<SerializableAttribute>() != null && t.Namespace != "System" && !(engine && t.IsValueType))
+			if (Serializable(t))
 			{
 				object n = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
 					? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
@@ -358,7 +372,7 @@ namespace UnityEngine
 				{
 					if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly) continue;
 					if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null && !engine) continue;
-					f.SetValue(n, Copy(f.GetValue(v), map, engine, depth + 1));
+					f.SetValue(n, Copy(f.GetValue(v), f.FieldType, map, engine, depth + 1));
 				}
 				return n;
 			}
