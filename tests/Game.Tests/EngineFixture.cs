@@ -48,3 +48,22 @@ public abstract class PlayerTest : EngineTest
 
 	protected static string Scene { get { return Application.loadedLevelName; } }
 }
+
+/// <summary>Starts the terrain tool as examples/TerrainTool does and drives it with its commands.</summary>
+public abstract class TerrainToolTest : EngineTest
+{
+	protected terraincomposer_save Tool { get { return TerrainTool.Tool; } }
+
+	protected TerrainToolTest()
+	{
+		TerrainTool.Start();
+	}
+
+	protected string Run(params string[] lines)
+	{
+		string output = "";
+		foreach (string line in lines) output += TerrainTool.Run(line);
+		Xunit.Assert.DoesNotContain("error:", output);
+		return output;
+	}
+}
