@@ -20,6 +20,7 @@ public static partial class Scenes
 		GameObject car = Obj("Truck" + index, parent);
 		car.tag = "Player";
 		car.AddComponent<Rigidbody>();
+		Box(car, false);
 		CarControl control = car.AddComponent<CarControl>();
 		control.LightBL = Add<Light>("LightBL", car);
 		control.LightBR = Add<Light>("LightBR", car);
@@ -89,7 +90,7 @@ public static partial class Scenes
 		Button("MainMenu", hud.CrashAnniu, "Menu");
 		hud.LevelFinishedScreen = Obj("LevelFinishedScreen", canvas, false);
 		hud.ShowRewardCoin = Label("Reward", hud.LevelFinishedScreen);
-		hud.ShowRewardCoin.gameObject.AddComponent<NumberBeat>();
+		Label("Coins", hud.LevelFinishedScreen, "200").gameObject.AddComponent<NumberBeat>();
 		hud.LevelFishAnniu = Obj("LevelFinishedButtons", hud.LevelFinishedScreen);
 		Button("NextLevel", hud.LevelFishAnniu, "Next");
 		Button("MainMenu", hud.LevelFishAnniu, "Menu");
@@ -161,7 +162,9 @@ public static partial class Scenes
 		keyboardCar.AddComponent<Rigidbody>();
 		keyboardCar.AddComponent<CarControl>();
 		keyboardCar.AddComponent<CarExternalInput>();
-		Add<Camera>("LookAtCamera").gameObject.AddComponent<CamSmoothLookAt>().target = keyboardCar.transform;
+		Camera look = Add<Camera>("LookAtCamera");
+		look.transform.position = new Vector3(0, 5, -10);
+		look.gameObject.AddComponent<CamSmoothLookAt>().target = keyboardCar.transform;
 
 		GameObject buildings = Obj("Buildings");
 		buildings.transform.position = new Vector3(100, 0, 0);

@@ -79,7 +79,7 @@ public static class Player
 					EngineHost.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true), w[2] == "down");
 					return "";
 				case "axis":
-					EngineHost.SetAxis(w[1], Num(w[2]));
+					EngineHost.SetAxis(string.Join(" ", w.Skip(1).Take(w.Length - 2)), Num(w[w.Length - 1]));
 					return "";
 				case "mouse":
 					EngineHost.SetMouse(Num(w[1]), Num(w[2]), w.Length > 3 ? (bool?)(w[3] == "down") : null);

@@ -299,6 +299,7 @@ namespace UnityEngine
 				copy.gameObject = g;
 				g.components.Add(copy);
 				map[c] = copy;
+				EngineHost.ComponentAdded(copy);
 			}
 			foreach (Transform child in source.transform.children) CopyTree(child.gameObject, g.transform, map);
 			return g;

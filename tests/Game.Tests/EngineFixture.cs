@@ -18,6 +18,8 @@ public abstract class EngineTest : IDisposable
 		SaveController.game_type = 0;
 		SaveController.change_car_state = 0;
 		SaveController.car_hp = 0;
+		HUDController.IsReseting = false;
+		HUDController.IsBackFormHUD = false;
 	}
 
 	public void Dispose()
@@ -39,6 +41,7 @@ public abstract class PlayerTest : EngineTest
 		string output = "";
 		foreach (string line in lines) output += Player.Run(line);
 		Xunit.Assert.DoesNotContain("error:", output);
+		Xunit.Assert.Empty(EngineHost.Errors);
 		return output;
 	}
 
