@@ -45,8 +45,10 @@ public static class Player
 		return c;
 	}
 
+	// As a UI event or a physics event in a frame: scripts have had Start.
 	static void Deliver(GameObject target, string method, object arg)
 	{
+		EngineHost.StartPending();
 		foreach (MonoBehaviour m in target.GetComponents<MonoBehaviour>()) EngineHost.Call(m, method, arg);
 	}
 

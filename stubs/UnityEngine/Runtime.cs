@@ -218,8 +218,7 @@ namespace UnityEngine
 		{
 			Time.Advance(FrameLength);
 			Input.BeginFrame();
-			foreach (MonoBehaviour m in LiveScripts())
-				if (!m.started && !m.destroyed && m.isActiveAndEnabled) { m.started = true; Call(m, "Start", null); }
+			StartPending();
 			foreach (MonoBehaviour m in LiveScripts())
 				if (m.started && !m.destroyed && m.isActiveAndEnabled) Call(m, "Update", null);
 			foreach (Invocation i in invocations.ToArray())
@@ -238,6 +237,13 @@ namespace UnityEngine
 				if (m.started && !m.destroyed && m.isActiveAndEnabled) Call(m, "LateUpdate", null);
 			Input.EndFrame();
 			EndOfFrame();
+		}
+
+		/// <summary>Start for each live script that has not had it, as before a frame's updates.</summary>
+		public static void StartPending()
+		{
+			foreach (MonoBehaviour m in LiveScripts())
+				if (!m.started && !m.destroyed && m.isActiveAndEnabled) { m.started = true; Call(m, "Start", null); }
 		}
 
 		public static void Frames(int n) { for (int i = 0; i < n && !QuitRequested; i++) Frame(); }
