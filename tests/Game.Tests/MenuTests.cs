@@ -21,6 +21,9 @@ public class MenuTests : PlayerTest
 		Assert.Same(first, VersionController.instance);
 		Assert.Single(Object.FindObjectsOfType<VersionController>());
 		Assert.Single(Object.FindObjectsOfType<HomeKey>());
+		HomeKey.handAd = true;
+		Run("send HomeKey OnApplicationPause false");
+		Assert.False(HomeKey.handAd);
 	}
 
 	[Fact]
