@@ -1,6 +1,9 @@
 /*
  * The commands of the terrain tool's start: set and get fields of the tool by path, call its
- * public methods, generate as the editor window's update loop does, and write raw bytes to a file.
+ * public methods (or those of a part at a path, PATH.METHOD), generate as the editor window's
+ * update loop does, and write raw bytes to a file. new fills constructor arguments with the tool
+ * or defaults, result is what the last call returned, a type is given by its name and x,y,..
+ * fills an array of numbers.
  */
 using System;
 using System.Collections;
@@ -16,6 +19,7 @@ using UnityEngine;
 public static class TerrainTool
 {
 	public static terraincomposer_save Tool;
+	static object Result;
 	public static bool Finished { get { return EngineHost.QuitRequested; } }
 	const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
@@ -58,8 +62,9 @@ public static class TerrainTool
 	/// <summary>The value at a path below the tool, such as terrains[0].size.</summary>
 	public static object Eval(string path)
 	{
-		object o = Tool;
-		foreach (string token in Tokens(path))
+		List<string> tokens = Tokens(path);
+		object o = tokens[0] == "result" ? Result : Tool;
+		foreach (string token in tokens.Skip(tokens[0] == "result" ? 1 : 0))
 		{
 			if (o == null) throw new ArgumentException(path + ": null before " + token);
 			o = Read(o, token);
@@ -86,8 +91,21 @@ public static class TerrainTool
 	public static object Parse(string text, Type type)
 	{
 		if (text == "null") return null;
+		if (text == "new" && !type.IsValueType && type.GetConstructor(Type.EmptyTypes) == null)
+		{
+			ConstructorInfo c = type.GetConstructors()[0];
+			return c.Invoke(c.GetParameters().Select(p => p.ParameterType.IsInstanceOfType(Tool) ? Tool
+				: p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray());
+		}
 		if (text == "new") return Activator.CreateInstance(type);
 		if (type == typeof(string)) return text.Trim('"');
+		if (type == typeof(Type)) return typeof(terraincomposer_save).Assembly.GetType(text);
+		if (type.IsArray && type.GetElementType().IsPrimitive && text.Contains(","))
+		{
+			Array a = Array.CreateInstance(type.GetElementType(), Floats(text).Length);
+			for (int i = 0; i < a.Length; i++) a.SetValue(Convert.ChangeType(Floats(text)[i], type.GetElementType(), CultureInfo.InvariantCulture), i);
+			return a;
+		}
 		if (type.IsEnum) return Enum.Parse(type, text);
 		float[] v;
 		if (type == typeof(Vector2)) { v = Floats(text); return new Vector2(v[0], v[1]); }
@@ -145,12 +163,14 @@ public static class TerrainTool
 
 	static string Call(string name, List<string> args)
 	{
-		MethodInfo m = typeof(terraincomposer_save).GetMethods(BindingFlags.Instance | BindingFlags.Public)
+		object target = name.Contains('.') ? Eval(name.Substring(0, name.LastIndexOf('.'))) : Tool;
+		name = name.Substring(name.LastIndexOf('.') + 1);
+		MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
 			.FirstOrDefault(x => x.Name == name && x.GetParameters().Length >= args.Count && x.GetParameters().Skip(args.Count).All(p => p.IsOptional));
 		if (m == null) throw new ArgumentException("no public method " + name + " with " + args.Count + " arguments");
 		ParameterInfo[] ps = m.GetParameters();
 		object[] values = ps.Select((p, i) => i < args.Count ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray();
-		object result = m.Invoke(Tool, values);
+		object result = Result = m.Invoke(target, values);
 		EngineHost.EndOfFrame();
 		return m.ReturnType == typeof(void) ? "called " + name + "\n" : name + " = " + Format(result, 0) + "\n";
 	}
