@@ -791,7 +791,7 @@ public partial class terraincomposer_save : MonoBehaviour
                 }
                 else
                 {
-                    detailPrototypes[i].prototype = preterrain1.detailPrototypes[i].prototype;
+                    detailPrototypes[i].prototypeTexture = preterrain1.detailPrototypes[i].prototypeTexture;
                     detailPrototypes[i].minWidth = preterrain1.detailPrototypes[i].minWidth;
                     detailPrototypes[i].maxWidth = preterrain1.detailPrototypes[i].maxWidth;
                     detailPrototypes[i].minHeight = preterrain1.detailPrototypes[i].minHeight;
