@@ -226,6 +226,10 @@ public partial class terraincomposer_save : MonoBehaviour
             for (int i=0; i<prelayer1.layer.Count; i++)
             {
                 copy.layer[i].prefilter = copy_prefilter (prelayer1.layer[i].prefilter);
+                for (int t = 0; t < prelayer1.layer[i].tree_output.tree.Count; t++)
+                {
+                    copy.layer[i].tree_output.tree[t].prefilter = copy_prefilter (prelayer1.layer[i].tree_output.tree[t].prefilter);
+                }
             }
         }
         
@@ -257,12 +261,12 @@ public partial class terraincomposer_save : MonoBehaviour
         //copy prefilter
         if (copy_filter)
         {
-            for (int i=0; i<prelayer1.layer.Count; i++)
+            for (int i=0; i<copy.layer.Count; i++)
             {
-                copy.layer[i].prefilter = copy_prefilter (prelayer1.layer[i].prefilter);
-                for (int t = 0; t < prelayer1.layer[i].tree_output.tree.Count; t++)
+                copy.layer[i].prefilter = copy_prefilter (copy.layer[i].prefilter);
+                for (int t = 0; t < copy.layer[i].tree_output.tree.Count; t++)
                 {
-                    copy.layer[i].tree_output.tree[t].prefilter = copy_prefilter (prelayer1.layer[i].tree_output.tree[t].prefilter);
+                    copy.layer[i].tree_output.tree[t].prefilter = copy_prefilter (copy.layer[i].tree_output.tree[t].prefilter);
                 }
             }
         }
@@ -361,7 +365,7 @@ public partial class terraincomposer_save : MonoBehaviour
                     
                 for (int l = 0; l < prelayers[prelayers[prelayer_number].layer[layer_number].object_output.@object[o].prelayer_index].layer.Count; l++)
                 {
-                    save_loop_layer (prelayers[prelayer_number].layer[layer_number].object_output.@object[o].prelayer_index, l, prelayer_number_save+1, l, script3);
+                    save_loop_layer (prelayers[prelayer_number].layer[layer_number].object_output.@object[o].prelayer_index, l, script3.prelayers[prelayer_number_save].layer[layer_number_save].object_output.@object[o].prelayer_index, l, script3);
                 }
             }   
         }
@@ -415,7 +419,7 @@ public partial class terraincomposer_save : MonoBehaviour
                     
                 for (int l = 0; l < script3.prelayers[script3.prelayers[prelayer_number_load].layer[layer_number_load].object_output.@object[o].prelayer_index].layer.Count; l++)
                 {
-                    load_loop_layer (prelayers.Count-1, l, script3.prelayers[prelayer_number_load].layer[layer_number_load].object_output.@object[o].prelayer_index, l, script3);
+                    load_loop_layer (prelayers[prelayer_number].layer[layer_number].object_output.@object[o].prelayer_index, l, script3.prelayers[prelayer_number_load].layer[layer_number_load].object_output.@object[o].prelayer_index, l, script3);
                 }
             }   
         }
