@@ -19,7 +19,7 @@ public class grass_save_class {
 }
 
 /// <summary>
-/// One saved detail layer: the density of each cell, row after row.
+/// One saved detail layer: the density of each cell, column after column as load_grass reads it.
 /// </summary>
 [System.Serializable]
 public class detail_save_class {
