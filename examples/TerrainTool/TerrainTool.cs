@@ -50,6 +50,7 @@ public static class TerrainTool
 
 	static void Put(object target, string token, object value)
 	{
+		if (token.StartsWith("[") && int.Parse(token.Trim('[', ']')) == ((IList)target).Count) { ((IList)target).Add(value); return; }
 		if (token.StartsWith("[")) { ((IList)target)[int.Parse(token.Trim('[', ']'))] = value; return; }
 		FieldInfo f = target.GetType().GetField(token, Members);
 		if (f != null) f.SetValue(target, value); else target.GetType().GetProperty(token, Members).SetValue(target, value);
@@ -82,11 +83,13 @@ public static class TerrainTool
 	static float[] Floats(string text) { return text.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray(); }
 
 	/// <summary>A literal of the given type: numbers, true/false, enum members, x,y[,z[,w]] for
-	/// vectors, colours and rects, "text", null, new; anything else is a path.</summary>
+	/// vectors, colours and rects, "text", null, new, new(W,H) (a constructor's whole numbers); anything
+	/// else is a path. Setting the element one past a list's end appends it.</summary>
 	public static object Parse(string text, Type type)
 	{
 		if (text == "null") return null;
 		if (text == "new") return Activator.CreateInstance(type);
+		if (text.StartsWith("new(")) return Activator.CreateInstance(type, text.Substring(4).TrimEnd(')').Split(',').Select(a => (object)int.Parse(a)).ToArray());
 		if (type == typeof(string)) return text.Trim('"');
 		if (type.IsEnum) return Enum.Parse(type, text);
 		float[] v;
@@ -156,15 +159,16 @@ public static class TerrainTool
 	}
 
 	/// <summary>What the editor window does: the tool generates on a copy of itself that points
-	/// back at it, generate_begin first, then generate_output until generation ends.</summary>
+	/// back at it, generate_begin first (generate_begin_mesh when it works on meshes, not terrains),
+	/// then generate_output until generation ends.</summary>
 	static string Generate()
 	{
 		terraincomposer_save copy = (terraincomposer_save)UnityEngine.Object.Instantiate(Tool);
 		copy.script_base = Tool;
 		StringBuilder s = new StringBuilder();
 		copy.generate = true;
-		int code = copy.generate_begin();
-		s.Append("generate_begin = " + code + "\n");
+		int code = copy.settings.showTerrains ? copy.generate_begin() : copy.generate_begin_mesh();
+		s.Append((copy.settings.showTerrains ? "generate_begin = " : "generate_begin_mesh = ") + code + "\n");
 		int steps = 0;
 		while (code == 1 || code == 2 ? copy.generate : false)
 		{
