@@ -476,8 +476,9 @@ public partial class terraincomposer_save : MonoBehaviour {
 	/// <summary>
 	/// Each tile with a terrain gets, for each of the eight surrounding tile_x/tile_z positions,
 	/// the terrains index of the tile found there, or -1 when search_tile returns -1. Left and
-	/// right step tile_x, top is tile_z-1 and bottom is tile_z+1, and the diagonals combine the
-	/// two. tile_x and tile_z are cast to int before the lookup.
+	/// right step tile_x, top is tile_z+1 and bottom is tile_z-1 (tile_z grows with z, as the tiles
+	/// are placed), and the diagonals combine the two. tile_x and tile_z are cast to int before the
+	/// lookup.
 	/// </summary>
 	public void set_terrains_neighbor(){
 		int n=0;
@@ -489,25 +490,25 @@ public partial class terraincomposer_save : MonoBehaviour {
 				n=search_tile((int)(terrains[i].tile_x-1),(int)(terrains[i].tile_z));
 				if(n!=-1){terrains[i].neighbor.left=n;}else{terrains[i].neighbor.left=-1;}
 			
-				n=search_tile((int)terrains[i].tile_x,(int)(terrains[i].tile_z-1));
+				n=search_tile((int)terrains[i].tile_x,(int)(terrains[i].tile_z+1));
 				if(n!=-1){terrains[i].neighbor.top=n;}else{terrains[i].neighbor.top=-1;}
 			
 				n=search_tile((int)(terrains[i].tile_x+1),(int)terrains[i].tile_z);
 				if(n!=-1){terrains[i].neighbor.right=n;}else{terrains[i].neighbor.right=-1;}
 				
-				n=search_tile((int)(terrains[i].tile_x),(int)(terrains[i].tile_z+1));
+				n=search_tile((int)(terrains[i].tile_x),(int)(terrains[i].tile_z-1));
 				if(n!=-1){terrains[i].neighbor.bottom=n;}else{terrains[i].neighbor.bottom=-1;}
 				
-				n=search_tile((int)(terrains[i].tile_x+1),(int)(terrains[i].tile_z+1));
+				n=search_tile((int)(terrains[i].tile_x+1),(int)(terrains[i].tile_z-1));
 				if(n!=-1){terrains[i].neighbor.bottom_right=n;}else{terrains[i].neighbor.bottom_right=-1;}
 				
-				n=search_tile((int)(terrains[i].tile_x-1),(int)(terrains[i].tile_z+1));
+				n=search_tile((int)(terrains[i].tile_x-1),(int)(terrains[i].tile_z-1));
 				if(n!=-1){terrains[i].neighbor.bottom_left=n;}else{terrains[i].neighbor.bottom_left=-1;}
 				
-				n=search_tile((int)(terrains[i].tile_x+1),(int)(terrains[i].tile_z-1));
+				n=search_tile((int)(terrains[i].tile_x+1),(int)(terrains[i].tile_z+1));
 				if(n!=-1){terrains[i].neighbor.top_right=n;}else{terrains[i].neighbor.top_right=-1;}
 				
-				n=search_tile((int)(terrains[i].tile_x-1),(int)(terrains[i].tile_z-1));
+				n=search_tile((int)(terrains[i].tile_x-1),(int)(terrains[i].tile_z+1));
 				if(n!=-1){terrains[i].neighbor.top_left=n;}else{terrains[i].neighbor.top_left=-1;}
 				
 				// self and index both become the position in terrains, which the border-normal

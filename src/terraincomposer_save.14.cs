@@ -552,6 +552,27 @@ public partial class terraincomposer_save : MonoBehaviour {
                 terrains_selected++;
             }
         }
+        set_terrains_neighbor();
+        for (xCount = 0; xCount < terrainmeshes.Count; xCount++) {
+            res = terrains[xCount].terrain.terrainData.heightmapResolution;
+            Vector3 size = terrains[xCount].terrain.terrainData.size;
+            Vector3[] normals = new Vector3[res * res];
+            Vector4[] tangents = new Vector4[res * res];
+            for (count = 0; count < res * res; count++) {
+                int x = count % res;
+                yCount = count / res;
+                normal_class normal;
+                if (yCount == 0) { normal = calc_normal_border_bottom(terrains[xCount], size1.x, terrain_vertex, x, res, size); }
+                else if (yCount == res - 1) { normal = calc_normal_border_top(terrains[xCount], size1.x, terrain_vertex, x, res, size); }
+                else if (x == 0) { normal = calc_normal_border_left(terrains[xCount], size1.x, terrain_vertex, yCount, res, size); }
+                else if (x == res - 1) { normal = calc_normal_border_right(terrains[xCount], size1.x, terrain_vertex, yCount, res, size); }
+                else { normal = calc_normal(size1.x, terrain_vertex[xCount], count, res); }
+                normals[count] = normal.normal;
+                tangents[count] = normal.tangent;
+            }
+            terrainmeshes[xCount].normals = normals;
+            terrainmeshes[xCount].tangents = tangents;
+        }
         return "Converting " + 0 + " terrains to meshes done";
     }
     
