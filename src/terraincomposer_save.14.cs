@@ -27,6 +27,7 @@ public partial class terraincomposer_save : MonoBehaviour {
         if (x2 < 0) {
             if (preterrain1.neighbors[3] != null) {
                 preterrain2 = preterrain1.neighbors[3];
+                preterrain4 = preterrain2;
                 x2 = (short) (resolution7 - 1 + x2);
                 x4 = x2;
                 border = true;
@@ -35,6 +36,7 @@ public partial class terraincomposer_save : MonoBehaviour {
         } else if (x3 > resolution7 - 1) {
             if (preterrain1.neighbors[1] != null) {
                 preterrain3 = preterrain1.neighbors[1];
+                preterrain5 = preterrain3;
                 x3 = (short) (x3 - (resolution7 - 1));
                 x5 = x3;
                 border = true;
@@ -44,13 +46,15 @@ public partial class terraincomposer_save : MonoBehaviour {
         if (y4 < 0) {
             if (preterrain2.neighbors[0] != null) {
                 preterrain4 = preterrain2.neighbors[0];
+                preterrain5 = preterrain3.neighbors[0];
                 y4 = (short) (resolution7 - 1 + y4);
                 y5 = y4;
                 border = true;
             } else { y2 -= y4; y3 = y2; y4 = 0; y5 = y4;}
         } else if (y2 > resolution7 - 1) {
             if (preterrain3.neighbors[2] != null) {
-                preterrain5 = preterrain3.neighbors[2];
+                preterrain2 = preterrain2.neighbors[2];
+                preterrain3 = preterrain3.neighbors[2];
                 y2 = (short) (y2 - (resolution7 - 1));
                 y3 = y2;
                 border = true;
