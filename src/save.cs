@@ -545,11 +545,11 @@ public partial class terraincomposer_save : MonoBehaviour {
 								// straight to auto-scaling.
 								if(raw_files[temp_filter.raw.file_index[n3]].loaded==false){
 									// A missing file is erased from script_base when one is set
-									// and from this script, both given the list position n3, and
-									// is then dropped from file_index.
+									// and from this script, both given its position in raw_files,
+									// and is then dropped from file_index.
 									if(!raw_files[temp_filter.raw.file_index[n3]].exists()){ 
-										if(script_base!=null){ script_base.erase_raw_file(n3);}
-										erase_raw_file(n3);
+										if(script_base!=null){ script_base.erase_raw_file(temp_filter.raw.file_index[n3]);}
+										erase_raw_file(temp_filter.raw.file_index[n3]);
 										temp_filter.raw.file_index.RemoveAt(n3);
 										// Stepping n3 back makes the next pass see the entry that
 										// slid into the removed slot.
@@ -585,7 +585,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 										+"But the File size is "+raw_files[temp_filter.raw.file_index[n3]].bytes.Length+" Bytes ("
 										+Mathf.Round(Mathf.Sqrt(raw_files[temp_filter.raw.file_index[n3]].bytes.Length/2))+"x"+Mathf.Round(Mathf.Sqrt(raw_files[temp_filter.raw.file_index[n3]].bytes.Length/2))+" resolution)."
 										); 
-										erase_raw_file(n3);
+										erase_raw_file(temp_filter.raw.file_index[n3]);
 										temp_filter.raw.file_index.RemoveAt(n3);
 										n3--; 
 										if(temp_filter.raw.file_index.Count==0){
@@ -648,8 +648,8 @@ public partial class terraincomposer_save : MonoBehaviour {
 				if(temp_subfilter.raw.file_index[n3]>-1){
 					if(raw_files[temp_subfilter.raw.file_index[n3]].loaded==false){
 						if(!raw_files[temp_subfilter.raw.file_index[n3]].exists()){ 
-							script.erase_raw_file(n3);
-							erase_raw_file(n3);
+							if(script_base!=null){ script_base.erase_raw_file(temp_subfilter.raw.file_index[n3]);}
+							erase_raw_file(temp_subfilter.raw.file_index[n3]);
 							temp_subfilter.raw.file_index.RemoveAt(n3);
 							n3--; 
 							if(temp_subfilter.raw.file_index.Count==0){
@@ -672,7 +672,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 							+"But the File size is "+raw_files[temp_subfilter.raw.file_index[n3]].bytes.Length+" Bytes ("
 							+Mathf.Round(Mathf.Sqrt(raw_files[temp_subfilter.raw.file_index[n3]].bytes.Length/2))+"x"+Mathf.Round(Mathf.Sqrt(raw_files[temp_subfilter.raw.file_index[n3]].bytes.Length/2))+" resolution)."
 							); 
-							erase_raw_file(n3);
+							erase_raw_file(temp_subfilter.raw.file_index[n3]);
 							temp_subfilter.raw.file_index.RemoveAt(n3);
 							n3--; 
 							if(temp_subfilter.raw.file_index.Count==0){
