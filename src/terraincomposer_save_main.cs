@@ -640,7 +640,7 @@ public partial class terraincomposer_save:MonoBehaviour
 			{
 				if(preview_resolution!=heightmap_tool.output_texture.width)
 				{
-					heightmap_tool.output_texture.Resize (resolution,resolution);
+					heightmap_tool.output_texture.Resize (preview_resolution,preview_resolution);
 				}
 				heightmap_tool.output_texture.SetPixels (map);
 				heightmap_tool.output_texture.Apply ();
