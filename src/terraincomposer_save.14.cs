@@ -27,6 +27,7 @@ public partial class terraincomposer_save : MonoBehaviour {
         if (x2 < 0) {
             if (preterrain1.neighbors[3] != null) {
                 preterrain2 = preterrain1.neighbors[3];
+                preterrain4 = preterrain2;
                 x2 = (short) (resolution7 - 1 + x2);
                 x4 = x2;
                 border = true;
@@ -35,6 +36,7 @@ public partial class terraincomposer_save : MonoBehaviour {
         } else if (x3 > resolution7 - 1) {
             if (preterrain1.neighbors[1] != null) {
                 preterrain3 = preterrain1.neighbors[1];
+                preterrain5 = preterrain3;
                 x3 = (short) (x3 - (resolution7 - 1));
                 x5 = x3;
                 border = true;
@@ -44,13 +46,15 @@ public partial class terraincomposer_save : MonoBehaviour {
         if (y4 < 0) {
             if (preterrain2.neighbors[0] != null) {
                 preterrain4 = preterrain2.neighbors[0];
+                preterrain5 = preterrain3.neighbors[0];
                 y4 = (short) (resolution7 - 1 + y4);
                 y5 = y4;
                 border = true;
             } else { y2 -= y4; y3 = y2; y4 = 0; y5 = y4;}
         } else if (y2 > resolution7 - 1) {
             if (preterrain3.neighbors[2] != null) {
-                preterrain5 = preterrain3.neighbors[2];
+                preterrain2 = preterrain2.neighbors[2];
+                preterrain3 = preterrain3.neighbors[2];
                 y2 = (short) (y2 - (resolution7 - 1));
                 y3 = y2;
                 border = true;
@@ -551,6 +555,27 @@ public partial class terraincomposer_save : MonoBehaviour {
                 terrain_vertex[terrains_selected].vertices = terrainmeshes[terrains_selected].vertices;
                 terrains_selected++;
             }
+        }
+        set_terrains_neighbor();
+        for (xCount = 0; xCount < terrainmeshes.Count; xCount++) {
+            res = terrains[xCount].terrain.terrainData.heightmapResolution;
+            Vector3 size = terrains[xCount].terrain.terrainData.size;
+            Vector3[] normals = new Vector3[res * res];
+            Vector4[] tangents = new Vector4[res * res];
+            for (count = 0; count < res * res; count++) {
+                int x = count % res;
+                yCount = count / res;
+                normal_class normal;
+                if (yCount == 0) { normal = calc_normal_border_bottom(terrains[xCount], size1.x, terrain_vertex, x, res, size); }
+                else if (yCount == res - 1) { normal = calc_normal_border_top(terrains[xCount], size1.x, terrain_vertex, x, res, size); }
+                else if (x == 0) { normal = calc_normal_border_left(terrains[xCount], size1.x, terrain_vertex, yCount, res, size); }
+                else if (x == res - 1) { normal = calc_normal_border_right(terrains[xCount], size1.x, terrain_vertex, yCount, res, size); }
+                else { normal = calc_normal(size1.x, terrain_vertex[xCount], count, res); }
+                normals[count] = normal.normal;
+                tangents[count] = normal.tangent;
+            }
+            terrainmeshes[xCount].normals = normals;
+            terrainmeshes[xCount].tangents = tangents;
         }
         return "Converting " + 0 + " terrains to meshes done";
     }
