@@ -22,7 +22,7 @@ namespace UnityEngine
 	[Serializable]
 	public class AnimationCurve
 	{
-		Keyframe[] m_keys = new Keyframe[0];
+		[SerializeField] Keyframe[] m_keys = new Keyframe[0];
 
 		public AnimationCurve() { }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
