@@ -82,11 +82,12 @@ public static class TerrainTool
 	static float[] Floats(string text) { return text.Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray(); }
 
 	/// <summary>A literal of the given type: numbers, true/false, enum members, x,y[,z[,w]] for
-	/// vectors, colours and rects, "text", null, new; anything else is a path.</summary>
+	/// vectors, colours, rects and curve keys (time,value[,in,out]), "text", null, new; anything
+	/// else is a path.</summary>
 	public static object Parse(string text, Type type)
 	{
 		if (text == "null") return null;
-		if (text == "new") return Activator.CreateInstance(type);
+		if (text == "new") return New(type);
 		if (type == typeof(string)) return text.Trim('"');
 		if (type.IsEnum) return Enum.Parse(type, text);
 		float[] v;
@@ -95,6 +96,7 @@ public static class TerrainTool
 		if (type == typeof(Vector4)) { v = Floats(text); return new Vector4(v[0], v[1], v.Length > 2 ? v[2] : 0, v.Length > 3 ? v[3] : 0); }
 		if (type == typeof(Color)) { v = Floats(text); return new Color(v[0], v[1], v[2], v.Length > 3 ? v[3] : 1); }
 		if (type == typeof(Rect)) { v = Floats(text); return new Rect(v[0], v[1], v[2], v[3]); }
+		if (type == typeof(Keyframe)) { v = Floats(text); return new Keyframe(v[0], v[1], v.Length > 2 ? v[2] : 0, v.Length > 3 ? v[3] : 0); }
 		if (type.IsPrimitive && (char.IsDigit(text[0]) || text[0] == '-' || text[0] == '.' || text == "true" || text == "false"))
 			return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		if (type == typeof(object) && text.Length > 0 && (char.IsDigit(text[0]) || text[0] == '-'))
@@ -102,6 +104,14 @@ public static class TerrainTool
 		if (type == typeof(object) && (text == "true" || text == "false")) return text == "true";
 		object o = Eval(text);
 		return o == null || type.IsInstanceOfType(o) ? o : Convert.ChangeType(o, type, CultureInfo.InvariantCulture);
+	}
+
+	// a class without a parameterless constructor (tree_class) gets the tool and defaults
+	static object New(Type type)
+	{
+		if (type.IsValueType || type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
+		ConstructorInfo c = type.GetConstructors().OrderBy(x => x.GetParameters().Length).First();
+		return c.Invoke(c.GetParameters().Select(p => p.ParameterType == typeof(terraincomposer_save) ? Tool : p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null).ToArray());
 	}
 
 	static List<string> Words(string line)
@@ -143,14 +153,19 @@ public static class TerrainTool
 		}
 	}
 
+	/// <summary>A public method of the tool, or of the object at a path (PATH.METHOD), as the
+	/// window called them on the tool's lists and classes.</summary>
 	static string Call(string name, List<string> args)
 	{
-		MethodInfo m = typeof(terraincomposer_save).GetMethods(BindingFlags.Instance | BindingFlags.Public)
+		int dot = name.LastIndexOf('.');
+		object target = dot < 0 ? Tool : Eval(name.Substring(0, dot));
+		name = name.Substring(dot + 1);
+		MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
 			.FirstOrDefault(x => x.Name == name && x.GetParameters().Length >= args.Count && x.GetParameters().Skip(args.Count).All(p => p.IsOptional));
 		if (m == null) throw new ArgumentException("no public method " + name + " with " + args.Count + " arguments");
 		ParameterInfo[] ps = m.GetParameters();
 		object[] values = ps.Select((p, i) => i < args.Count ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray();
-		object result = m.Invoke(Tool, values);
+		object result = m.Invoke(target, values);
 		EngineHost.EndOfFrame();
 		return m.ReturnType == typeof(void) ? "called " + name + "\n" : name + " = " + Format(result, 0) + "\n";
 	}
@@ -166,11 +181,10 @@ public static class TerrainTool
 		int code = copy.generate_begin();
 		s.Append("generate_begin = " + code + "\n");
 		int steps = 0;
-		while (code == 1 || code == 2 ? copy.generate : false)
+		while (code > 0 && copy.generate && steps <= 100000)
 		{
 			code = copy.generate_output(copy.prelayer);
 			steps++;
-			if (code != 2 || steps > 100000) break;
 		}
 		if (steps > 0) s.Append("generate_output = " + code + " after " + steps + " steps\n");
 		UnityEngine.Object.DestroyImmediate(copy.gameObject);
