@@ -708,8 +708,8 @@ public partial class terraincomposer_save : MonoBehaviour
 
 					for (count_value = 0; count_value < current_layer.grass_output.grass.Count; count_value++) {
 						// zero check
-						if (current_layer.grass_output.grass_calc[current_layer.grass_output.grass[count_value].prototypeindex] * (current_layer.strength * subfilter_value) != 0) {
-						preterrain.grass[count_value] = preterrain.grass[count_value] / current_layer.grass_output.grass_calc[count_value] * (current_layer.strength * subfilter_value);
+						if (current_layer.grass_output.grass_calc[count_value] * (current_layer.strength * subfilter_value) != 0) {
+						preterrain.grass[current_layer.grass_output.grass[count_value].prototypeindex] = preterrain.grass[current_layer.grass_output.grass[count_value].prototypeindex] / current_layer.grass_output.grass_calc[count_value] * (current_layer.strength * subfilter_value);
 						}
 					}
 				}
@@ -736,7 +736,7 @@ public partial class terraincomposer_save : MonoBehaviour
 				if (current_layer.output == layer_output_enum.color) {
 					// Color filter use color output
 					for (count_value = 0; count_value < 3; count_value++) {
-					preterrain.color[count_value] = preterrain.color[count_value] + value[0] * (current_layer.strength * filter_strength * subfilter_value)/current_layer.prefilter.filter_index.Count;
+					preterrain.color[count_value] = preterrain.color[count_value] + value[count_value] * (current_layer.strength * filter_strength * subfilter_value)/current_layer.prefilter.filter_index.Count;
 					}
 				} 
 				
@@ -790,7 +790,7 @@ public partial class terraincomposer_save : MonoBehaviour
 				if (current_layer.output == layer_output_enum.color) {
 					// Color filter use color output
 					for (count_value = 0; count_value < 3; count_value++) {
-					preterrain.color[count_value] = Mathf.Abs(preterrain.color[count_value] - value[0] * (current_layer.strength * filter_strength * subfilter_value));
+					preterrain.color[count_value] = Mathf.Abs(preterrain.color[count_value] - value[count_value] * (current_layer.strength * filter_strength * subfilter_value));
 					}
 				} 
 				
@@ -815,7 +815,7 @@ public partial class terraincomposer_save : MonoBehaviour
 				} else if (current_layer.output == layer_output_enum.grass) {
 
 					for (count_value = 0; count_value < current_layer.grass_output.grass.Count; count_value++) {
-						preterrain.grass[current_layer.grass_output.grass[count_value].prototypeindex] = Mathf.Abs(preterrain.grass[count_value] - current_layer.grass_output.grass_calc[count_value] * (current_layer.strength * subfilter_value));
+						preterrain.grass[current_layer.grass_output.grass[count_value].prototypeindex] = Mathf.Abs(preterrain.grass[current_layer.grass_output.grass[count_value].prototypeindex] - current_layer.grass_output.grass_calc[count_value] * (current_layer.strength * subfilter_value));
 					}
 				}
 			}

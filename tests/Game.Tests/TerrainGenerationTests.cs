@@ -263,6 +263,30 @@ public class TerrainGenerationTests : TerrainToolTest
 			Tool.calc_filter_value(new filter_class { type = condition_type_enum.Always, curve_position = 0.2f, output = (condition_output_enum)i }, 10, 10);
 			Assert.Equal(expected[i], Tool.filter_value, 4);
 		}
+
+		Tool.current_layer = new layer_class { output = layer_output_enum.color };
+		Tool.current_layer.prefilter.filter_index.Add(0);
+		precolor_range_class range = Tool.current_layer.color_output.precolor_range[0] = new precolor_range_class(1, false);
+		range.color_range[0].color_start = Color.red;
+		range.color_range[0].color_end = Color.blue;
+		range.set_precolor_range_curve();
+		foreach (condition_output_enum o in new[] { condition_output_enum.average, condition_output_enum.difference })
+		{
+			Tool.preterrain = new terrain_class { color = new float[3] };
+			Value(new filter_class { type = condition_type_enum.Always, curve_position = 0.25f, output = o });
+			Assert.Equal(new[] { 0.75f, 0, 0.25f }, Tool.preterrain.color);
+		}
+		Tool.current_layer = new layer_class { output = layer_output_enum.grass };
+		grass_output_class g = Tool.current_layer.grass_output;
+		g.grass.Add(new grass_class { prototypeindex = 1 });
+		g.grass_value.add_value(0, 50);
+		g.curves.Add(new animation_curve_class { curve = AnimationCurve.Linear(0, 0, 1, 16) });
+		g.grass_calc.Add(0);
+		Tool.preterrain.grass = new[] { 5f, 2f };
+		Value(new filter_class { type = condition_type_enum.Always, curve_position = 0.5f, output = condition_output_enum.difference });
+		Assert.Equal(new[] { 5f, 6f }, Tool.preterrain.grass);
+		Value(new filter_class { type = condition_type_enum.Always, curve_position = 0.5f, output = condition_output_enum.divide });
+		Assert.Equal(new[] { 5f, 0.75f }, Tool.preterrain.grass);
 	}
 
 	[Fact]
