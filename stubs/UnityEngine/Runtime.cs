@@ -217,7 +217,6 @@ namespace UnityEngine
 		public static void Frame()
 		{
 			Time.Advance(FrameLength);
-			Input.BeginFrame();
 			StartPending();
 			foreach (MonoBehaviour m in LiveScripts())
 				if (m.started && !m.destroyed && m.isActiveAndEnabled) Call(m, "Update", null);
@@ -361,7 +360,6 @@ namespace UnityEngine
 				deltaPosition = i < lastTouch.Length ? p - lastTouch[i] : Vector2.zero
 			}).ToArray();
 		}
-		internal static void BeginFrame() { }
 		internal static void EndFrame()
 		{
 			down.Clear(); up.Clear(); mouseDown = mouseUp = false;
