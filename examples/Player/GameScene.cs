@@ -1,5 +1,5 @@
 /*
- * The driving scene's builder and the three running cars that VersionController holds as prefabs.
+ * The driving scene's builder and the five running cars that VersionController holds as prefabs.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -35,6 +35,7 @@ public static partial class Scenes
 		GameObject seat = Obj("DriverSeat", car);
 		seat.transform.localPosition = new Vector3(-0.4f, 1.6f, 0.8f);
 		view.InnerCamera = Add<Camera>("InnerCamera", car).gameObject;
+		view.InnerCamera.tag = "MainCamera";
 		view.InnerCamera.AddComponent<CamFixTo>().Pos = seat.transform;
 		view.OuterCamera = Add<Camera>("OuterCamera", car).gameObject;
 		view.OuterCamera.tag = "MainCamera";

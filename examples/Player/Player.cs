@@ -132,7 +132,9 @@ public static class Player
 		StringBuilder s = new StringBuilder();
 		if (root == null)
 		{
-			s.Append("scene " + Application.loadedLevelName + "\n");
+			s.Append("scene " + Application.loadedLevelName);
+			if (RenderSettings.skybox != null) s.Append(" skybox=" + RenderSettings.skybox.name);
+			s.Append('\n');
 			foreach (GameObject g in EngineHost.RootObjects()) if (g.activeInHierarchy) Show(g.transform, 0, s);
 		}
 		else Show(root.transform, 0, s);
@@ -147,6 +149,7 @@ public static class Player
 		s.Append(new string(' ', depth * 2)).Append(g.name);
 		if (g.tag != "Untagged") s.Append(" #" + g.tag);
 		if (t.localPosition != Vector3.zero) s.Append(" at " + t.position);
+		if (t.localEulerAngles != Vector3.zero) s.Append(" rotation " + t.localEulerAngles);
 		foreach (Component c in g.GetComponents<Component>())
 		{
 			Behaviour b = c as Behaviour;
@@ -158,12 +161,14 @@ public static class Player
 				Sprite sprite = i.overrideSprite ?? i.sprite;
 				if (sprite != null) s.Append(" sprite=" + sprite.name);
 			}
+			if (c is Camera) s.Append(" fov=" + F(((Camera)c).fieldOfView));
+			if (c is MeshFilter && ((MeshFilter)c).sharedMesh != null) s.Append(" vertices=" + ((MeshFilter)c).sharedMesh.vertices.Length);
 			if (c is Slider) s.Append(" value=" + F(((Slider)c).value));
 			if (c is Renderer)
 			{
 				Renderer r = (Renderer)c;
 				if (!r.enabled) s.Append(" (renderer off)");
-				if (r.sharedMaterial != null) s.Append(" material=" + r.sharedMaterial.name);
+				if (r.sharedMaterial != null) s.Append(" material=" + r.sharedMaterial.name + " colour=" + r.sharedMaterial.color);
 			}
 			if (c is CarControl)
 			{

@@ -58,8 +58,8 @@ public static partial class Scenes
 		GameObject prefabs = Obj("Prefabs", version.gameObject, false);
 		version.ShowCars = Obj("ShowCars", prefabs);
 		for (int i = 0; i < 5; i++) Obj("Vehicle" + i, version.ShowCars);
-		version.RunningCars = new GameObject[3];
-		for (int i = 0; i < 3; i++) version.RunningCars[i] = RunningCar(i, prefabs);
+		version.RunningCars = new GameObject[5];
+		for (int i = 0; i < 5; i++) version.RunningCars[i] = RunningCar(i, prefabs);
 
 		GameObject canvas = Obj("Canvas");
 		CoverSetting cover = Add<CoverSetting>("CoverSetting", canvas);

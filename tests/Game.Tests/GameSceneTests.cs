@@ -27,10 +27,10 @@ public class GameSceneTests : PlayerTest
 	[Fact]
 	public void TheSelectedLevelVehicleAndRouteShowAndTheRunStartsOnATap()
 	{
-		Play(13, vehicle: 2);
+		Play(13, vehicle: 4);
 		Assert.True(Shown("Levels/Level14") && !Shown("Levels/Level1"));
-		Assert.Equal("skybox_desert", RenderSettings.skybox.name);
-		Assert.Same(Obj("CarStartPostion/Truck2(Clone)").GetComponent<CarControl>(), Car);
+		Assert.StartsWith("scene GameScene skybox=skybox_desert\n", Run("show"));
+		Assert.Same(Obj("CarStartPostion/Truck4(Clone)").GetComponent<CarControl>(), Car);
 		Assert.Equal(Vector3.zero, Car.transform.localPosition);
 		Assert.True(Shown("SetPathPoint/Route4") && !Shown("SetPathPoint/Route0"));
 		Assert.False(Shown("HUD/HP"));
@@ -49,7 +49,8 @@ public class GameSceneTests : PlayerTest
 	[Fact]
 	public void FreeModeUsesLevel4Route9WithoutItsFinishAndShowsHp()
 	{
-		Play(0, free: true);
+		Play(0, free: true, vehicle: 3);
+		Assert.Equal("Truck3(Clone)", Car.name);
 		Assert.True(Shown("Levels/Level4"));
 		Assert.Equal("skybox_snow", RenderSettings.skybox.name);
 		Assert.True(Shown("SetPathPoint/Route9") && !Shown("SetPathPoint/Route9/FinishPlatform"));
@@ -227,8 +228,10 @@ public class GameSceneTests : PlayerTest
 	public void TerrainHitsCostHpOutsideLevelModeAndCargoLossCrashes()
 	{
 		Drive(0, free: true);
+		Run("send HUDController CameraSwitch");
 		Run("velocity Truck0(Clone) 2 0 0", "hit Truck0(Clone) Terrain");
 		Assert.Equal(80, SaveController.car_hp);
+		Run("send HUDController CameraSwitch");
 		Assert.Equal(0.8f, Get<Slider>("HUD/HP").value, 3);
 		Run("velocity Truck0(Clone) 0 0 1", "hit Truck0(Clone) Terrain", "velocity Truck0(Clone) 0 0 0.5", "hit Truck0(Clone) Terrain");
 		Assert.Equal(70, SaveController.car_hp);
@@ -258,13 +261,14 @@ public class GameSceneTests : PlayerTest
 		Run("send HUDController CameraSwitch", "frames 1");
 		Assert.Equal(Obj("Truck0(Clone)/DriverSeat").transform.position, Car.GetComponent<ViewSwitchingControl>().InnerCamera.transform.position);
 		Run("rotate WheelHubFL 30 0 0", "frames 1");
-		Assert.Equal(30, Obj("Truck0(Clone)/WheelFL").transform.localEulerAngles.x, 2);
+		Assert.Contains("WheelFL rotation (30.0, 0.0, 0.0)", Run("show Truck0(Clone)"));
 
 		Camera look = Get<Camera>("LookAtCamera");
 		Run("axis Mouse ScrollWheel 1", "frames 20");
 		Assert.True(look.fieldOfView < 60 && look.fieldOfView > 15);
 		Run("axis Mouse ScrollWheel 10", "frames 200");
-		Assert.Equal(10, look.fieldOfView, 1);
+		Assert.Contains("LookAtCamera at (0.0, 5.0, -10.0) rotation", Run("show LookAtCamera"));
+		Assert.Contains(" fov=10", Run("show LookAtCamera"));
 		Vector3 toCar = (Obj("KeyboardCar").transform.position - look.transform.position).normalized;
 		Assert.True(Vector3.Dot(look.transform.forward, toCar) > 0.99f);
 	}
@@ -311,9 +315,10 @@ public class GameSceneTests : PlayerTest
 		Mesh stone = combined.Single(f => f.GetComponent<MeshRenderer>().sharedMaterial.name == "stone").sharedMesh;
 		Assert.Equal(new[] { 0, 1, 2, 0, 2, 3, 4, 5, 6, 4, 6, 7 }, stone.triangles);
 		Assert.Equal(new Vector3(6, 1, 0), stone.vertices[6]);
+		Assert.Contains("Combined mesh vertices=8 material=stone", Run("show Buildings"));
 		Assert.False(Get<MeshRenderer>("Buildings/House0").enabled);
 		Material surface = Get<MeshRenderer>("Marker/Surface").sharedMaterial;
-		Assert.Equal(0.4f, surface.color.a, 3);
+		Assert.Contains("colour=RGBA(1, 1, 1, 0.4)", Run("show Marker"));
 		Assert.NotSame(Resources.Load("surfaceAlphaMaterial", typeof(Material)), surface);
 	}
 }

@@ -82,7 +82,7 @@ public class GarageTests : PlayerTest
 		Run("load Garage", "frames 1", "mouse 100 100 down", "frames 1", "mouse 150 100", "frames 1");
 		Transform car = Obj("ShowCars(Clone)/Vehicle0").transform;
 		float dragged = car.eulerAngles.y;
-		Assert.NotEqual(0, dragged);
+		Assert.Contains("Vehicle0 rotation (0.0, " + dragged.ToString("0.0#") + ", 0.0)", Run("show ShowCars(Clone)"));
 		Run("mouse 150 100 up", "frames 5");
 		Assert.NotEqual(dragged, car.eulerAngles.y);
 	}
