@@ -46,14 +46,14 @@ public partial class terraincomposer_save : MonoBehaviour {
         if (y4 < 0) {
             if (preterrain2.neighbors[0] != null) {
                 preterrain4 = preterrain2.neighbors[0];
-                preterrain5 = preterrain3.neighbors[0];
+                if (preterrain3.neighbors[0] != null) preterrain5 = preterrain3.neighbors[0];
                 y4 = (short) (resolution7 - 1 + y4);
                 y5 = y4;
                 border = true;
             } else { y2 -= y4; y3 = y2; y4 = 0; y5 = y4;}
         } else if (y2 > resolution7 - 1) {
             if (preterrain3.neighbors[2] != null) {
-                preterrain2 = preterrain2.neighbors[2];
+                if (preterrain2.neighbors[2] != null) preterrain2 = preterrain2.neighbors[2];
                 preterrain3 = preterrain3.neighbors[2];
                 y2 = (short) (y2 - (resolution7 - 1));
                 y3 = y2;
@@ -557,7 +557,22 @@ public partial class terraincomposer_save : MonoBehaviour {
             }
         }
         set_terrains_neighbor();
-        for (xCount = 0; xCount < terrainmeshes.Count; xCount++) {
+        // The border normals read the vertex list by terrain index; an inactive tile has no mesh
+        // and its side is read as an open edge.
+        List<vertex_class> tile_vertex = new List<vertex_class>();
+        terrains_selected = 0;
+        for (xCount = 0; xCount < terrains.Count; xCount++) {
+            tile_vertex.Add(terrains[xCount].active ? terrain_vertex[terrains_selected++] : null);
+        }
+        Func<int, int> active_tile = tile => tile > -1 && terrains[tile].active ? tile : -1;
+        terrains_selected = 0;
+        for (xCount = 0; xCount < terrains.Count; xCount++) {
+            if (!terrains[xCount].active) continue;
+            neighbor_class neighbor = terrains[xCount].neighbor;
+            neighbor.left = active_tile(neighbor.left); neighbor.right = active_tile(neighbor.right);
+            neighbor.top = active_tile(neighbor.top); neighbor.bottom = active_tile(neighbor.bottom);
+            neighbor.top_left = active_tile(neighbor.top_left); neighbor.top_right = active_tile(neighbor.top_right);
+            neighbor.bottom_left = active_tile(neighbor.bottom_left); neighbor.bottom_right = active_tile(neighbor.bottom_right);
             res = terrains[xCount].terrain.terrainData.heightmapResolution;
             Vector3 size = terrains[xCount].terrain.terrainData.size;
             Vector3[] normals = new Vector3[res * res];
@@ -566,16 +581,17 @@ public partial class terraincomposer_save : MonoBehaviour {
                 int x = count % res;
                 yCount = count / res;
                 normal_class normal;
-                if (yCount == 0) { normal = calc_normal_border_bottom(terrains[xCount], size1.x, terrain_vertex, x, res, size); }
-                else if (yCount == res - 1) { normal = calc_normal_border_top(terrains[xCount], size1.x, terrain_vertex, x, res, size); }
-                else if (x == 0) { normal = calc_normal_border_left(terrains[xCount], size1.x, terrain_vertex, yCount, res, size); }
-                else if (x == res - 1) { normal = calc_normal_border_right(terrains[xCount], size1.x, terrain_vertex, yCount, res, size); }
-                else { normal = calc_normal(size1.x, terrain_vertex[xCount], count, res); }
+                if (yCount == 0) { normal = calc_normal_border_bottom(terrains[xCount], size1.x, tile_vertex, x, res, size); }
+                else if (yCount == res - 1) { normal = calc_normal_border_top(terrains[xCount], size1.x, tile_vertex, x, res, size); }
+                else if (x == 0) { normal = calc_normal_border_left(terrains[xCount], size1.x, tile_vertex, yCount, res, size); }
+                else if (x == res - 1) { normal = calc_normal_border_right(terrains[xCount], size1.x, tile_vertex, yCount, res, size); }
+                else { normal = calc_normal(size1.x, tile_vertex[xCount], count, res); }
                 normals[count] = normal.normal;
                 tangents[count] = normal.tangent;
             }
-            terrainmeshes[xCount].normals = normals;
-            terrainmeshes[xCount].tangents = tangents;
+            terrainmeshes[terrains_selected].normals = normals;
+            terrainmeshes[terrains_selected].tangents = tangents;
+            terrains_selected++;
         }
         return "Converting " + 0 + " terrains to meshes done";
     }

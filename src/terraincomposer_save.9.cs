@@ -796,7 +796,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 				preterrain1.prearea.area.xMax = preterrain1.terrain.terrainData.size.x;
 			}
 			
-			if (preterrain1.prearea.area.yMax > preterrain1.terrain.terrainData.size.y) {
+			if (preterrain1.prearea.area.yMax > preterrain1.terrain.terrainData.size.z) {
 				preterrain1.prearea.area.yMax = preterrain1.terrain.terrainData.size.z;
 			}
 

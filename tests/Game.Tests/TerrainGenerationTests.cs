@@ -115,6 +115,9 @@ public class TerrainGenerationTests : TerrainToolTest
 		Assert.Equal(new Vector2(200f / 32, 200f / 32), Tool.terrains[0].prearea.step);
 		Assert.Equal(resolution_mode_enum.Splatmap, Tool.terrains[3].prearea.resolution_mode);
 		Assert.Equal(Tool.terrains[0].prearea.step, Tool.terrains[3].prearea.step);
+
+		Run("set terrains[2].prearea.area 0,0,50,100", "set terrains[0].size 200,80,300", "call set_all_terrain_settings terrains[0] (siz)");
+		Assert.Equal(new Rect(0, 0, 50, 150), Tool.terrains[2].prearea.area);
 	}
 
 	[Fact]

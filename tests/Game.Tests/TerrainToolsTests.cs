@@ -94,6 +94,17 @@ public class TerrainToolsTests : TerrainToolTest, IDisposable
 		Assert.Equal(inside, Tool.calc_terrain_angle(Tool.terrains[3], 0, 0, 1), 3);
 		Assert.Equal(inside, Tool.calc_terrain_angle(Tool.terrains[0], 64, 64, 1), 3);
 		Assert.Equal(inside, Tool.calc_terrain_angle(Tool.terrains[1], 0, 64, 1), 3);
+
+		// without the tile at x 0, z 1, then without the one at x 1, z 0: a corner next to the gap
+		// reads the tile that is there, right on a slope along x
+		Tiles(2, 2, 64, (x, z) => 0.5f + x * 0.003f);
+		float slope = Tool.calc_terrain_angle(Tool.terrains[3], 20, 20, 1);
+		Run("call terrains.RemoveAt 2", "call terrains[0].SetAllNeighbors terrains");
+		Assert.Equal(slope, Tool.calc_terrain_angle(Tool.terrains[0], 64, 64, 1), 3);
+		Assert.Equal(slope, Tool.calc_terrain_angle(Tool.terrains[1], 0, 64, 1), 3);
+		Tiles(2, 2, 64, (x, z) => 0.5f + x * 0.003f);
+		Run("call terrains.RemoveAt 1", "call terrains[0].SetAllNeighbors terrains");
+		Assert.Equal(slope, Tool.calc_terrain_angle(Tool.terrains[1], 64, 0, 1), 3);
 	}
 
 	[Fact]
@@ -225,6 +236,20 @@ public class TerrainToolsTests : TerrainToolTest, IDisposable
 		Assert.Equal(new Rect(-64, -64, 128, 128), Tool.meshes_area.area);
 		Assert.Equal(Tool.terrains.Max(t => Enumerable.Range(0, 33 * 33).Max(i => t.terrain.terrainData.GetHeight(i % 33, i / 33))), Tool.settings.terrainMaxHeight, 3);
 		Assert.Equal(new Rect(0, 0, 64, 64), Tool.meshes.Single(m => m.transform.position.x == 0 && m.transform.position.z == 0).area);
+	}
+
+	[Fact]
+	public void AnInactiveTileGetsNoMeshAndItsSideIsAnOpenEdge()
+	{
+		Tiles(1, 1, 64, Wave);
+		float[,] heights = Heights(0);
+		Run("call convert_terrains_to_mesh");
+		MeshFilter alone = UnityEngine.Object.FindObjectsOfType<MeshFilter>().Single();
+		UnityEngine.Object.DestroyImmediate(alone.gameObject);
+		Tiles(2, 1, 64, Wave);
+		Tool.terrains[0].terrain.terrainData.SetHeights(0, 0, heights);
+		Run("set terrains[1].active false", "call convert_terrains_to_mesh");
+		Assert.Equal(alone.sharedMesh.normals, UnityEngine.Object.FindObjectsOfType<MeshFilter>().Single().sharedMesh.normals, new Close());
 	}
 
 	[Fact]
