@@ -115,6 +115,7 @@ public class Gift : MonoBehaviour
 	public void Item1Click() {
 		if(url1 != "unityads") {
 			SaveController.SavePoints(coins1);
+			coins1 = 0;
 			ShowAwardedDialog();
 		} else {
 			coins = coins1;
@@ -124,6 +125,7 @@ public class Gift : MonoBehaviour
 	public void Item2Click() {
 		if(url2 != "unityads") {
 			SaveController.SavePoints(coins2);
+			coins2 = 0;
 			ShowAwardedDialog();
 		} else {
 			coins = coins2;

@@ -188,7 +188,7 @@ public class HUDController : MonoBehaviour
 			viewCtrl.SteeringWheel.localEulerAngles = new Vector3(viewCtrl.SteeringWheel.localEulerAngles.x, viewCtrl.SteeringWheel.localEulerAngles.y, -SteeringWheelInside.transform.localEulerAngles.z);
 		}
 
-		if(miao%1==0)
+		if(miao%1==0 && !miaoxianshi.Contains("."))
 		{
 			miaoxianshi = miaoxianshi + ".0";
 		}

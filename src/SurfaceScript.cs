@@ -6,11 +6,11 @@ using UnityEngine;
 
 public class SurfaceScript : MonoBehaviour {
 
+	Material marker;
+
 	// Use this for initialization
 	void Start () {
 	
-		Material marker;
-
 		if(transform.parent.GetComponent<MarkerScript>().objectScript.materialType == MarkerScript.SurfaceMaterialType.WithoutTransparency)
 		{
 			// Instantiating the loaded asset means the opacity change below alters only this copy.
@@ -23,5 +23,9 @@ public class SurfaceScript : MonoBehaviour {
 		color.a = transform.parent.GetComponent<MarkerScript>().objectScript.surfaceOpacity;
 		marker.color = color;
 		renderer.sharedMaterial =  marker;
+	}
+
+	void OnDestroy () {
+		Destroy(marker);
 	}
 }

@@ -225,6 +225,15 @@ public class GameSceneTests : PlayerTest
 	}
 
 	[Fact]
+	public void ACrashBeforeTheTapShowsTheTimeItHad()
+	{
+		Play(0);
+		Text time = Get<Text>("HUD/Time");
+		Run("frames 110", "rotate Truck0(Clone) 0 0 100", "frames 1");
+		Assert.Equal("0:00.0", time.text);
+	}
+
+	[Fact]
 	public void TerrainHitsCostHpOutsideLevelModeAndCargoLossCrashes()
 	{
 		Drive(0, free: true);

@@ -17,7 +17,7 @@ public class GiftTests : PlayerTest
 		Assert.Equal("Install the app", Get<Text>("Canvas/Gift/GiftDialog/Item1/Description").text);
 		Assert.Equal("Play", Get<Text>("Canvas/Gift/GiftDialog/Item2/Button").text);
 
-		Run("send Gift Item1Click");
+		Run("send Gift Item1Click", "send Gift Item1Click");
 		Assert.Equal(300, SaveController.GetPoints());
 		Assert.NotNull(Obj("Canvas/Gift/AwardedPanel"));
 		Run("send Gift HideAwardedDialog", "send Gift Item2Click");
