@@ -221,7 +221,7 @@ public partial class terraincomposer_save : MonoBehaviour
 			if (type2 == device2_type_enum.Sin) {
 			filter_input = (Mathf.Sin(x*1f/20f));
 			}
-			else if (type2 == device2_type_enum.Sin) {
+			else if (type2 == device2_type_enum.Cos) {
 			filter_input = (Mathf.Cos(x*1f/20f));
 			}
 		}
@@ -305,7 +305,7 @@ public partial class terraincomposer_save : MonoBehaviour
 			filter_input += filter_combine;
 			filter_combine = 0;
 			filter_combine_start = 0;
-		} else if (filter_combine_start != 0) {
+		} else if (filter_combine_start == 0 && filter_combine == 0) {
 			filter_combine_start = filter_value;
 		}
 		
@@ -809,7 +809,7 @@ public partial class terraincomposer_save : MonoBehaviour
 							// break to keep splat_alpha * 4 in length
 							if (count_value > preterrain.splat.Length -1) 
 							break;
-							preterrain.splat[current_layer.splat_output.splat[count_value]] = preterrain.splat[current_layer.splat_output.splat[count_value]] + Mathf.Abs(preterrain.splat[count_value] - image_value[count_value] * (current_layer.strength * filter_strength * subfilter_value));
+							preterrain.splat[current_layer.splat_output.splat[count_value]] = Mathf.Abs(preterrain.splat[current_layer.splat_output.splat[count_value]] - image_value[count_value] * (current_layer.strength * filter_strength * subfilter_value));
 						}
 					}
 				} else if (current_layer.output == layer_output_enum.grass) {
@@ -829,6 +829,8 @@ public partial class terraincomposer_save : MonoBehaviour
 				
 				if (current_layer.output == layer_output_enum.heightmap) {
 					filter_value = filter_input * filter_strength * subfilter_value;
+				} else {
+					filter_value = filter_input;
 				}
 				
 				// filter combine value

@@ -322,7 +322,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 		int lb = (int)((ceil.y * raw_files [raw.file_index [raw.raw_number]].resolution.x) * 2 + floor.x * 2);
 		int rb = (int)((ceil.y * raw_files [raw.file_index [raw.raw_number]].resolution.x) * 2 + ceil.x * 2);
 
-		if (lt > raw_files [raw.file_index [raw.raw_number]].bytes.Length - 1) {
+		if (Mathf.Max (Mathf.Max (lt, rt), Mathf.Max (lb, rb)) + 1 > raw_files [raw.file_index [raw.raw_number]].bytes.Length - 1) {
 			Debug.Log ("The Raw Heightmap file '" + raw_files [raw.file_index [raw.raw_number]].file + "' has a lower resolution than selected. Please check the File size. It should be X*Y*2 = " + raw_files [raw.file_index [raw.raw_number]].resolution.x + "*" + raw_files [raw.file_index [raw.raw_number]].resolution.y 
 				+ "*2 = " + raw_files [raw.file_index [raw.raw_number]].resolution.x * raw_files [raw.file_index [raw.raw_number]].resolution.y * 2 
 				+ " Bytes (" + raw_files [raw.file_index [raw.raw_number]].resolution.x + "*" + raw_files [raw.file_index [raw.raw_number]].resolution.y + " resolution)." 
@@ -371,7 +371,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 				a[0] = filter_value;
 				a[1] = filter_value;
 				a[2] = filter_value;
-				filter.preview_texture.SetPixel((int)(e / filter_step.x), (int)(i / filter_step.y), a);
+				filter.preview_texture.SetPixel((int)((e - area.xMin) / filter_step.x), (int)((i - area.yMin) / filter_step.y), a);
 			}
 		}
 		filter.preview_texture.Apply();
@@ -511,7 +511,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 						if (preimage.precolor_range.color_range [count_color_range].color_start == alpha && !preimage.precolor_range.color_range [count_color_range].invert) {
 							preimage.output_pos = layer;
 							preimage.output = true;
-						} else if (preimage.precolor_range.color_range [count_color_range].invert) {
+						} else if (preimage.precolor_range.color_range [count_color_range].color_start != alpha && preimage.precolor_range.color_range [count_color_range].invert) {
 							preimage.output_pos = layer;	
 							preimage.output = true;
 						}

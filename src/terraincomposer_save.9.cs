@@ -230,7 +230,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 	//Select Image filter
 	public void select_image_filter(filter_class current_filter1) {
 		if (current_filter1.type == condition_type_enum.Image && current_filter1.preimage.image_list_mode == list_condition_enum.Random) {
-			current_filter1.preimage.image_number = Random.Range(0, current_filter1.preimage.image.Count-1);
+			current_filter1.preimage.image_number = Random.Range(0, current_filter1.preimage.image.Count);
 		}
 	}
 	
@@ -239,7 +239,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 		for (int i = 0; i < current_filter1.presubfilter.subfilter_index.Count; ++i) {
 			subfilter_class current_subfilter = subfilter[current_filter1.presubfilter.subfilter_index[i]];
 			if (current_subfilter.type == condition_type_enum.Image && current_subfilter.preimage.image_list_mode == list_condition_enum.Random) {
-				current_subfilter.preimage.image_number = Random.Range(0, current_subfilter.preimage.image.Count-1);
+				current_subfilter.preimage.image_number = Random.Range(0, current_subfilter.preimage.image.Count);
 			}
 		}
 	}
