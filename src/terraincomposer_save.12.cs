@@ -75,9 +75,9 @@ public partial class terraincomposer_save : MonoBehaviour
                 rtp_bumps = SettingsType.GetField("Bumps");
                 rtp_heights = SettingsType.GetField("Heights");
 
-                rtp_splats_texture = new Texture2D[preterrain1.splatPrototypes.Count];
-                rtp_bumps_texture = new Texture2D[preterrain1.splatPrototypes.Count];
-                rtp_heights_texture = new Texture2D[preterrain1.splatPrototypes.Count];
+                rtp_splats_texture = new Texture2D[settings.color_splatPrototypes.Length];
+                rtp_bumps_texture = new Texture2D[settings.color_splatPrototypes.Length];
+                rtp_heights_texture = new Texture2D[settings.color_splatPrototypes.Length];
 
             }
 
@@ -171,6 +171,7 @@ public partial class terraincomposer_save : MonoBehaviour
                 {
                     preterrain1.splatPrototypes.RemoveAt(i);
                     i--;
+                    continue;
                 }
                 if (preterrain1.rtp_script)
                 {
@@ -663,8 +664,8 @@ public partial class terraincomposer_save : MonoBehaviour
             if (preterrain1.treePrototypes[i].prefab)
             {
                 treePrototypes.Add(new TreePrototype());
-                treePrototypes[i].prefab = preterrain1.treePrototypes[i].prefab;
-                treePrototypes[i].bendFactor = preterrain1.treePrototypes[i].bendFactor;
+                treePrototypes[treePrototypes.Count - 1].prefab = preterrain1.treePrototypes[i].prefab;
+                treePrototypes[treePrototypes.Count - 1].bendFactor = preterrain1.treePrototypes[i].bendFactor;
             }
         }
 
@@ -778,29 +779,29 @@ public partial class terraincomposer_save : MonoBehaviour
             if (preterrain1.detailPrototypes[i].prototype || preterrain1.detailPrototypes[i].prototypeTexture)
             {
                 detailPrototypes.Add(new DetailPrototype());
-                detailPrototypes[i].renderMode = preterrain1.detailPrototypes[i].renderMode;
+                detailPrototypes[detailPrototypes.Count - 1].renderMode = preterrain1.detailPrototypes[i].renderMode;
                 if (preterrain1.detailPrototypes[i].usePrototypeMesh)
                 {
-                    detailPrototypes[i].usePrototypeMesh = true;
+                    detailPrototypes[detailPrototypes.Count - 1].usePrototypeMesh = true;
 
-                    detailPrototypes[i].prototype = preterrain1.detailPrototypes[i].prototype;
-                    detailPrototypes[i].minWidth = -1;
-                    detailPrototypes[i].maxWidth = preterrain1.detailPrototypes[i].maxWidth + 1;
-                    detailPrototypes[i].minHeight = -1;
-                    detailPrototypes[i].maxHeight = preterrain1.detailPrototypes[i].maxHeight + 1;
+                    detailPrototypes[detailPrototypes.Count - 1].prototype = preterrain1.detailPrototypes[i].prototype;
+                    detailPrototypes[detailPrototypes.Count - 1].minWidth = -1;
+                    detailPrototypes[detailPrototypes.Count - 1].maxWidth = preterrain1.detailPrototypes[i].maxWidth + 1;
+                    detailPrototypes[detailPrototypes.Count - 1].minHeight = -1;
+                    detailPrototypes[detailPrototypes.Count - 1].maxHeight = preterrain1.detailPrototypes[i].maxHeight + 1;
                 }
                 else
                 {
-                    detailPrototypes[i].prototypeTexture = preterrain1.detailPrototypes[i].prototypeTexture;
-                    detailPrototypes[i].minWidth = preterrain1.detailPrototypes[i].minWidth;
-                    detailPrototypes[i].maxWidth = preterrain1.detailPrototypes[i].maxWidth;
-                    detailPrototypes[i].minHeight = preterrain1.detailPrototypes[i].minHeight;
-                    detailPrototypes[i].maxHeight = preterrain1.detailPrototypes[i].maxHeight;
+                    detailPrototypes[detailPrototypes.Count - 1].prototypeTexture = preterrain1.detailPrototypes[i].prototypeTexture;
+                    detailPrototypes[detailPrototypes.Count - 1].minWidth = preterrain1.detailPrototypes[i].minWidth;
+                    detailPrototypes[detailPrototypes.Count - 1].maxWidth = preterrain1.detailPrototypes[i].maxWidth;
+                    detailPrototypes[detailPrototypes.Count - 1].minHeight = preterrain1.detailPrototypes[i].minHeight;
+                    detailPrototypes[detailPrototypes.Count - 1].maxHeight = preterrain1.detailPrototypes[i].maxHeight;
                 }
-                detailPrototypes[i].noiseSpread = preterrain1.detailPrototypes[i].noiseSpread;
-                detailPrototypes[i].healthyColor = preterrain1.detailPrototypes[i].healthyColor;
-                detailPrototypes[i].dryColor = preterrain1.detailPrototypes[i].dryColor;
-                detailPrototypes[i].bendFactor = preterrain1.detailPrototypes[i].bendFactor;
+                detailPrototypes[detailPrototypes.Count - 1].noiseSpread = preterrain1.detailPrototypes[i].noiseSpread;
+                detailPrototypes[detailPrototypes.Count - 1].healthyColor = preterrain1.detailPrototypes[i].healthyColor;
+                detailPrototypes[detailPrototypes.Count - 1].dryColor = preterrain1.detailPrototypes[i].dryColor;
+                detailPrototypes[detailPrototypes.Count - 1].bendFactor = preterrain1.detailPrototypes[i].bendFactor;
             }
 
         }

@@ -21,10 +21,6 @@ public partial class terraincomposer_save:MonoBehaviour
 						map=this.terrains[index].terrain.terrainData.GetAlphamaps (0,0,res,1);
 						this.terrains[ctr].terrain.terrainData.SetAlphamaps (0,res-1,map);
 					}
-					else
-					{
-						continue;
-					}
 				}
 				index= this.search_terrain_left(this.terrains[ctr]);
 				if(index!=-1)
@@ -777,6 +773,7 @@ public partial class terraincomposer_save:MonoBehaviour
 		bool												result;
 
 		result=true;
+		if(!pattern_tool.patterns.Exists(p=>p.active && !p.placed_max)) return result;
 		pick_pattern();
 		draw_pattern();
 		for(int ctr=0;ctr<pattern_tool.patterns.Count;ctr++)

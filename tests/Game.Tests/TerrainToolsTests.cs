@@ -194,6 +194,44 @@ public class TerrainToolsTests : TerrainToolTest, IDisposable
 		Assert.Equal(output.GetPixels(), shown.GetPixels());
 	}
 
+	[Fact]
+	public void PatternsAllInactiveAreDoneAtOnce()
+	{
+		Run("set pattern_tool.output_texture new(16,16)", "set pattern_tool.patterns[0] new", "set pattern_tool.patterns[0].input_texture new(4,4)",
+			"set pattern_tool.patterns[0].active false");
+		Assert.Equal("generate_pattern_start = True\ngenerate_pattern = True\n", Run("call generate_pattern_start", "call generate_pattern"));
+	}
+
+	// a shader script as the terrain's rtp_script: its settings hold the splat, bump and height textures
+	class ShaderScript : MonoBehaviour { public ShaderSettings globalSettingsHolder = new ShaderSettings(); }
+	class ShaderSettings { public Texture2D[] splats = null, Bumps = null, Heights = null; }
+
+	[Fact]
+	public void EmptyPrototypesBeforeFilledOnesAreSkippedWithAShaderScript()
+	{
+		Tiles(1, 1, 64, (x, z) => 0);
+		ShaderScript rtp = Tool.terrains[0].terrain.gameObject.AddComponent<ShaderScript>();
+		Tool.terrains[0].rtp_script = rtp;
+		Run("call terrains[0].splatPrototypes.Clear", "call terrains[0].add_splatprototype 0", "call terrains[0].add_splatprototype 1",
+			"set terrains[0].splatPrototypes[1].texture new", "call set_terrain_splat_textures terrains[0] terrains[0]");
+		Texture2D splat = Tool.terrains[0].splatPrototypes[0].texture;
+		Assert.Same(splat, Tool.terrains[0].terrain.terrainData.splatPrototypes.Single().texture);
+		Assert.Same(splat, rtp.globalSettingsHolder.splats[0]);
+
+		Tool.settings.color_splatPrototypes = new[] { new splatPrototype_class(), new splatPrototype_class() };
+		Run("set settings.color_splatPrototypes[0].texture new", "set settings.color_splatPrototypes[1].texture new", "call set_terrain_color_textures terrains[0]");
+		Assert.Same(Tool.settings.color_splatPrototypes[1].texture, rtp.globalSettingsHolder.splats[1]);
+		Assert.Equal(2, Tool.terrains[0].terrain.terrainData.splatPrototypes.Length);
+
+		Run("call terrains[0].treePrototypes.Add new", "call terrains[0].treePrototypes.Add new", "set terrains[0].treePrototypes[1].prefab new",
+			"call terrains[0].detailPrototypes.Add new", "call terrains[0].detailPrototypes.Add new", "set terrains[0].detailPrototypes[1].prototypeTexture new",
+			"set terrains[0].detailPrototypes[1].maxHeight 3", "call set_terrain_trees terrains[0]", "call set_terrain_details terrains[0]");
+		TerrainData data = Tool.terrains[0].terrain.terrainData;
+		Assert.Same(Tool.terrains[0].treePrototypes[1].prefab, data.treePrototypes.Single().prefab);
+		Assert.Same(Tool.terrains[0].detailPrototypes[1].prototypeTexture, data.detailPrototypes.Single().prototypeTexture);
+		Assert.Equal(3, data.detailPrototypes[0].maxHeight);
+	}
+
 	static float Wave(float x, float z) { return 0.3f + 0.2f * Mathf.Sin(x / 9) * Mathf.Cos(z / 7); }
 
 	// the converted meshes' vertices: world x and z with the normal there
