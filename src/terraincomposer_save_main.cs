@@ -21,6 +21,10 @@ public partial class terraincomposer_save:MonoBehaviour
 						map=this.terrains[index].terrain.terrainData.GetAlphamaps (0,0,res,1);
 						this.terrains[ctr].terrain.terrainData.SetAlphamaps (0,res-1,map);
 					}
+					else
+					{
+						continue;
+					}
 				}
 				index= this.search_terrain_left(this.terrains[ctr]);
 				if(index!=-1)
