@@ -216,7 +216,7 @@ public partial class terraincomposer_save : MonoBehaviour {
         
 	        generate_call_time = Time.realtimeSinceStartup;
 	        
-	        float counter_z = prelayer3.y;
+	        float counter_z = prelayer3.counter_y;
 	        int y;
 
 	        if (prelayer3.counter_y >= prelayer3.prearea.area.yMin) {
@@ -282,13 +282,15 @@ public partial class terraincomposer_save : MonoBehaviour {
 	                for (z = 0; z < prelayer3.layer.Count; z++) {	
 	                
 	                    current_layer = prelayer3.layer[z];
+	                    if (current_layer.output != layer_output_enum.@object || current_layer.object_output.@object.Count == 0) {
+	                        continue;
+	                    }
 	
 	
 	                    filter_value = 0f;
 	                    filter_strength = 1f;
 	                    layer_x = local_x_rot;
 	                    layer_y = local_y_rot;
-	                }
 	
 	                for (int a = 0; a < current_layer.prefilter.filter_index.Count; a++) {
 	                    calc_filter_value(filter[current_layer.prefilter.filter_index[a]], counter_z2, counter_x);
@@ -299,6 +301,9 @@ public partial class terraincomposer_save : MonoBehaviour {
 	                }
 	
 	                int rnd = (int)(current_layer.object_output.object_value.curve.Evaluate(filter_value) * current_layer.object_output.@object.Count);
+	                if (rnd > current_layer.object_output.@object.Count - 1) {
+	                    rnd = current_layer.object_output.@object.Count - 1;
+	                }
 	                object_class obj_out = current_layer.object_output.@object[rnd];
 	
 	                if (current_layer.positionSeed) {
@@ -368,7 +373,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 	                scale.x = UnityEngine.Random.Range(obj_out.scale_start.x, obj_out.scale_end.x);
 	
 	                float diff1 = scale.x - obj_out.scale_start.x;
-	                float diff2 = diff1 / height_diff;
+	                float diff2 = height_diff == 0f ? 0f : diff1 / height_diff;
 	
 	                float scale_height_diff = obj_out.scale_end.y - obj_out.scale_start.y;
 	                float scale_y = scale_height_diff * diff2;
@@ -467,7 +472,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 	
 	                    return 3;
 	                }
-	
+	                } //end layer loop
 	            } //end x loop
 	            prelayer3.counter_y -= prelayer.prearea.step.y;
 	

@@ -10,7 +10,7 @@ public partial class terraincomposer_save : MonoBehaviour
             temp = preterrain1.terrain.terrainData.heightmapResolution;
             prearea.resolution_mode = resolution_mode_enum.Heightmap;
         }
-        if (preterrain1.terrain.terrainData.alphamapResolution > temp && color_output)
+        if (colormap_resolution > temp && color_output)
         {
             temp = colormap_resolution;
             prearea.resolution_mode = resolution_mode_enum.Colormap;

@@ -16,7 +16,7 @@ row_object_count=0;
 prelayer3.counter_y=prelayer3.y;
 while(prelayer3.counter_y>=prelayer3.y-generate_speed*prelayer.prearea.step.y){
 generate_call_time=Time.realtimeSinceStartup;
-float yc=prelayer3.y;
+float yc=prelayer3.counter_y;
 int i=0;
 //###########END OF AREA#############
 if(prelayer3.counter_y<prelayer3.prearea.area.yMin){
@@ -256,7 +256,7 @@ calc_filter_value(filter[current_tree.prefilter.filter_index[j1]],xc,x);
 float height_range=current_tree.height_end-current_tree.height_start;
 float height_range_value=height_range*filter_value;
 float tree_height=height_range_value+current_tree.height_start;
-float unlink_tree=height_range_value/height_range;
+float unlink_tree=height_range==0?filter_value:height_range_value/height_range;
 //########WIDTH########
 float width_range=current_tree.width_end-current_tree.width_start;
 float unlink_width_end=width_range*unlink_tree-current_tree.unlink*height_range_value+current_tree.width_start;
@@ -447,7 +447,7 @@ float rotation_y=current_object.rotation_map.calc_rotation(get_image_pixel(curre
 rot*=Quaternion.AngleAxis(rotation_y,Vector3.up);
 }
 if(current_object.look_at_parent){
-rot.y=Quaternion.LookRotation(new Vector3(prelayer3.prearea.area.center.x,0,prelayer3.prearea.area.center.y)-position).eulerAngles.y;
+rot.eulerAngles=new Vector3(rot.eulerAngles.x,Quaternion.LookRotation(new Vector3(prelayer3.prearea.area.center.x,0,prelayer3.prearea.area.center.y)-position).eulerAngles.y,rot.eulerAngles.z);
 }
 if(current_object.rotation_steps){
 Vector3 calc_rot=rot.eulerAngles;
@@ -466,18 +466,19 @@ rot.eulerAngles=calc_rot;
 if(current_layer.object_output.group_rotation){
 int rotationindex=check_object_rotate(current_layer.object_output.objects_placed,current_layer.object_output.objects_placed_rot,position,(int)current_layer.object_output.min_distance_x_rot,(int)current_layer.object_output.min_distance_z_rot);
 if(rotationindex!=-1){
-rot.eulerAngles=current_layer.object_output.objects_placed_rot[rotationindex];
+Vector3 group_rot=current_layer.object_output.objects_placed_rot[rotationindex];
 if(current_layer.object_output.group_rotation_steps){
 if(current_layer.object_output.group_rotation_step.x!=0){
-rot.x+=Mathf.Round(UnityEngine.Random.Range(0f,360/current_layer.object_output.group_rotation_step.x))*current_layer.object_output.group_rotation_step.x;
+group_rot.x+=Mathf.Round(UnityEngine.Random.Range(0f,360/current_layer.object_output.group_rotation_step.x))*current_layer.object_output.group_rotation_step.x;
 }
 if(current_layer.object_output.group_rotation_step.y!=0){
-rot.y+=Mathf.Round(UnityEngine.Random.Range(0f,360/current_layer.object_output.group_rotation_step.y))*current_layer.object_output.group_rotation_step.y;
+group_rot.y+=Mathf.Round(UnityEngine.Random.Range(0f,360/current_layer.object_output.group_rotation_step.y))*current_layer.object_output.group_rotation_step.y;
 }
 if(current_layer.object_output.group_rotation_step.z!=0){
-rot.z+=Mathf.Round(UnityEngine.Random.Range(0f,360/current_layer.object_output.group_rotation_step.z))*current_layer.object_output.group_rotation_step.z;
+group_rot.z+=Mathf.Round(UnityEngine.Random.Range(0f,360/current_layer.object_output.group_rotation_step.z))*current_layer.object_output.group_rotation_step.z;
 }
 }
+rot.eulerAngles=group_rot;
 }
 }
 //########HEIGHT########
@@ -506,7 +507,7 @@ position.y=position.y-degree*current_object.slopeY;
 float scale_range=current_object.scale_end.x-current_object.scale_start.x;
 scale.x=UnityEngine.Random.Range(current_object.scale_start.x,current_object.scale_end.x);
 float scale_range_value=scale.x-current_object.scale_start.x;
-float unlink_object=scale_range_value/scale_range;
+float unlink_object=scale_range==0?0:scale_range_value/scale_range;
 float unlink_object_y=current_object.scale_end.y-current_object.scale_start.y;
 float unlink_range_end=unlink_object_y*unlink_object-current_object.unlink_y*scale_range_value+current_object.scale_start.y;
 if(unlink_range_end<current_object.scale_start.y){
@@ -751,7 +752,7 @@ sumsplat+=preterrain.splat_layer[i5];
 }
 for(j5=0;j5<splatcount;j5++){
 for(int j6=0;j6<4;j6++){
-set_color[j6]=preterrain.splat_layer[j5*4+j6]/sumsplat;
+set_color[j6]=sumsplat==0?0:preterrain.splat_layer[j5*4+j6]/sumsplat;
 preterrain.splat_layer[j5*4+j6]=0;
 }
 preterrain.splat_alpha[j5].SetPixel(map_x,map_y,set_color);

@@ -1,7 +1,8 @@
 /*
  * Terrain tiles (T1), terrain settings (T2) and generation (T5) through the terrain tool's start on a
  * 2 x 2 grid of 100 x 50 x 100 terrains at heightmap resolution 33; then the filter sources, curves,
- * output modes and subfilters, the other outputs and generate_begin's error codes.
+ * output modes and subfilters, the other outputs, trees and objects of a fixed scale or turned,
+ * generate_object over two layers and generate_begin's error codes.
  */
 using System.Linq;
 using UnityEngine;
@@ -347,6 +348,73 @@ public class TerrainGenerationTests : TerrainToolTest
 		Assert.True(rocks.Length > 4);
 		Assert.Equal(Tool.prelayers[0].layer[0].object_output.placed, rocks.Length);
 		Assert.All(rocks, o => Assert.True(Mathf.Abs(o.transform.position.x) <= 100 && Mathf.Abs(o.transform.position.z) <= 100));
+	}
+
+	// an object layer placing NAME every 2 units with the settings given (after "set prelayers[0].layer[0].object_output."), generated; its copies
+	GameObject[] Objects(string name, params string[] settings)
+	{
+		Run("set terrains[0].prearea.object_resolution 2", "call set_all_terrain_area terrains[0]");
+		Layer("object", "Always");
+		Run("call add_object prelayers[0].layer[0].object_output 0", "set prelayers[0].layer[0].object_output.object[0].object1 new",
+			"set prelayers[0].layer[0].object_output.object[0].object1.name \"" + name + "\"");
+		Run(settings.Select(s => "set prelayers[0].layer[0].object_output." + s).ToArray());
+		Run("generate");
+		return UnityEngine.Object.FindObjectsOfType<GameObject>().Where(o => o.name.StartsWith(name + "_")).ToArray();
+	}
+
+	static float Norm(Quaternion q) { return q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w; }
+
+	[Fact]
+	public void FixedScalesAndTurnedObjectsGiveValidTreesAndObjects()
+	{
+		Grid();
+		Run("call terrains[0].treePrototypes.Add new", "set terrains[0].treePrototypes[0].prefab new", "call set_all_terrain_trees terrains[0]",
+			"set terrains[0].prearea.tree_resolution 4", "call set_all_terrain_area terrains[0]");
+		Layer("tree", "Always");
+		Run("call prelayers[0].layer[0].tree_output.tree.Add new", "call prelayers[0].layer[0].tree_output.tree_value.add_value 0 50",
+			"set prelayers[0].layer[0].tree_output.tree[0].height_end 1", "generate");
+		Assert.All(Data(0).treeInstances, i => Assert.True(i.heightScale == 1 && i.widthScale == 1));
+
+		GameObject[] rocks = Objects("Rock", "object[0].scale_start 2,2,2", "object[0].look_at_parent true");
+		Assert.NotEmpty(rocks);
+		foreach (GameObject o in rocks)
+		{
+			Assert.Equal(new Vector3(2, 2, 2), o.transform.localScale);
+			Vector3 p = o.transform.position;
+			Vector2 c = new Vector2(Mathf.Floor(p.x / 100) * 100 + 50, Mathf.Floor(p.z / 100) * 100 + 50);
+			Assert.Equal(1, Norm(o.transform.rotation), 3);
+			Assert.True(Quaternion.Angle(o.transform.rotation, Quaternion.LookRotation(new Vector3(c.x - p.x, 0, c.y - p.z))) < 0.5f);
+		}
+
+		GameObject[] stones = Objects("Stone", "object[0].rotation_end 0,0,0", "object[0].distance_level Layer", "group_rotation true",
+			"group_rotation_steps true", "group_rotation_step 0,90,0", "min_distance_x_rot 1000", "min_distance_z_rot 1000");
+		Assert.NotEmpty(stones);
+		foreach (GameObject o in stones)
+		{
+			float yaw = o.transform.eulerAngles.y;
+			Assert.Equal(1, Norm(o.transform.rotation), 3);
+			Assert.Equal(90 * Mathf.Round(yaw / 90), yaw, 1);
+		}
+	}
+
+	[Fact]
+	public void GenerateObjectCountsTheObjectsOfEveryLayer()
+	{
+		Grid();
+		Run("set terrains[0].prearea.object_resolution 10", "call set_all_terrain_area terrains[0]");
+		Layer("object", "Always");
+		Run("call add_layer prelayers[0] 1 object 0 1 true true false", "set filter[1].type Always", "set filter[1].curve_position 1");
+		for (int l = 0; l < 2; l++)
+			Run("call add_object prelayers[0].layer[" + l + "].object_output 0", "set prelayers[0].layer[" + l + "].object_output.object[0].object1 new",
+				"set prelayers[0].layer[" + l + "].object_output.object[0].scale_end 1,2,2");
+		terraincomposer_save copy = UnityEngine.Object.Instantiate(Tool);
+		copy.script_base = Tool;
+		copy.generate = true;
+		Assert.Equal(1, copy.generate_begin());
+		for (int steps = 0; copy.generate && steps < 1000; steps++) copy.generate_object(copy.prelayer);
+		Assert.False(copy.generate);
+		Assert.All(copy.prelayer.layer, l => Assert.True(l.object_output.placed > 0));
+		Assert.Equal(new Vector3(1, 1, 1), copy.scale);
 	}
 
 	[Fact]
