@@ -905,7 +905,7 @@ public partial class terraincomposer_save : MonoBehaviour
 	public bool set_auto_object(object_output_class object_output)
 	{
 		bool done;
-		if(!object_output.search_object)
+		if(!object_output.search_object || object_output.search_object.childCount == 0)
 		{
 			done = false;
 		}
@@ -920,6 +920,7 @@ public partial class terraincomposer_save : MonoBehaviour
 			
 			for(int e = 2; e < object_array.Length; e++)
 			{
+				if(!object_array[e]) {continue;}
 				if(object_array[e].name != object_name)
 				{
 					add_object(object_output, object_output.@object.Count);

@@ -382,7 +382,7 @@ public partial class terraincomposer_save : MonoBehaviour
 			meshes.Clear();
 			for (int i = 0; i < mesh_objects.Length; i++)
 			{
-				if ((mesh_objects[i].gameObject.layer & meshes_layer) == meshes_layer)
+				if (mesh_objects[i].gameObject.layer == meshes_layer)
 				{
 					meshes.Add(new mesh_class());
 					meshes[meshes.Count - 1].gameObject = mesh_objects[i].gameObject;

@@ -764,9 +764,9 @@ public partial class terraincomposer_save : MonoBehaviour
     {
         terrains.Insert(terrain_number, new terrain_class());
 
-        terrains[terrains.Count - 1].prearea.area.xMax = resolution;
-        terrains[terrains.Count - 1].prearea.area.yMax = resolution;
-        terrains[terrains.Count - 1].index = terrain_number;
+        terrains[terrain_number].prearea.area.xMax = resolution;
+        terrains[terrain_number].prearea.area.yMax = resolution;
+        terrains[terrain_number].index = terrain_number;
 
         set_smooth_tool_terrain_popup();
         set_terrain_text();
@@ -860,6 +860,9 @@ public partial class terraincomposer_save : MonoBehaviour
         loop_raw_file(0, false, false, true);
         for (int i = 0; i < raw_files.Count; i++)
             if (raw_files[i].linked == false)
+            {
                 erase_raw_file(i);
+                i--;
+            }
     }
 }

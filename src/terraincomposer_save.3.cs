@@ -215,7 +215,7 @@ public void erase_terrain (int number)
 if (terrains.Count > 1) {
 terrains.RemoveAt (number);
 } else {
-terrains[number] = null;
+terrains[number].terrain = null;
 }
 if (terrains.Count == 1) {
 terrains[0].tile_x = 0;

@@ -238,7 +238,7 @@ public partial class terraincomposer_save : MonoBehaviour
 							}
 						}
 
-						call_from = 1;
+						call_from = 1; count_tree = ct1;
 						loop_prefilter(current_layer.tree_output.tree[ct1].prefilter, index, fix_database, info_database, loop_inactive, image_auto_scale, texture_resize_null, unload_texture, edit, set_values, swap_select_reset, check_measure_normal, close_all_foldout, foldout_filter, foldout_subfilter, set_as_default);
 					}
 
@@ -314,7 +314,7 @@ public partial class terraincomposer_save : MonoBehaviour
 
 		for (count_filter = 0; count_filter < prefilter1.filter_index.Count; count_filter++)
 		{
-			filter_class current_filter1 = filter[prefilter1.filter_index[count_filter]];
+			filter_class current_filter1 = prefilter1.filter_index[count_filter] < filter.Count ? filter[prefilter1.filter_index[count_filter]] : null;
 
 			if (erase_deactive)
 			{
@@ -327,7 +327,8 @@ public partial class terraincomposer_save : MonoBehaviour
 				if (prefilter1.filter_index[count_filter] > filter.Count - 1)
 				{
 					Debug.Log("Filter reference -> " + prefilter1.filter_index[count_filter] + " not found, erasing reference entry...");
-					if (!info_database) { erase_filter_reference(prefilter1, count_filter); count_filter--; continue; }
+					if (!info_database) { erase_filter_reference(prefilter1, count_filter); count_filter--; }
+					continue;
 				}
 				else
 				{
@@ -405,7 +406,7 @@ public partial class terraincomposer_save : MonoBehaviour
 
 				for (count_subfilter = 0; count_subfilter < current_filter1.presubfilter.subfilter_index.Count; count_subfilter++)
 				{
-					subfilter_class current_subfilter1 = subfilter[current_filter1.presubfilter.subfilter_index[count_subfilter]];
+					subfilter_class current_subfilter1 = current_filter1.presubfilter.subfilter_index[count_subfilter] < subfilter.Count ? subfilter[current_filter1.presubfilter.subfilter_index[count_subfilter]] : null;
 
 					if (erase_deactive)
 					{
@@ -422,7 +423,8 @@ public partial class terraincomposer_save : MonoBehaviour
 						if (current_filter1.presubfilter.subfilter_index[count_subfilter] > subfilter.Count - 1)
 						{
 							Debug.Log("Subfilter reference -> " + current_filter1.presubfilter.subfilter_index[count_subfilter] + " not found, erasing reference entry...");
-							if (!info_database) { erase_subfilter_reference(current_filter1.presubfilter, count_subfilter); count_subfilter--; continue; }
+							if (!info_database) { erase_subfilter_reference(current_filter1.presubfilter, count_subfilter); count_subfilter--; }
+							continue;
 						}
 						else
 						{
@@ -499,7 +501,7 @@ public partial class terraincomposer_save : MonoBehaviour
 
 					if (store_last_values)
 						if (current_subfilter1.mode != subfilter_mode_enum.strength)
-							if (!current_filter.last_value_declared)
+							if (!current_filter1.last_value_declared)
 							{
 								current_filter1.last_value_x = new float[1];
 
@@ -519,7 +521,7 @@ public partial class terraincomposer_save : MonoBehaviour
 					{
 						for (int i1 = 0; i1 < current_subfilter1.preimage.image.Count; i1++)
 						{
-							if (current_subfilter1.preimage.image != null)
+							if (current_subfilter1.preimage.image[i1])
 							{
 								Resources.UnloadAsset(current_subfilter1.preimage.image[i1]);
 							}
@@ -573,7 +575,7 @@ public partial class terraincomposer_save : MonoBehaviour
 						{
 							if (filter[prefilter1.filter_index[ct1]].preimage.precolor_range.color_range[ct2].select_output > index)
 							{
-								filter[prefilter1.filter_index[ct1]].preimage.precolor_range.color_range[ct2].select_output = index;
+								filter[prefilter1.filter_index[ct1]].preimage.precolor_range.color_range[ct2].select_output--;
 							}
 						}
 					}

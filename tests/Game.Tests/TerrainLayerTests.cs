@@ -233,4 +233,73 @@ public class TerrainLayerTests : TerrainToolTest
 		prelayer_class nested = Tool.prelayers[first.layer[0].object_output.@object[0].prelayer_index];
 		Assert.Equal(condition_type_enum.RayCast, Tool.filter[nested.layer[0].prefilter.filter_index[0]].type);
 	}
+
+	[Fact]
+	public void LoopingThePrelayersFoldsOutStoresValuesAndFixesReferences()
+	{
+		Stack();
+		Run("call prelayer.layer[0].tree_output.tree.Add new", "call prelayer.layer[0].tree_output.tree_value.add_value 1 50",
+			"call add_filter 0 prelayer.layer[0].tree_output.tree[1].prefilter", "call loop_prelayer \"(ff)\" 5 true");
+		Assert.True(Tool.prelayer.layer[0].tree_output.tree[1].foldout);
+		Assert.False(Tool.prelayer.layer[0].tree_output.tree[0].foldout);
+
+		// a subfilter that is not a strength declares the last values of its own filter
+		Run("set subfilter[0].mode smooth", "set terrains[0].size 100,50,100", "set terrains[0].prearea.step 10,10",
+			"call loop_prelayer \"(slv)\" 0 true");
+		Assert.True(Tool.filter[2].last_value_declared);
+
+		// references beyond the filter and subfilter lists are reported, then erased with what they leave unlinked
+		Run("set prelayer.layer[1].prefilter.filter_index[0] 9", "set filter[2].presubfilter.subfilter_index[0] 9",
+			"call loop_prelayer \"(inf)\" 0 true");
+		Assert.Equal(new[] { 9 }, Tool.prelayer.layer[1].prefilter.filter_index);
+		Assert.Equal(new[] { 9 }, Tool.filter[2].presubfilter.subfilter_index);
+		Run("call loop_prelayer \"(fix)\" 0 true");
+		Assert.Empty(Tool.prelayer.layer[1].prefilter.filter_index);
+		Assert.Empty(Tool.filter[Tool.prelayer.layer[2].prefilter.filter_index[0]].presubfilter.subfilter_index);
+		AssertLinked();
+
+		// erasing output 1 moves the outputs above it down by one
+		filter_class image = Tool.filter[Tool.prelayer.layer[0].prefilter.filter_index[0]];
+		image.type = condition_type_enum.Image;
+		image.preimage.select_mode = select_mode_enum.select;
+		image.preimage.precolor_range = new precolor_range_class(4, false);
+		for (int i = 0; i < 4; i++) image.preimage.precolor_range.color_range[i].select_output = i;
+		Run("call loop_prefilter_index prelayer.layer[0].prefilter 1");
+		Assert.Equal(new[] { 0, 1, 2 }, image.preimage.precolor_range.color_range.Select(c => c.select_output));
+	}
+
+	[Fact]
+	public void TheLastTerrainStaysAndAutoSearchesTakeTheirObjects()
+	{
+		Run(Tiles);
+		Run("call erase_terrain 1", "call erase_terrain 0");
+		Assert.Null(Assert.Single(Tool.terrains).terrain);
+
+		// children A, A (with a child of its own) and B, erasing doubles: the second A goes with its child
+		Run("call new_layers", "call add_layer prelayer 0 object 0 0 true true false");
+		object_output_class output = Tool.prelayer.layer[0].object_output;
+		output.search_object = new GameObject("search").transform;
+		Assert.False(Tool.set_auto_object(output));
+		Assert.Empty(output.@object);
+		GameObject a = new GameObject("A"), a2 = new GameObject("A"), b = new GameObject("B");
+		foreach (GameObject g in new[] { a, a2, b }) g.transform.parent = output.search_object;
+		new GameObject("c").transform.parent = a2.transform;
+		output.search_erase_doubles = true;
+		Assert.True(Tool.set_auto_object(output));
+		Assert.Equal(new[] { a, b }, output.@object.Select(o => o.object1));
+
+		// only the meshes on the chosen layer
+		GameObject search = new GameObject("meshes");
+		for (int i = 0; i < 3; i++)
+		{
+			GameObject m = new GameObject("m" + i);
+			m.AddComponent<MeshFilter>();
+			m.layer = new[] { 1, 3, 0 }[i];
+			m.transform.parent = search.transform;
+		}
+		Tool.object_search = search.transform;
+		Tool.meshes_layer = 1;
+		Tool.set_auto_mesh();
+		Assert.Equal("m0", Assert.Single(Tool.meshes).gameObject.name);
+	}
 }
