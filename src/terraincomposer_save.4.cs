@@ -113,7 +113,7 @@ public partial class terraincomposer_save : MonoBehaviour
 
         RaycastHit hit = new RaycastHit();
 
-        if (Physics.Raycast(ray, out hit, 2000) && (hit.collider.gameObject.layer & meshes_layer) == meshes_layer)
+        if (Physics.Raycast(ray, out hit, 2000) && hit.collider.gameObject.layer == meshes_layer)
         {
             mesh_measure.hit = true;
             mesh_measure.height = hit.point.y;
