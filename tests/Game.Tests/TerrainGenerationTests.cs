@@ -196,6 +196,8 @@ public class TerrainGenerationTests : TerrainToolTest
 		Assert.Equal(0, Value(f));
 		f = new filter_class { device = filter_devices_enum.Math };
 		Assert.Equal(Mathf.Sin(0.5f), Value(f), 4);
+		f.type2 = device2_type_enum.Cos;
+		Assert.Equal(Mathf.Cos(0.5f), Value(f), 4);
 	}
 
 	[Fact]
@@ -212,6 +214,11 @@ public class TerrainGenerationTests : TerrainToolTest
 		f.preimage.precolor_range.color_range[0].color_end = Color.white;
 		f.preimage.precolor_range.color_range[0].curve = AnimationCurve.Linear(0, 1, 1, 0);
 		Assert.Equal(0.2f, Value(f), 4);
+		// an inverted one-colour range leaves that colour out
+		f.preimage.precolor_range.color_range[0] = new color_range_class { one_color = true, invert = true, output = 1, color_start = new Color(0.8f, 0.8f, 0.8f) };
+		Assert.Equal(0, Value(f));
+		Tool.layer_x = 0;
+		Assert.Equal(1, Value(f));
 
 		f = new filter_class { type = condition_type_enum.Splatmap, splat_index = 1, curve_position = 0.3f };
 		Run("call disable_outputs");
@@ -232,6 +239,11 @@ public class TerrainGenerationTests : TerrainToolTest
 		Assert.Equal(0.25f, Value(f), 3);
 		Tool.raw_files[0].mode = raw_mode_enum.Mac;
 		Assert.Equal(64 / 65535f, Value(f), 5);
+		// a raw file shorter than its resolution stops generation
+		Tool.raw_files[0].bytes = new byte[5];
+		Tool.generate = true;
+		Value(f);
+		Assert.False(Tool.generate);
 
 		f = new filter_class { type = condition_type_enum.Always, curve_position = 0.5f };
 		f.precurve_list[0].type = curve_type_enum.Perlin;
@@ -250,6 +262,30 @@ public class TerrainGenerationTests : TerrainToolTest
 		current.change_mode = change_mode_enum.layer;
 		Tool.calc_filter_value(current, 10, 10);
 		Assert.Equal(0.4f + 0.65f, Tool.filter_value, 4);
+
+		// a random image of a filter or its subfilter can be the last of the list
+		f = new filter_class { type = condition_type_enum.Image };
+		f.preimage.image_list_mode = list_condition_enum.Random;
+		f.preimage.image.AddRange(new Texture2D[2]);
+		subfilter_class s = new subfilter_class { type = condition_type_enum.Image };
+		s.preimage.image_list_mode = list_condition_enum.Random;
+		s.preimage.image.AddRange(new Texture2D[2]);
+		Tool.subfilter.Add(s);
+		f.presubfilter.subfilter_index.Add(Tool.subfilter.Count - 1);
+		bool[] last = new bool[2];
+		for (int i = 0; i < 50; i++)
+		{
+			Tool.select_image_filter(f);
+			Tool.select_image_subfilter(f);
+			last[0] |= f.preimage.image_number == 2;
+			last[1] |= s.preimage.image_number == 2;
+		}
+		Assert.Equal(new[] { true, true }, last);
+	}
+
+	static filter_class Always(float value, condition_output_enum output = condition_output_enum.add, bool combine = false)
+	{
+		return new filter_class { type = condition_type_enum.Always, curve_position = value, output = output, combine = combine };
 	}
 
 	[Fact]
@@ -288,6 +324,36 @@ public class TerrainGenerationTests : TerrainToolTest
 		Assert.Equal(new[] { 5f, 6f }, Tool.preterrain.grass);
 		Value(new filter_class { type = condition_type_enum.Always, curve_position = 0.5f, output = condition_output_enum.divide });
 		Assert.Equal(new[] { 5f, 0.75f }, Tool.preterrain.grass);
+
+		// max keeps the larger value on a tree layer
+		Tool.current_layer = new layer_class { output = layer_output_enum.tree };
+		Tool.filter_value = 0.3f;
+		Tool.calc_filter_value(Always(0.6f, condition_output_enum.max), 10, 10);
+		Assert.Equal(0.6f, Tool.filter_value, 4);
+		Tool.calc_filter_value(Always(0.4f, condition_output_enum.max), 10, 10);
+		Assert.Equal(0.6f, Tool.filter_value, 4);
+
+		// difference on a splatmap image takes each entry's own weight
+		Tool.current_layer = new layer_class { output = layer_output_enum.splat };
+		Tool.current_layer.splat_output.splat.AddRange(new[] { 1, 0 });
+		Tool.preterrain = new terrain_class { splat = new[] { 0.5f, 0.5f }, splat_calc = new float[2] };
+		filter_class f = new filter_class { type = condition_type_enum.Image, output = condition_output_enum.difference };
+		f.preimage.image[0] = new Texture2D(4, 4);
+		f.preimage.image[0].SetPixels(Enumerable.Repeat(new Color(0.2f, 0.6f, 0), 16).ToArray());
+		f.preimage.splatmap = f.preimage.edge_blur = true;
+		Value(f);
+		Assert.Equal(new[] { 0.1f, 0.3f }, Tool.preterrain.splat.Select(v => Mathf.Round(v * 1000) / 1000));
+
+		// combined filters pass what they add to the next filter, also two combined ones first
+		Tool.current_layer = new layer_class();
+		Value(Always(0.5f));
+		Tool.calc_filter_value(Always(0.2f, combine: true), 10, 10);
+		Tool.calc_filter_value(Always(0.1f), 10, 10);
+		Assert.Equal(1f, Tool.filter_value, 4);
+		Value(Always(0.2f, combine: true));
+		Tool.calc_filter_value(Always(0.3f, combine: true), 10, 10);
+		Tool.calc_filter_value(Always(0.1f), 10, 10);
+		Assert.Equal(1.1f, Tool.filter_value, 4);
 	}
 
 	[Fact]
