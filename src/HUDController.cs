@@ -108,13 +108,13 @@ public class HUDController : MonoBehaviour
 	}
 
 	public void tongguanshijian() {
-		int krmm = SaveController.GetSelectedLevel();
+		int level = SaveController.GetSelectedLevel();
 		if(SaveController.GetSelectedLevel()>=0 && SaveController.GetSelectedLevel()<=4){
-			if(PreLevelTime[krmm]<=30){
+			if(PreLevelTime[level]<=30){
 				showtime=40;
-			}else if(PreLevelTime[krmm]<=60){
+			}else if(PreLevelTime[level]<=60){
 				showtime=70;
-			}else if(PreLevelTime[krmm]<=80){
+			}else if(PreLevelTime[level]<=80){
 				showtime=90;
 			}else{
 				showtime=120;
@@ -126,11 +126,11 @@ public class HUDController : MonoBehaviour
 		}else if(SaveController.GetSelectedLevel()>=21 && SaveController.GetSelectedLevel()<=30){
 			showtime=160;
 		}else if(SaveController.GetSelectedLevel()>=30 && SaveController.GetSelectedLevel()<=60){
-			if(PreLevelTime[krmm]<=120){
+			if(PreLevelTime[level]<=120){
 				showtime=120;
-			}else if(PreLevelTime[krmm]<=160){
+			}else if(PreLevelTime[level]<=160){
 				showtime=180;
-			}else if(PreLevelTime[krmm]<=200){
+			}else if(PreLevelTime[level]<=200){
 				showtime=240;
 			}else{
 				showtime=300;
