@@ -95,7 +95,7 @@ public class HUDController : MonoBehaviour
 
 		//实时时间
 		miaoxianshi = "00.0";
-		fen = (int)showtime/TOTAL_LV;
+		fen = (int)showtime/60;
 		gametime = 0f;
 		if(SaveController.IsLevelMode()){
 			hp.gameObject.SetActive(false);
@@ -199,9 +199,9 @@ public class HUDController : MonoBehaviour
 			if(SaveController.game_type == 2){
 				
 				showtime -= Time.deltaTime;
-				fen = (int)showtime/TOTAL_LV;
-				miao = (showtime - fen*TOTAL_LV)%60;
-				miao = Mathf.Round((showtime - fen*TOTAL_LV)*10f) / 10f;
+				fen = (int)showtime/60;
+				miao = (showtime - fen*60)%60;
+				miao = Mathf.Round((showtime - fen*60)*10f) / 10f;
 				if(fen<10){
 					if(miao<10) {
 						ShowTimeObj.text = "0"+fen + ":" + "0"+miao;
@@ -232,8 +232,8 @@ public class HUDController : MonoBehaviour
 			if(SaveController.game_type == 1){
 				
 				showtime += Time.deltaTime;
-				fen = (int)showtime/TOTAL_LV;
-				miao = (showtime - fen*TOTAL_LV)%60;
+				fen = (int)showtime/60;
+				miao = (showtime - fen*60)%60;
 			
 				miaoxianshi = miao.ToString();
 				TimeSpan ts = DateTime.UtcNow - curTime;
