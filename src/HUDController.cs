@@ -196,7 +196,7 @@ public class HUDController : MonoBehaviour
 		if(!paused && !level_finished && !showing && !isShowCrash && isRunning && Time.timeScale == 1) {
 
 			//显示计时器
-			if(SaveController.game_type == 2){
+			if(SaveController.game_type == SaveController.LEVEL_MODE){
 				
 				showtime -= Time.deltaTime;
 				fen = (int)showtime/60;
@@ -229,7 +229,7 @@ public class HUDController : MonoBehaviour
 				GameTimeObj_failed.text = string.Format("{0:D2}:{1:D2}", ts.Minutes, ts.Seconds);
 			}
 
-			if(SaveController.game_type == 1){
+			if(SaveController.game_type == SaveController.FREE_MODE){
 				
 				showtime += Time.deltaTime;
 				fen = (int)showtime/60;
@@ -350,14 +350,14 @@ public class HUDController : MonoBehaviour
 	}
 
 	public void LevelFishanniu() {
-		if(SaveController.game_type == 2 || SaveController.game_type == 1){
+		if(SaveController.game_type == SaveController.LEVEL_MODE || SaveController.game_type == SaveController.FREE_MODE){
 			LevelFishAnniu.gameObject.SetActive(true);
 		}
 		Invoke("ShowPasslevel", 0.5f);
 	}
 
 	public void Crashhanniu() {
-		if(SaveController.game_type == 2 || SaveController.game_type == 1){
+		if(SaveController.game_type == SaveController.LEVEL_MODE || SaveController.game_type == SaveController.FREE_MODE){
 			CrashAnniu.gameObject.SetActive(true);
 		}
 		Invoke("ShowPasslevel", 0.5f);
