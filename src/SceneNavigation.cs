@@ -114,9 +114,8 @@ public class SceneNavigation: MonoBehaviour
     void GetFreeCoin( RiseSdk.AdEventType result, int rewardId, string tag)
     {
         // Only a finished reward video pays; other events and unknown reward ids are ignored.
-        var type = result == RiseSdk.AdEventType.RewardVideoFinished;
 
-        if(type)
+        if(result == RiseSdk.AdEventType.RewardVideoFinished)
         {
             switch(rewardId)
             {
