@@ -141,8 +141,8 @@ public class CarExternalInput : MonoBehaviour
         // counts as above the gear threshold.
         float forwardSpeed = Vector3.Dot(Car.rigidbody.velocity, Car.transform.forward);
 
-        float tmpGas = gasPressed ? 1 : 0;
-        float tmpBrake = brakePressed ? 1 : 0;
+        float gasPedal = gasPressed ? 1 : 0;
+        float brakePedal = brakePressed ? 1 : 0;
 
         //좌우를 모두 누르고 있거나 좌우 모두 안 누르고 있을 때 핸들이 원점으로 돌아옴.//
         if ((leftPressed && rightPressed) || (!leftPressed && !rightPressed))
@@ -180,29 +180,29 @@ public class CarExternalInput : MonoBehaviour
         if (forwardSpeed > GEARSPEEDMIN)
         {
             Car.gearInput = 1;
-            m_LocalMotorInput = tmpGas;
-            m_LocalBrakeInput = tmpBrake;
+            m_LocalMotorInput = gasPedal;
+            m_LocalBrakeInput = brakePedal;
         }
-        else if (forwardSpeed <= GEARSPEEDMIN && tmpBrake > GEARSPEEDMIN)
+        else if (forwardSpeed <= GEARSPEEDMIN && brakePedal > GEARSPEEDMIN)
         {
             // When stopped or rolling back with S held, the brake value drives the motor in
             // reverse, and brake output is zeroed so it does not fight the motor.
             Car.gearInput = -1;
-            m_LocalMotorInput = tmpBrake;
+            m_LocalMotorInput = brakePedal;
             m_LocalBrakeInput = 0;
         }
-        else if (tmpGas > GEARSPEEDMIN && tmpBrake <= 0) //후진 중지 후 바로 전진 할 때 기어 바꾸도록.
+        else if (gasPedal > GEARSPEEDMIN && brakePedal <= 0) //후진 중지 후 바로 전진 할 때 기어 바꾸도록.
         {
             // Reached only when S is not held, so W moves off forward at once after reversing.
             Car.gearInput = 1;
-            m_LocalMotorInput = tmpGas;
+            m_LocalMotorInput = gasPedal;
             m_LocalBrakeInput = 0;
         }
-        else if (tmpGas > GEARSPEEDMIN) //후진 시 엑셀을 밟아버렸을 때.
+        else if (gasPedal > GEARSPEEDMIN) //후진 시 엑셀을 밟아버렸을 때.
         {
             Car.gearInput = 1;
         }
-        else if (tmpBrake > GEARSPEEDMIN) //전진 시 브레이크를 밟아버렸을 때.
+        else if (brakePedal > GEARSPEEDMIN) //전진 시 브레이크를 밟아버렸을 때.
         {
             Car.gearInput = -1;
         }
