@@ -33,12 +33,12 @@ public class Checkpoint : MonoBehaviour {
     }
 
     private int GetIdx() {
-        string pre = gameObject.name;
+        string objName = gameObject.name;
         // For "lightPoint3" this gives 3. A non-numeric suffix falls back to 0, and a name shorter
         // than the prefix makes Substring throw.
-        string name = pre.Substring(prefix_obj.Length);
+        string suffix = objName.Substring(prefix_obj.Length);
         int idx = 0;
-        if (!int.TryParse(name, out idx)) {
+        if (!int.TryParse(suffix, out idx)) {
             idx = 0;
         }
         Debug.Log("_idx_obj================" + idx);
