@@ -28,7 +28,7 @@ public class CombineChildren : MonoBehaviour {
 		
 		for (int i=0;i<filters.Length;i++) {
 			MeshFilter filter = (MeshFilter)filters[i];
-			MeshRenderer curRenderer  = (MeshRenderer) filters[i].GetComponent<MeshRenderer>();
+			MeshRenderer curRenderer  = filters[i].GetComponent<MeshRenderer>();
 			// MeshInstance is a value type, so each Add below stores a copy that carries the
 			// subMeshIndex current at that moment.
 			MeshCombineUtility.MeshInstance instance= default(MeshCombineUtility.MeshInstance);
@@ -76,7 +76,7 @@ public class CombineChildren : MonoBehaviour {
 				if (GetComponent(typeof(MeshFilter)) == null)
 					gameObject.AddComponent(typeof(MeshFilter));
 				
-				MeshRenderer curRenderer  = (MeshRenderer)gameObject.GetComponent<MeshRenderer>();
+				MeshRenderer curRenderer  = gameObject.GetComponent<MeshRenderer>();
 				if (curRenderer == null)
 				{
 					curRenderer = gameObject.AddComponent<MeshRenderer>();

@@ -41,7 +41,7 @@ public class GarageController : MonoBehaviour
 	void Start()
 	{
 		_instance = this;
-		GameObject obj = (GameObject)Instantiate(VersionController.instance.ShowCars) as GameObject;
+		GameObject obj = Instantiate(VersionController.instance.ShowCars) as GameObject;
 		if(vehicles == null && obj != null) {
 			vehicles = new GameObject[obj.transform.childCount];
 			for (int i = 0; i < vehicles.Length; i ++) {
