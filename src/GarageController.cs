@@ -41,11 +41,11 @@ public class GarageController : MonoBehaviour
 	void Start()
 	{
 		_instance = this;
-		GameObject obj = Instantiate(VersionController.instance.ShowCars) as GameObject;
-		if(vehicles == null && obj != null) {
-			vehicles = new GameObject[obj.transform.childCount];
+		GameObject showCars = Instantiate(VersionController.instance.ShowCars) as GameObject;
+		if(vehicles == null && showCars != null) {
+			vehicles = new GameObject[showCars.transform.childCount];
 			for (int i = 0; i < vehicles.Length; i ++) {
-				vehicles[i] = obj.transform.GetChild(i).gameObject;
+				vehicles[i] = showCars.transform.GetChild(i).gameObject;
 			}
 		}
 
