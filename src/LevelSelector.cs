@@ -17,15 +17,15 @@ public class LevelSelector : MonoBehaviour
 
 	public int TotalLvs;
 
-	private int counter;
+	private int page;
 	
 
 	void Start()
 	{
 		leftArrow.SetActive(false);
-		counter = 0;
+		page = 0;
 
-		showSet(counter);		
+		showSet(page);		
 	}
 
 	public void showSet(int start) {
@@ -36,8 +36,8 @@ public class LevelSelector : MonoBehaviour
 			levelButtons[i].gameObject.SetActive(false);
 		}
 
-		if(start >= counter * 10) {
-			len = Mathf.Min(60 - counter * 10, 10);
+		if(start >= page * 10) {
+			len = Mathf.Min(60 - page * 10, 10);
 		}
 		
 		for(int i = 0; i < len; i++) {
@@ -75,42 +75,42 @@ public class LevelSelector : MonoBehaviour
 	{
 		rightArrow.SetActive(true);
 		
-		if(counter > 0)
+		if(page > 0)
 		{
-			counter--;
+			page--;
 		}
 		else
 		{
-			counter = 0;
+			page = 0;
 		}
 
 		
-		if(counter == 0)
+		if(page == 0)
 		{
 			leftArrow.SetActive(false);
 		}
-		showSet(counter * 10);
+		showSet(page * 10);
 	}
 	
 	public void RightClick()
 	{
 		leftArrow.SetActive(true);
 		
-		if(counter < end_page)
+		if(page < end_page)
 		{
-			counter++;
+			page++;
 		}
 		else
 		{
-			counter = end_page;
+			page = end_page;
 		}
 		
-		if(counter == end_page)
+		if(page == end_page)
 		{
 			rightArrow.SetActive(false);
 		}
 
-		showSet(counter * 10);
+		showSet(page * 10);
 	}
 
 	public void LevelClick(Button button)
