@@ -89,7 +89,7 @@ public class CheckpointLogic : MonoBehaviour {
         }
     }
 
-    IEnumerator freeModeLogic(GameObject other) {
+    IEnumerator freeModeLogic(GameObject prevCar) {
         // The integer Random.Range excludes its upper bound, so this picks 0 to 3 and points needs
         // at least four entries.
         int _idx = Random.Range(0,4);
@@ -99,7 +99,7 @@ public class CheckpointLogic : MonoBehaviour {
         yield return new WaitForSeconds(0.1f);
         // The old car is removed before the new one is created, with a short delay on each side;
         // the whole swap runs between SetChangeCarState and SetChangeCarNormalState.
-        Destroy(other);
+        Destroy(prevCar);
         yield return new WaitForSeconds(0.1f);
         curCarIdx++;
         if (curCarIdx > 2) {
