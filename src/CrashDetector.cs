@@ -42,16 +42,16 @@ public class CrashDetector : MonoBehaviour {
 			if(SaveController.IsLevelMode() == true)
 				return;
 
-			Vector3 vit = rigidbody.velocity;
+			Vector3 velocity = rigidbody.velocity;
 			
             // Above 1.8 on x or z costs 20, between 0.8 and 1.8 costs 10, and slower touches cost
             // nothing.
-            if(Mathf.Abs(vit.x) >1.8f ||Mathf.Abs (vit.z )>1.8f)
+            if(Mathf.Abs(velocity.x) >1.8f ||Mathf.Abs (velocity.z )>1.8f)
 			{
 			  SaveController.car_hp -= 20;
 			
 			  UpdateHpBar();
-			}else if(Mathf.Abs(vit.x) >0.8f ||Mathf.Abs (vit.z )>0.8f){
+			}else if(Mathf.Abs(velocity.x) >0.8f ||Mathf.Abs (velocity.z )>0.8f){
 			  SaveController.car_hp -= 10;
 			
 			   UpdateHpBar();
