@@ -495,10 +495,10 @@ public partial class terraincomposer_save:MonoBehaviour
 	{
 		AnimationCurve 										newcurve;
 		Keyframe 											key;
-		float 												a;
-		float 												b;
-		bool 												c;
-		bool 												d;
+		float 												in_tangent;
+		float 												out_tangent;
+		bool 												first_key;
+		bool 												last_key;
 		Vector2 											pos1;
 		Vector2 											pos2;
 		Vector2 											pos3;
@@ -507,43 +507,43 @@ public partial class terraincomposer_save:MonoBehaviour
 		
 		for(int ctr=0;ctr<curve.keys.Length;ctr++)
 		{
-			a=0;
-			b=0;
-			c=false;
-			d=false;				
+			in_tangent=0;
+			out_tangent=0;
+			first_key=false;
+			last_key=false;				
 			
 			key=curve[ctr];
 			
 			if(ctr==0)
 			{
-				a=0;
-				c=true;
+				in_tangent=0;
+				first_key=true;
 			}
 			if(ctr==curve.keys.Length-1)
 			{
-				b=0;
-				d=true;
+				out_tangent=0;
+				last_key=true;
 			}
-			if(!c)
+			if(!first_key)
 			{
 				pos1.x=curve.keys[ctr-1].time;
 				pos1.y=curve.keys[ctr-1].value;
 				pos2.x=curve.keys[ctr].time;
 				pos2.y=curve.keys[ctr].value;	
 				pos3=pos2-pos1;
-				a=pos3.y/pos3.x;
+				in_tangent=pos3.y/pos3.x;
 			}
-			if(!d)
+			if(!last_key)
 			{
 				pos1.x=curve.keys[ctr].time;
 				pos1.y=curve.keys[ctr].value;
 				pos2.x=curve.keys[ctr+1].time;
 				pos2.y=curve.keys[ctr+1].value;	
 				pos3=pos2-pos1;
-				b=pos3.y/pos3.x;
+				out_tangent=pos3.y/pos3.x;
 			}
-			key.inTangent=a;
-			key.outTangent=b;
+			key.inTangent=in_tangent;
+			key.outTangent=out_tangent;
 			newcurve.AddKey(key);
 		}
 		return newcurve;
