@@ -4,38 +4,38 @@ public partial class terraincomposer_save : MonoBehaviour
 {
     public void select_automatic_step_resolution(terrain_class preterrain1, area_class prearea)
     {
-        int temp = 0;
-        if (preterrain1.terrain.terrainData.heightmapResolution > temp && heightmap_output)
+        int highest_resolution = 0;
+        if (preterrain1.terrain.terrainData.heightmapResolution > highest_resolution && heightmap_output)
         {
-            temp = preterrain1.terrain.terrainData.heightmapResolution;
+            highest_resolution = preterrain1.terrain.terrainData.heightmapResolution;
             prearea.resolution_mode = resolution_mode_enum.Heightmap;
         }
-        if (colormap_resolution > temp && color_output)
+        if (colormap_resolution > highest_resolution && color_output)
         {
-            temp = colormap_resolution;
+            highest_resolution = colormap_resolution;
             prearea.resolution_mode = resolution_mode_enum.Colormap;
         }
-        if (preterrain1.terrain.terrainData.alphamapResolution > temp && splat_output)
+        if (preterrain1.terrain.terrainData.alphamapResolution > highest_resolution && splat_output)
         {
-            temp = preterrain1.terrain.terrainData.alphamapResolution;
+            highest_resolution = preterrain1.terrain.terrainData.alphamapResolution;
             prearea.resolution_mode = resolution_mode_enum.Splatmap;
         }
-        if (preterrain1.terrain.terrainData.detailResolution > temp && grass_output)
+        if (preterrain1.terrain.terrainData.detailResolution > highest_resolution && grass_output)
         {
-            temp = preterrain1.terrain.terrainData.detailResolution;
+            highest_resolution = preterrain1.terrain.terrainData.detailResolution;
             prearea.resolution_mode = resolution_mode_enum.Detailmap;
         }
-        if (prearea.tree_resolution > temp && tree_output)
+        if (prearea.tree_resolution > highest_resolution && tree_output)
         {
-            temp = prearea.tree_resolution;
+            highest_resolution = prearea.tree_resolution;
             prearea.resolution_mode = resolution_mode_enum.Tree;
         }
-        if (prearea.object_resolution > temp && object_output)
+        if (prearea.object_resolution > highest_resolution && object_output)
         {
-            temp = prearea.object_resolution;
+            highest_resolution = prearea.object_resolution;
             prearea.resolution_mode = resolution_mode_enum.Object;
         }
-        if (temp == 0)
+        if (highest_resolution == 0)
         {
             prearea.resolution_mode = resolution_mode_enum.Detailmap;
         }
