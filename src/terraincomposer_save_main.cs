@@ -122,22 +122,22 @@ public partial class terraincomposer_save:MonoBehaviour
 	{
 		int 											res;
 
-		float    										normalize;
-		float 											i;
-		float 											j;
-		float 											k;
-		float 											x=1;
-		float 											y=1;
+		float    										deviation;
+		float 											prev_height;
+		float 											next_height;
+		float 											center_height;
+		float 											height_factor=1;
+		float 											angle_factor=1;
 
 		if(preterrain1.terrain)
 		{
 			res=preterrain1.terrain.terrainData.heightmapResolution;
 
-			normalize = 0;
-			i = 0f;
-			j = 0f;
-			k = 0f;
-			float 										l=0;
+			deviation = 0;
+			prev_height = 0f;
+			next_height = 0f;
+			center_height = 0f;
+			float 										smoothed_height=0;
 
 			heights =preterrain1.terrain.terrainData.GetHeights(0, 0, res, res);
 
@@ -147,40 +147,40 @@ public partial class terraincomposer_save:MonoBehaviour
 				{
 					for(int l1 = 1 ; l1 < res-1 ; l1++)
 					{
-						i = heights[l1-1,d];
-						k = heights[l1,d];
-						j = heights[l1+1,d];
-						normalize = k - (i + j)/2f;
+						prev_height = heights[l1-1,d];
+						center_height = heights[l1,d];
+						next_height = heights[l1+1,d];
+						deviation = center_height - (prev_height + next_height)/2f;
 						if(smooth_tool_advanced)
 						{
-							x=smooth_tool_height_curve.curve.Evaluate(k);
-							y=smooth_tool_angle_curve.curve.Evaluate(calc_terrain_angle(preterrain1,l1,d,settings.smooth_angle)/90f);
+							height_factor=smooth_tool_height_curve.curve.Evaluate(center_height);
+							angle_factor=smooth_tool_angle_curve.curve.Evaluate(calc_terrain_angle(preterrain1,l1,d,settings.smooth_angle)/90f);
 						}	
 	            			
-						normalize = normalize*(1-strength*x*y);
-						l = normalize + (i + j)/2f;					
+						deviation = deviation*(1-strength*height_factor*angle_factor);
+						smoothed_height = deviation + (prev_height + next_height)/2f;					
 				
-						heights[l1,d] = l;				
+						heights[l1,d] = smoothed_height;				
 					}	
 				}
 				for(int l1 = 1 ; l1 < res-1 ; l1++)
 				{
 					for(int d = 0 ; d < res ; d++)
 					{
-						i = heights[d,l1-1];
-						k = heights[d,l1];
-						j = heights[d,l1+1];
-						normalize = k - (i + j)/2f;
+						prev_height = heights[d,l1-1];
+						center_height = heights[d,l1];
+						next_height = heights[d,l1+1];
+						deviation = center_height - (prev_height + next_height)/2f;
 						if(smooth_tool_advanced)
 						{
-							x=smooth_tool_height_curve.curve.Evaluate(k);
-							y=smooth_tool_angle_curve.curve.Evaluate(calc_terrain_angle(preterrain1,d,l1,settings.smooth_angle)/90f);
+							height_factor=smooth_tool_height_curve.curve.Evaluate(center_height);
+							angle_factor=smooth_tool_angle_curve.curve.Evaluate(calc_terrain_angle(preterrain1,d,l1,settings.smooth_angle)/90f);
 						}	
 					
-						normalize = normalize*(1-strength*x*y);
-						l = normalize + (i + j)/2f;	
+						deviation = deviation*(1-strength*height_factor*angle_factor);
+						smoothed_height = deviation + (prev_height + next_height)/2f;	
 					
-						heights[d,l1] = l;	              			
+						heights[d,l1] = smoothed_height;	              			
 					}	
 				}
 			}
