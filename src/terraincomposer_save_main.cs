@@ -591,7 +591,7 @@ public partial class terraincomposer_save:MonoBehaviour
 		int 											arrmax;
 		float 											freq;
 
-		res=((float)resolution*1f)/((float)preview_resolution*1f);
+		res=(float)resolution/preview_resolution;
 		arrays=0;
 		x=0;
 		z=0;
@@ -688,8 +688,8 @@ public partial class terraincomposer_save:MonoBehaviour
 
 						val=(ushort)tmp;
 						
-						high = (int)(val >> 8);
-						low = (int)(val - (high * 256));			
+						high = val >> 8;
+						low = val - (high * 256);			
 						heightmap_tool.raw_save_file.bytes[loc++] = (byte)high;	
 						heightmap_tool.raw_save_file.bytes[loc++] = (byte)low;	
 					}
@@ -725,8 +725,8 @@ public partial class terraincomposer_save:MonoBehaviour
 							
 							val=(ushort)tmp;
 
-							high = (int)(val >> 8);
-							low = (int)(val - (high * 256));							
+							high = val >> 8;
+							low = val - (high * 256);							
 							heightmap_tool.raw_save_file.bytes[loc++] = (byte)low;	
 							heightmap_tool.raw_save_file.bytes[loc++] = (byte)high;	
 						}
@@ -861,17 +861,17 @@ public partial class terraincomposer_save:MonoBehaviour
 				{
 					Vector2 									dest= new Vector2();
 					
-					dest.x=(float)(xctr/pattern_tool.current_pattern.scale.x)+topos.x;
-					dest.y=(float)(yctr/pattern_tool.current_pattern.scale.y)+topos.y;
+					dest.x=xctr/pattern_tool.current_pattern.scale.x+topos.x;
+					dest.y=yctr/pattern_tool.current_pattern.scale.y+topos.y;
 					
 					
 					if(dest.x<pattern_tool.output_resolution.x && dest.y <pattern_tool.output_resolution.y && dest.x>=0 &&dest.y>=0)
 					{
 						
-						frompos.x=(float)xctr+pattern_tool.current_pattern.start_x- pattern_tool.current_pattern.width2/2;
-						frompos.y=(float)yctr+pattern_tool.current_pattern.start_y- pattern_tool.current_pattern.height2/2;
+						frompos.x=xctr+pattern_tool.current_pattern.start_x- pattern_tool.current_pattern.width2/2;
+						frompos.y=yctr+pattern_tool.current_pattern.start_y- pattern_tool.current_pattern.height2/2;
 						
-						frompos=calc_rotation_pixel( (float)frompos.x,(float)frompos.y,(float)(pattern_tool.current_pattern.start_x+(float)pattern_tool.current_pattern.width/2),(float)(pattern_tool.current_pattern.start_y+(float)pattern_tool.current_pattern.height/2) , pattern_tool.current_pattern.rotation );
+						frompos=calc_rotation_pixel( frompos.x,frompos.y,pattern_tool.current_pattern.start_x+(float)pattern_tool.current_pattern.width/2,pattern_tool.current_pattern.start_y+(float)pattern_tool.current_pattern.height/2 , pattern_tool.current_pattern.rotation );
 						
 						if(frompos.x-pattern_tool.current_pattern.start_x>=0 && frompos.x-pattern_tool.current_pattern.start_x<=pattern_tool.current_pattern.width && 
 						   frompos.y-pattern_tool.current_pattern.start_y>=0 && frompos.y-pattern_tool.current_pattern.start_y<=pattern_tool.current_pattern.height )
