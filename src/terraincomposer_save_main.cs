@@ -598,7 +598,6 @@ public partial class terraincomposer_save:MonoBehaviour
 		value=0;
 		pos=0;
 		arrmax=preview_resolution*preview_resolution;
-		pos=0;
 		freq=heightmap_tool.perlin.frequency;
 
 		if(mode==export_mode_enum.Image)
@@ -624,7 +623,6 @@ public partial class terraincomposer_save:MonoBehaviour
 						value*=2;
 					}
 
-					color[0]=color[0];
 					color[1]=color[0];
 					color[2]=color[0];
 
@@ -784,7 +782,7 @@ public partial class terraincomposer_save:MonoBehaviour
 		{
 			if(!pattern_tool.patterns[ctr].placed_max && pattern_tool.patterns[ctr].active)
 			{
-				result=false;;
+				result=false;
 			}
 		}
 		return result;
