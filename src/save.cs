@@ -46,7 +46,6 @@ public partial class terraincomposer_save : MonoBehaviour {
 		
 		Vector3 normal_flat=Vector3.zero;
 		
-		Vector4 calc_direction;
 		float calc_y1=0;
 		float calc_y2=0;
 		float n=0;
@@ -158,7 +157,6 @@ public partial class terraincomposer_save : MonoBehaviour {
 		
 		Vector3 normal_flat=Vector3.zero;
 		
-		Vector4 calc_direction;
 		float calc_y1=0;
 		float calc_y2=0;
 		float n=0;
@@ -336,7 +334,6 @@ public partial class terraincomposer_save : MonoBehaviour {
 		
 		Vector3 normal_flat=Vector3.zero;
 		
-		Vector4 calc_direction;
 		float calc_y1=0;
 		float calc_y2=0;
 		float n=0;
