@@ -1048,9 +1048,9 @@ public partial class terraincomposer_save : MonoBehaviour {
 
 			int first = -1;
 
-			int previousLayerIndex = 0;
+			int previousLayerOrder = 0;
 
-			int layerIndex = 0;
+			int layerOrder = 0;
 
 			for (int i = 1; i < description.layer_index.Count; i++)
 			{
@@ -1059,10 +1059,10 @@ public partial class terraincomposer_save : MonoBehaviour {
 				var previousLayer = prelayer.layer[description.layer_index[i - 1]];
 
 
-				layerIndex = (int)layer.output;
-				previousLayerIndex = (int)previousLayer.output;
+				layerOrder = (int)layer.output;
+				previousLayerOrder = (int)previousLayer.output;
 
-				if (layerIndex < previousLayerIndex)
+				if (layerOrder < previousLayerOrder)
 				{
 					swap_layer(prelayer, prelayer.predescription.description[layerGroupIndex].layer_index[i], prelayer, prelayer.predescription.description[layerGroupIndex].layer_index[i - 1], false);
 
