@@ -789,15 +789,15 @@ public partial class terraincomposer_save:MonoBehaviour
 	}
 	public void pick_pattern()
 	{
-		int 												random;
+		int 												pattern_index;
 		
-		random=0;
+		pattern_index=0;
 		do
 		{
-			random=UnityEngine.Random.Range(0,pattern_tool.patterns.Count);
-		}while(pattern_tool.patterns[random].placed_max || !pattern_tool.patterns[random].active );
+			pattern_index=UnityEngine.Random.Range(0,pattern_tool.patterns.Count);
+		}while(pattern_tool.patterns[pattern_index].placed_max || !pattern_tool.patterns[pattern_index].active );
 		
-		pattern_tool.current_pattern= pattern_tool.patterns[random];
+		pattern_tool.current_pattern= pattern_tool.patterns[pattern_index];
 		pattern_tool.current_pattern.current_x=UnityEngine.Random.Range(0,pattern_tool.current_pattern.count_x);
 		pattern_tool.current_pattern.current_y=UnityEngine.Random.Range(0,pattern_tool.current_pattern.count_y);
 		pattern_tool.current_pattern.rotation= UnityEngine.Random.Range(pattern_tool.current_pattern.rotation_start,pattern_tool.current_pattern.rotation_end);
@@ -980,9 +980,9 @@ public partial class terraincomposer_save:MonoBehaviour
 
 	public void normalize_splat(terrain_class preterrain1)
 	{
-		int 												sp;
+		int 												splat_count;
 		
-		sp=preterrain1.terrain.terrainData.splatPrototypes.Length;
+		splat_count=preterrain1.terrain.terrainData.splatPrototypes.Length;
 		
 		preterrain1.map=preterrain1.terrain.terrainData.GetAlphamaps( 0,0, preterrain1.terrain.terrainData.alphamapResolution, preterrain1.terrain.terrainData.alphamapResolution );
 		float 												sum;
@@ -992,13 +992,13 @@ public partial class terraincomposer_save:MonoBehaviour
 			{
 				// Calculate sum to normalize
 				sum = 0;
-				for (int k = 0; k < sp; k++)
+				for (int k = 0; k < splat_count; k++)
 				{
 					
 					sum += preterrain1.map[ j, i, k ];
 				}
 				// Set value back into alphamap
-				for (int k = 0; k < sp; k++)
+				for (int k = 0; k < splat_count; k++)
 				{
 					
 					preterrain1.map[ j, i, k ] = preterrain1.map[ j, i, k ] / sum;
