@@ -197,7 +197,7 @@ public partial class terraincomposer_save:MonoBehaviour
 	public void get_terrains_minmax()
 	{
 		float 											res;
-		float 											z1;
+		float 											point_height;
 		float 											degree;
 		Vector3 										size= new Vector3();
 
@@ -218,15 +218,15 @@ public partial class terraincomposer_save:MonoBehaviour
 					{
 						for(int z=0;z<res;z++)
 						{
-							z1=terrains[ctr].terrain.terrainData.GetHeight(z,x);
+							point_height=terrains[ctr].terrain.terrainData.GetHeight(z,x);
 
-							if(z1<settings.terrainMinHeight)
+							if(point_height<settings.terrainMinHeight)
 							{
-								settings.terrainMinHeight=z1;
+								settings.terrainMinHeight=point_height;
 							}
-							if(z1>settings.terrainMaxHeight)
+							if(point_height>settings.terrainMaxHeight)
 							{
-								settings.terrainMaxHeight=z1;
+								settings.terrainMaxHeight=point_height;
 							}
 
 							degree=calc_terrain_angle(terrains[ctr] , z/res*size.x,x/res*size.z ,settings.smooth_angle );
