@@ -582,20 +582,20 @@ public partial class terraincomposer_save:MonoBehaviour
 	{
 		Color[] 										map=null;
 		Color 											color;
-		float 											res;
-		int 											arrays;
+		float 											step;
+		int 											octave;
 		float 											x;
 		float 											z;
-		float 											value;
+		float 											octave_scale;
 		int 											pos;
 		int 											arrmax;
 		float 											freq;
 
-		res=(float)resolution/preview_resolution;
-		arrays=0;
+		step=(float)resolution/preview_resolution;
+		octave=0;
 		x=0;
 		z=0;
-		value=0;
+		octave_scale=0;
 		pos=0;
 		arrmax=preview_resolution*preview_resolution;
 		freq=heightmap_tool.perlin.frequency;
@@ -607,26 +607,26 @@ public partial class terraincomposer_save:MonoBehaviour
 				map=new Color[arrmax];
 			}
 			color= new Color();
-			for(x=0;x<resolution;x+=res)
+			for(x=0;x<resolution;x+=step)
 			{
-				for(z=0;z<resolution;z+=res)
+				for(z=0;z<resolution;z+=step)
 				{
 					// first (base) perlin noise function.
 					color[0]=Mathf.PerlinNoise( (-(resolution/2)+z+freq*(heightmap_tool.perlin.offset.x+5000f))/freq , (-(resolution/2)+x+freq*(heightmap_tool.perlin.offset.y+5000f))/freq );
-		            value=2;
+		            octave_scale=2;
 					
-					for(arrays=1;arrays<heightmap_tool.perlin.octaves;arrays++)
+					for(octave=1;octave<heightmap_tool.perlin.octaves;octave++)
 					{
 						#region original
-						color[0]+=(Mathf.PerlinNoise((-(resolution/2)+z+freq*(heightmap_tool.perlin.offset.x+5000f))/(freq/value) , (-(resolution/2)+x+freq*(heightmap_tool.perlin.offset.y+5000f))/(freq/value))-0.5f)*(1f/value);
+						color[0]+=(Mathf.PerlinNoise((-(resolution/2)+z+freq*(heightmap_tool.perlin.offset.x+5000f))/(freq/octave_scale) , (-(resolution/2)+x+freq*(heightmap_tool.perlin.offset.y+5000f))/(freq/octave_scale))-0.5f)*(1f/octave_scale);
 						#endregion original
-						value*=2;
+						octave_scale*=2;
 					}
 
 					color[1]=color[0];
 					color[2]=color[0];
 
-					pos=(int)(z/res+x/res*preview_resolution);
+					pos=(int)(z/step+x/step*preview_resolution);
 					if(pos>arrmax-1)
 					{
 						pos=arrmax-1;
@@ -665,11 +665,11 @@ public partial class terraincomposer_save:MonoBehaviour
 					for(x=0;x<resolution;x++)
 					{
 						tmp=Mathf.PerlinNoise( (z+heightmap_tool.perlin.offset.x+1000000)/heightmap_tool.perlin.frequency , (x+heightmap_tool.perlin.offset.y+1000000)/heightmap_tool.perlin.frequency );
-			            value=2;
+			            octave_scale=2;
 						for(b=1;b<heightmap_tool.perlin.octaves;b++)
 						{
-							tmp+=(Mathf.PerlinNoise((z+heightmap_tool.perlin.offset.x+1000000)/(heightmap_tool.perlin.frequency/value) , (x+heightmap_tool.perlin.offset.y+1000000)/(heightmap_tool.perlin.frequency/value))-0.5f)*(1f/value);
-							value*=2;
+							tmp+=(Mathf.PerlinNoise((z+heightmap_tool.perlin.offset.x+1000000)/(heightmap_tool.perlin.frequency/octave_scale) , (x+heightmap_tool.perlin.offset.y+1000000)/(heightmap_tool.perlin.frequency/octave_scale))-0.5f)*(1f/octave_scale);
+							octave_scale*=2;
 						}
 						
 						tmp=heightmap_tool.perlin.precurve.curve.Evaluate(tmp)*65535f;
@@ -702,11 +702,11 @@ public partial class terraincomposer_save:MonoBehaviour
 						for(x=0;x<resolution;x++)
 						{
 							tmp=Mathf.PerlinNoise( (z+heightmap_tool.perlin.offset.x+1000000)/heightmap_tool.perlin.frequency , (x+heightmap_tool.perlin.offset.y+1000000)/heightmap_tool.perlin.frequency );
-				            value=2;
+				            octave_scale=2;
 							for(b=1;b<heightmap_tool.perlin.octaves;b++)
 							{
-								tmp+=(Mathf.PerlinNoise((z+heightmap_tool.perlin.offset.x+1000000)/(heightmap_tool.perlin.frequency/value) , (x+heightmap_tool.perlin.offset.y+1000000)/(heightmap_tool.perlin.frequency/value))-0.5f)*(1f/value);
-								value*=2;
+								tmp+=(Mathf.PerlinNoise((z+heightmap_tool.perlin.offset.x+1000000)/(heightmap_tool.perlin.frequency/octave_scale) , (x+heightmap_tool.perlin.offset.y+1000000)/(heightmap_tool.perlin.frequency/octave_scale))-0.5f)*(1f/octave_scale);
+								octave_scale*=2;
 							}
 							
 							tmp=heightmap_tool.perlin.precurve.curve.Evaluate(tmp)*65535f;
