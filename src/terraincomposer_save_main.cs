@@ -365,7 +365,7 @@ public partial class terraincomposer_save:MonoBehaviour
 		Color 												color;
 		Color 												colorstart;
 		Color 												colorend;
-		bool 												search;
+		bool 												matched;
 
 		if(texture_tool.preimage.image[0])
 		{
@@ -392,7 +392,7 @@ public partial class terraincomposer_save:MonoBehaviour
 			{
 				for(int m=0;m<texsize.x;m++)
 				{
-					search=false;
+					matched=false;
 					color=texture_tool.preimage.image[0].GetPixel((int)(m*scale.x),(int)(n*scale.y));
 
 					for(int cnt=0;cnt<colorrangecount;cnt++)
@@ -411,14 +411,14 @@ public partial class terraincomposer_save:MonoBehaviour
 										{
 											color=choose_color( cnt , texture_tool.precolor_range.color_range[cnt].curve.Evaluate(calc_color_pos(color,colorstart,colorend)));
 										}
-										search=true;
+										matched=true;
 									}
 								}
 								else
 								{
 									if(texture_tool.precolor_range.color_range[cnt].invert)
 									{
-										search=true;
+										matched=true;
 										if((previewMode&1)!=0)
 										{
 											color=choose_color( cnt , 1f-texture_tool.precolor_range.color_range[cnt].curve.Evaluate(calc_color_pos(color,colorstart,colorend)));
@@ -430,7 +430,7 @@ public partial class terraincomposer_save:MonoBehaviour
 							{
 								if(color==colorstart)
 								{
-									search=true;
+									matched=true;
 									if((previewMode&1)!=0)
 									{
 										color=choose_color( cnt , 1f );
@@ -440,7 +440,7 @@ public partial class terraincomposer_save:MonoBehaviour
 						}
 					}
 
-					if(!search && (previewMode&2)==0)
+					if(!matched && (previewMode&2)==0)
 					{
 						color=new Color(0f,0f,0f);
 					}
@@ -834,7 +834,7 @@ public partial class terraincomposer_save:MonoBehaviour
 		Vector2 											frompos;
 		Color												color;
 		float 												dif;
-		bool												search;
+		bool												draw_pixel;
 		Color												previewcolor;
 		
 		if(pattern_tool.current_pattern.pattern_placed.Count>=pattern_tool.current_pattern.place_max)
@@ -879,7 +879,7 @@ public partial class terraincomposer_save:MonoBehaviour
 							color[1]=color[1]*pattern_tool.current_pattern.strength;
 							color[2]=color[2]*pattern_tool.current_pattern.strength;
 							previewcolor= pattern_tool.output_texture.GetPixel((int)(dest.x),(int)(dest.y));
-							search=false;							
+							draw_pixel=false;							
 							
 							for(int n2=0;n2<pattern_tool.current_pattern.precolor_range.color_range.Count;n2++)
 							{
@@ -892,14 +892,14 @@ public partial class terraincomposer_save:MonoBehaviour
 								{
 									if(!pattern_tool.current_pattern.precolor_range.color_range[n2].invert)
 									{
-										search=true;
+										draw_pixel=true;
 									}
 								}
 								else
 								{
 									if(pattern_tool.current_pattern.precolor_range.color_range[n2].invert)
 									{
-										search=true;
+										draw_pixel=true;
 									}
 								}
 								
@@ -945,7 +945,7 @@ public partial class terraincomposer_save:MonoBehaviour
 							{
 								if(color[0]<previewcolor[0] && color[1]<previewcolor[1] && color[2]<previewcolor[2])
 								{
-									search=false;
+									draw_pixel=false;
 								}							
 								break;
 							}							
@@ -953,13 +953,13 @@ public partial class terraincomposer_save:MonoBehaviour
 							{
 								if(color[0]>previewcolor[0] && color[1]>previewcolor[1] && color[2]>previewcolor[2])
 								{
-									search=false;
+									draw_pixel=false;
 								}							
 								break;
 							}
 							
 							}
-							if(search)
+							if(draw_pixel)
 							{
 								 pattern_tool.output_texture.SetPixel((int)(dest.x),(int)(dest.y), color);	
 							}
