@@ -833,7 +833,6 @@ public partial class terraincomposer_save:MonoBehaviour
 		Vector2 											topos;
 		Vector2 											frompos;
 		Color												color;
-		float 												dif;
 		bool												draw_pixel;
 		Color												previewcolor;
 		
@@ -850,8 +849,6 @@ public partial class terraincomposer_save:MonoBehaviour
 			
 			topos.x=UnityEngine.Random.Range(-(float)pattern_tool.current_pattern.width,(float)pattern_tool.output_texture.width);
 			topos.y=UnityEngine.Random.Range(-(float)pattern_tool.current_pattern.height,(float)pattern_tool.output_texture.height);
-			
-			dif=pattern_tool.current_pattern.rotation;
 			
 			for(float yctr=0;yctr<((pattern_tool.current_pattern.height+pattern_tool.current_pattern.height2));yctr+=pattern_tool.current_pattern.scale.y)
 			{
