@@ -726,10 +726,10 @@ public partial class terraincomposer_save : MonoBehaviour {
 				prelayer1.predescription.description[description_number1].edit=prelayer1.predescription.description[description_number2].edit;
 				prelayer1.predescription.description[description_number2].edit=temp_edit;		
 
-				var temp_bool=prelayer1.predescription.description[description_number1].foldout;
+				var temp_foldout=prelayer1.predescription.description[description_number1].foldout;
 				
 				prelayer1.predescription.description[description_number1].foldout=prelayer1.predescription.description[description_number2].foldout;
-				prelayer1.predescription.description[description_number2].foldout=temp_bool;		
+				prelayer1.predescription.description[description_number2].foldout=temp_foldout;		
 				
 				// replace layers
 				
@@ -755,13 +755,13 @@ public partial class terraincomposer_save : MonoBehaviour {
 
 		public void replace_layer(int source_layer_index,int source_description_number,int target_description_number,prelayer_class prelayer1)
 		{
-			var temp_target=get_layer_position(prelayer1.predescription.description[target_description_number].layer_index.Count,target_description_number,prelayer1);
+			var target_layer_number=get_layer_position(prelayer1.predescription.description[target_description_number].layer_index.Count,target_description_number,prelayer1);
 			
-			add_layer(prelayer1,temp_target,layer_output_enum.color,target_description_number,prelayer1.predescription.description[target_description_number].layer_index.Count,false,false,true);
+			add_layer(prelayer1,target_layer_number,layer_output_enum.color,target_description_number,prelayer1.predescription.description[target_description_number].layer_index.Count,false,false,true);
 			
 			// repair variables (don't know why, but i had to redo)
 
-			prelayer1.layer[temp_target]=copy_layer(prelayer1.layer[prelayer1.predescription.description[source_description_number].layer_index[source_layer_index]],true,true);
+			prelayer1.layer[target_layer_number]=copy_layer(prelayer1.layer[prelayer1.predescription.description[source_description_number].layer_index[source_layer_index]],true,true);
 	
 			erase_layer(prelayer1,prelayer1.predescription.description[source_description_number].layer_index[source_layer_index],source_description_number,source_layer_index,true,true,true);
 		}
@@ -910,13 +910,13 @@ public partial class terraincomposer_save : MonoBehaviour {
 		{
 			// add up all layer_indices @ description_numbers
 			
-			var temp_index=0;
+			var layers_before=0;
 			
 			for(var i=0;i<prelayer1.predescription.description.Count;++i)
 			{
-				if(i==description_number) return temp_index+layer_index; 
+				if(i==description_number) return layers_before+layer_index; 
 				
-				temp_index+=prelayer1.predescription.description[i].layer_index.Count;
+				layers_before+=prelayer1.predescription.description[i].layer_index.Count;
 			}
 			
 			return -1;
