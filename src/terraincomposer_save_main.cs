@@ -562,9 +562,7 @@ public partial class terraincomposer_save:MonoBehaviour
 		
 		for( float i = 1 ; i < octaves ; i++ )
 		{
-#region original
 			val += ( Mathf.PerlinNoise( ( x + frequency * ( offset_x + 50f ) ) / ( frequency / freq ), ( y + frequency * ( offset_y + 50f ) ) / ( frequency / freq ) ) - 0.5f ) * ( 1f / freq );
-#endregion original           
 			freq *= detail_strength;
 		}
 		return val;
@@ -617,9 +615,7 @@ public partial class terraincomposer_save:MonoBehaviour
 					
 					for(octave=1;octave<heightmap_tool.perlin.octaves;octave++)
 					{
-						#region original
 						color[0]+=(Mathf.PerlinNoise((-(resolution/2)+z+freq*(heightmap_tool.perlin.offset.x+5000f))/(freq/octave_scale) , (-(resolution/2)+x+freq*(heightmap_tool.perlin.offset.y+5000f))/(freq/octave_scale))-0.5f)*(1f/octave_scale);
-						#endregion original
 						octave_scale*=2;
 					}
 
