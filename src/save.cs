@@ -746,10 +746,10 @@ public class tile_class {//===
 	}
 	
 	//tile_class constructor
-	public tile_class (int x1,int y2){
+	public tile_class (int x1,int y1){
 		
 		x=x1;
-		y=y2;
+		y=y1;
 	}
 	
 	public void reset(){
