@@ -122,22 +122,22 @@ public partial class terraincomposer_save:MonoBehaviour
 	{
 		int 											res;
 
-		float    										normalize;
-		float 											i;
-		float 											j;
-		float 											k;
-		float 											x=1;
-		float 											y=1;
+		float    										deviation;
+		float 											prev_height;
+		float 											next_height;
+		float 											center_height;
+		float 											height_factor=1;
+		float 											angle_factor=1;
 
 		if(preterrain1.terrain)
 		{
 			res=preterrain1.terrain.terrainData.heightmapResolution;
 
-			normalize = 0;
-			i = 0f;
-			j = 0f;
-			k = 0f;
-			float 										l=0;
+			deviation = 0;
+			prev_height = 0f;
+			next_height = 0f;
+			center_height = 0f;
+			float 										smoothed_height=0;
 
 			heights =preterrain1.terrain.terrainData.GetHeights(0, 0, res, res);
 
@@ -147,40 +147,40 @@ public partial class terraincomposer_save:MonoBehaviour
 				{
 					for(int l1 = 1 ; l1 < res-1 ; l1++)
 					{
-						i = heights[l1-1,d];
-						k = heights[l1,d];
-						j = heights[l1+1,d];
-						normalize = k - (i + j)/2f;
+						prev_height = heights[l1-1,d];
+						center_height = heights[l1,d];
+						next_height = heights[l1+1,d];
+						deviation = center_height - (prev_height + next_height)/2f;
 						if(smooth_tool_advanced)
 						{
-							x=smooth_tool_height_curve.curve.Evaluate(k);
-							y=smooth_tool_angle_curve.curve.Evaluate(calc_terrain_angle(preterrain1,l1,d,settings.smooth_angle)/90f);
+							height_factor=smooth_tool_height_curve.curve.Evaluate(center_height);
+							angle_factor=smooth_tool_angle_curve.curve.Evaluate(calc_terrain_angle(preterrain1,l1,d,settings.smooth_angle)/90f);
 						}	
 	            			
-						normalize = normalize*(1-strength*x*y);
-						l = normalize + (i + j)/2f;					
+						deviation = deviation*(1-strength*height_factor*angle_factor);
+						smoothed_height = deviation + (prev_height + next_height)/2f;					
 				
-						heights[l1,d] = l;				
+						heights[l1,d] = smoothed_height;				
 					}	
 				}
 				for(int l1 = 1 ; l1 < res-1 ; l1++)
 				{
 					for(int d = 0 ; d < res ; d++)
 					{
-						i = heights[d,l1-1];
-						k = heights[d,l1];
-						j = heights[d,l1+1];
-						normalize = k - (i + j)/2f;
+						prev_height = heights[d,l1-1];
+						center_height = heights[d,l1];
+						next_height = heights[d,l1+1];
+						deviation = center_height - (prev_height + next_height)/2f;
 						if(smooth_tool_advanced)
 						{
-							x=smooth_tool_height_curve.curve.Evaluate(k);
-							y=smooth_tool_angle_curve.curve.Evaluate(calc_terrain_angle(preterrain1,d,l1,settings.smooth_angle)/90f);
+							height_factor=smooth_tool_height_curve.curve.Evaluate(center_height);
+							angle_factor=smooth_tool_angle_curve.curve.Evaluate(calc_terrain_angle(preterrain1,d,l1,settings.smooth_angle)/90f);
 						}	
 					
-						normalize = normalize*(1-strength*x*y);
-						l = normalize + (i + j)/2f;	
+						deviation = deviation*(1-strength*height_factor*angle_factor);
+						smoothed_height = deviation + (prev_height + next_height)/2f;	
 					
-						heights[d,l1] = l;	              			
+						heights[d,l1] = smoothed_height;	              			
 					}	
 				}
 			}
@@ -197,7 +197,7 @@ public partial class terraincomposer_save:MonoBehaviour
 	public void get_terrains_minmax()
 	{
 		float 											res;
-		float 											z1;
+		float 											point_height;
 		float 											degree;
 		Vector3 										size= new Vector3();
 
@@ -218,15 +218,15 @@ public partial class terraincomposer_save:MonoBehaviour
 					{
 						for(int z=0;z<res;z++)
 						{
-							z1=terrains[ctr].terrain.terrainData.GetHeight(z,x);
+							point_height=terrains[ctr].terrain.terrainData.GetHeight(z,x);
 
-							if(z1<settings.terrainMinHeight)
+							if(point_height<settings.terrainMinHeight)
 							{
-								settings.terrainMinHeight=z1;
+								settings.terrainMinHeight=point_height;
 							}
-							if(z1>settings.terrainMaxHeight)
+							if(point_height>settings.terrainMaxHeight)
 							{
-								settings.terrainMaxHeight=z1;
+								settings.terrainMaxHeight=point_height;
 							}
 
 							degree=calc_terrain_angle(terrains[ctr] , z/res*size.x,x/res*size.z ,settings.smooth_angle );
@@ -365,7 +365,7 @@ public partial class terraincomposer_save:MonoBehaviour
 		Color 												color;
 		Color 												colorstart;
 		Color 												colorend;
-		bool 												search;
+		bool 												matched;
 
 		if(texture_tool.preimage.image[0])
 		{
@@ -392,7 +392,7 @@ public partial class terraincomposer_save:MonoBehaviour
 			{
 				for(int m=0;m<texsize.x;m++)
 				{
-					search=false;
+					matched=false;
 					color=texture_tool.preimage.image[0].GetPixel((int)(m*scale.x),(int)(n*scale.y));
 
 					for(int cnt=0;cnt<colorrangecount;cnt++)
@@ -411,14 +411,14 @@ public partial class terraincomposer_save:MonoBehaviour
 										{
 											color=choose_color( cnt , texture_tool.precolor_range.color_range[cnt].curve.Evaluate(calc_color_pos(color,colorstart,colorend)));
 										}
-										search=true;
+										matched=true;
 									}
 								}
 								else
 								{
 									if(texture_tool.precolor_range.color_range[cnt].invert)
 									{
-										search=true;
+										matched=true;
 										if((previewMode&1)!=0)
 										{
 											color=choose_color( cnt , 1f-texture_tool.precolor_range.color_range[cnt].curve.Evaluate(calc_color_pos(color,colorstart,colorend)));
@@ -430,7 +430,7 @@ public partial class terraincomposer_save:MonoBehaviour
 							{
 								if(color==colorstart)
 								{
-									search=true;
+									matched=true;
 									if((previewMode&1)!=0)
 									{
 										color=choose_color( cnt , 1f );
@@ -440,7 +440,7 @@ public partial class terraincomposer_save:MonoBehaviour
 						}
 					}
 
-					if(!search && (previewMode&2)==0)
+					if(!matched && (previewMode&2)==0)
 					{
 						color=new Color(0f,0f,0f);
 					}
@@ -495,10 +495,10 @@ public partial class terraincomposer_save:MonoBehaviour
 	{
 		AnimationCurve 										newcurve;
 		Keyframe 											key;
-		float 												a;
-		float 												b;
-		bool 												c;
-		bool 												d;
+		float 												in_tangent;
+		float 												out_tangent;
+		bool 												first_key;
+		bool 												last_key;
 		Vector2 											pos1;
 		Vector2 											pos2;
 		Vector2 											pos3;
@@ -507,43 +507,43 @@ public partial class terraincomposer_save:MonoBehaviour
 		
 		for(int ctr=0;ctr<curve.keys.Length;ctr++)
 		{
-			a=0;
-			b=0;
-			c=false;
-			d=false;				
+			in_tangent=0;
+			out_tangent=0;
+			first_key=false;
+			last_key=false;				
 			
 			key=curve[ctr];
 			
 			if(ctr==0)
 			{
-				a=0;
-				c=true;
+				in_tangent=0;
+				first_key=true;
 			}
 			if(ctr==curve.keys.Length-1)
 			{
-				b=0;
-				d=true;
+				out_tangent=0;
+				last_key=true;
 			}
-			if(!c)
+			if(!first_key)
 			{
 				pos1.x=curve.keys[ctr-1].time;
 				pos1.y=curve.keys[ctr-1].value;
 				pos2.x=curve.keys[ctr].time;
 				pos2.y=curve.keys[ctr].value;	
 				pos3=pos2-pos1;
-				a=pos3.y/pos3.x;
+				in_tangent=pos3.y/pos3.x;
 			}
-			if(!d)
+			if(!last_key)
 			{
 				pos1.x=curve.keys[ctr].time;
 				pos1.y=curve.keys[ctr].value;
 				pos2.x=curve.keys[ctr+1].time;
 				pos2.y=curve.keys[ctr+1].value;	
 				pos3=pos2-pos1;
-				b=pos3.y/pos3.x;
+				out_tangent=pos3.y/pos3.x;
 			}
-			key.inTangent=a;
-			key.outTangent=b;
+			key.inTangent=in_tangent;
+			key.outTangent=out_tangent;
 			newcurve.AddKey(key);
 		}
 		return newcurve;
@@ -562,9 +562,7 @@ public partial class terraincomposer_save:MonoBehaviour
 		
 		for( float i = 1 ; i < octaves ; i++ )
 		{
-#region original
 			val += ( Mathf.PerlinNoise( ( x + frequency * ( offset_x + 50f ) ) / ( frequency / freq ), ( y + frequency * ( offset_y + 50f ) ) / ( frequency / freq ) ) - 0.5f ) * ( 1f / freq );
-#endregion original           
 			freq *= detail_strength;
 		}
 		return val;
@@ -582,23 +580,22 @@ public partial class terraincomposer_save:MonoBehaviour
 	{
 		Color[] 										map=null;
 		Color 											color;
-		float 											res;
-		int 											arrays;
+		float 											step;
+		int 											octave;
 		float 											x;
 		float 											z;
-		float 											value;
+		float 											octave_scale;
 		int 											pos;
 		int 											arrmax;
 		float 											freq;
 
-		res=((float)resolution*1f)/((float)preview_resolution*1f);
-		arrays=0;
+		step=(float)resolution/preview_resolution;
+		octave=0;
 		x=0;
 		z=0;
-		value=0;
+		octave_scale=0;
 		pos=0;
 		arrmax=preview_resolution*preview_resolution;
-		pos=0;
 		freq=heightmap_tool.perlin.frequency;
 
 		if(mode==export_mode_enum.Image)
@@ -608,27 +605,24 @@ public partial class terraincomposer_save:MonoBehaviour
 				map=new Color[arrmax];
 			}
 			color= new Color();
-			for(x=0;x<resolution;x+=res)
+			for(x=0;x<resolution;x+=step)
 			{
-				for(z=0;z<resolution;z+=res)
+				for(z=0;z<resolution;z+=step)
 				{
 					// first (base) perlin noise function.
 					color[0]=Mathf.PerlinNoise( (-(resolution/2)+z+freq*(heightmap_tool.perlin.offset.x+5000f))/freq , (-(resolution/2)+x+freq*(heightmap_tool.perlin.offset.y+5000f))/freq );
-		            value=2;
+		            octave_scale=2;
 					
-					for(arrays=1;arrays<heightmap_tool.perlin.octaves;arrays++)
+					for(octave=1;octave<heightmap_tool.perlin.octaves;octave++)
 					{
-						#region original
-						color[0]+=(Mathf.PerlinNoise((-(resolution/2)+z+freq*(heightmap_tool.perlin.offset.x+5000f))/(freq/value) , (-(resolution/2)+x+freq*(heightmap_tool.perlin.offset.y+5000f))/(freq/value))-0.5f)*(1f/value);
-						#endregion original
-						value*=2;
+						color[0]+=(Mathf.PerlinNoise((-(resolution/2)+z+freq*(heightmap_tool.perlin.offset.x+5000f))/(freq/octave_scale) , (-(resolution/2)+x+freq*(heightmap_tool.perlin.offset.y+5000f))/(freq/octave_scale))-0.5f)*(1f/octave_scale);
+						octave_scale*=2;
 					}
 
-					color[0]=color[0];
 					color[1]=color[0];
 					color[2]=color[0];
 
-					pos=(int)(z/res+x/res*preview_resolution);
+					pos=(int)(z/step+x/step*preview_resolution);
 					if(pos>arrmax-1)
 					{
 						pos=arrmax-1;
@@ -667,11 +661,11 @@ public partial class terraincomposer_save:MonoBehaviour
 					for(x=0;x<resolution;x++)
 					{
 						tmp=Mathf.PerlinNoise( (z+heightmap_tool.perlin.offset.x+1000000)/heightmap_tool.perlin.frequency , (x+heightmap_tool.perlin.offset.y+1000000)/heightmap_tool.perlin.frequency );
-			            value=2;
+			            octave_scale=2;
 						for(b=1;b<heightmap_tool.perlin.octaves;b++)
 						{
-							tmp+=(Mathf.PerlinNoise((z+heightmap_tool.perlin.offset.x+1000000)/(heightmap_tool.perlin.frequency/value) , (x+heightmap_tool.perlin.offset.y+1000000)/(heightmap_tool.perlin.frequency/value))-0.5f)*(1f/value);
-							value*=2;
+							tmp+=(Mathf.PerlinNoise((z+heightmap_tool.perlin.offset.x+1000000)/(heightmap_tool.perlin.frequency/octave_scale) , (x+heightmap_tool.perlin.offset.y+1000000)/(heightmap_tool.perlin.frequency/octave_scale))-0.5f)*(1f/octave_scale);
+							octave_scale*=2;
 						}
 						
 						tmp=heightmap_tool.perlin.precurve.curve.Evaluate(tmp)*65535f;
@@ -688,8 +682,8 @@ public partial class terraincomposer_save:MonoBehaviour
 
 						val=(ushort)tmp;
 						
-						high = (int)(val >> 8);
-						low = (int)(val - (high * 256));			
+						high = val >> 8;
+						low = val - (high * 256);			
 						heightmap_tool.raw_save_file.bytes[loc++] = (byte)high;	
 						heightmap_tool.raw_save_file.bytes[loc++] = (byte)low;	
 					}
@@ -704,11 +698,11 @@ public partial class terraincomposer_save:MonoBehaviour
 						for(x=0;x<resolution;x++)
 						{
 							tmp=Mathf.PerlinNoise( (z+heightmap_tool.perlin.offset.x+1000000)/heightmap_tool.perlin.frequency , (x+heightmap_tool.perlin.offset.y+1000000)/heightmap_tool.perlin.frequency );
-				            value=2;
+				            octave_scale=2;
 							for(b=1;b<heightmap_tool.perlin.octaves;b++)
 							{
-								tmp+=(Mathf.PerlinNoise((z+heightmap_tool.perlin.offset.x+1000000)/(heightmap_tool.perlin.frequency/value) , (x+heightmap_tool.perlin.offset.y+1000000)/(heightmap_tool.perlin.frequency/value))-0.5f)*(1f/value);
-								value*=2;
+								tmp+=(Mathf.PerlinNoise((z+heightmap_tool.perlin.offset.x+1000000)/(heightmap_tool.perlin.frequency/octave_scale) , (x+heightmap_tool.perlin.offset.y+1000000)/(heightmap_tool.perlin.frequency/octave_scale))-0.5f)*(1f/octave_scale);
+								octave_scale*=2;
 							}
 							
 							tmp=heightmap_tool.perlin.precurve.curve.Evaluate(tmp)*65535f;
@@ -725,8 +719,8 @@ public partial class terraincomposer_save:MonoBehaviour
 							
 							val=(ushort)tmp;
 
-							high = (int)(val >> 8);
-							low = (int)(val - (high * 256));							
+							high = val >> 8;
+							low = val - (high * 256);							
 							heightmap_tool.raw_save_file.bytes[loc++] = (byte)low;	
 							heightmap_tool.raw_save_file.bytes[loc++] = (byte)high;	
 						}
@@ -784,22 +778,22 @@ public partial class terraincomposer_save:MonoBehaviour
 		{
 			if(!pattern_tool.patterns[ctr].placed_max && pattern_tool.patterns[ctr].active)
 			{
-				result=false;;
+				result=false;
 			}
 		}
 		return result;
 	}
 	public void pick_pattern()
 	{
-		int 												random;
+		int 												pattern_index;
 		
-		random=0;
+		pattern_index=0;
 		do
 		{
-			random=UnityEngine.Random.Range(0,pattern_tool.patterns.Count);
-		}while(pattern_tool.patterns[random].placed_max || !pattern_tool.patterns[random].active );
+			pattern_index=UnityEngine.Random.Range(0,pattern_tool.patterns.Count);
+		}while(pattern_tool.patterns[pattern_index].placed_max || !pattern_tool.patterns[pattern_index].active );
 		
-		pattern_tool.current_pattern= pattern_tool.patterns[random];
+		pattern_tool.current_pattern= pattern_tool.patterns[pattern_index];
 		pattern_tool.current_pattern.current_x=UnityEngine.Random.Range(0,pattern_tool.current_pattern.count_x);
 		pattern_tool.current_pattern.current_y=UnityEngine.Random.Range(0,pattern_tool.current_pattern.count_y);
 		pattern_tool.current_pattern.rotation= UnityEngine.Random.Range(pattern_tool.current_pattern.rotation_start,pattern_tool.current_pattern.rotation_end);
@@ -835,8 +829,7 @@ public partial class terraincomposer_save:MonoBehaviour
 		Vector2 											topos;
 		Vector2 											frompos;
 		Color												color;
-		float 												dif;
-		bool												search;
+		bool												draw_pixel;
 		Color												previewcolor;
 		
 		if(pattern_tool.current_pattern.pattern_placed.Count>=pattern_tool.current_pattern.place_max)
@@ -853,25 +846,23 @@ public partial class terraincomposer_save:MonoBehaviour
 			topos.x=UnityEngine.Random.Range(-(float)pattern_tool.current_pattern.width,(float)pattern_tool.output_texture.width);
 			topos.y=UnityEngine.Random.Range(-(float)pattern_tool.current_pattern.height,(float)pattern_tool.output_texture.height);
 			
-			dif=pattern_tool.current_pattern.rotation;
-			
 			for(float yctr=0;yctr<((pattern_tool.current_pattern.height+pattern_tool.current_pattern.height2));yctr+=pattern_tool.current_pattern.scale.y)
 			{
 				for(float xctr=0;xctr<(pattern_tool.current_pattern.width+pattern_tool.current_pattern.width2);xctr+=pattern_tool.current_pattern.scale.x)
 				{
 					Vector2 									dest= new Vector2();
 					
-					dest.x=(float)(xctr/pattern_tool.current_pattern.scale.x)+topos.x;
-					dest.y=(float)(yctr/pattern_tool.current_pattern.scale.y)+topos.y;
+					dest.x=xctr/pattern_tool.current_pattern.scale.x+topos.x;
+					dest.y=yctr/pattern_tool.current_pattern.scale.y+topos.y;
 					
 					
 					if(dest.x<pattern_tool.output_resolution.x && dest.y <pattern_tool.output_resolution.y && dest.x>=0 &&dest.y>=0)
 					{
 						
-						frompos.x=(float)xctr+pattern_tool.current_pattern.start_x- pattern_tool.current_pattern.width2/2;
-						frompos.y=(float)yctr+pattern_tool.current_pattern.start_y- pattern_tool.current_pattern.height2/2;
+						frompos.x=xctr+pattern_tool.current_pattern.start_x- pattern_tool.current_pattern.width2/2;
+						frompos.y=yctr+pattern_tool.current_pattern.start_y- pattern_tool.current_pattern.height2/2;
 						
-						frompos=calc_rotation_pixel( (float)frompos.x,(float)frompos.y,(float)(pattern_tool.current_pattern.start_x+(float)pattern_tool.current_pattern.width/2),(float)(pattern_tool.current_pattern.start_y+(float)pattern_tool.current_pattern.height/2) , pattern_tool.current_pattern.rotation );
+						frompos=calc_rotation_pixel( frompos.x,frompos.y,pattern_tool.current_pattern.start_x+(float)pattern_tool.current_pattern.width/2,pattern_tool.current_pattern.start_y+(float)pattern_tool.current_pattern.height/2 , pattern_tool.current_pattern.rotation );
 						
 						if(frompos.x-pattern_tool.current_pattern.start_x>=0 && frompos.x-pattern_tool.current_pattern.start_x<=pattern_tool.current_pattern.width && 
 						   frompos.y-pattern_tool.current_pattern.start_y>=0 && frompos.y-pattern_tool.current_pattern.start_y<=pattern_tool.current_pattern.height )
@@ -881,7 +872,7 @@ public partial class terraincomposer_save:MonoBehaviour
 							color[1]=color[1]*pattern_tool.current_pattern.strength;
 							color[2]=color[2]*pattern_tool.current_pattern.strength;
 							previewcolor= pattern_tool.output_texture.GetPixel((int)(dest.x),(int)(dest.y));
-							search=false;							
+							draw_pixel=false;							
 							
 							for(int n2=0;n2<pattern_tool.current_pattern.precolor_range.color_range.Count;n2++)
 							{
@@ -894,14 +885,14 @@ public partial class terraincomposer_save:MonoBehaviour
 								{
 									if(!pattern_tool.current_pattern.precolor_range.color_range[n2].invert)
 									{
-										search=true;
+										draw_pixel=true;
 									}
 								}
 								else
 								{
 									if(pattern_tool.current_pattern.precolor_range.color_range[n2].invert)
 									{
-										search=true;
+										draw_pixel=true;
 									}
 								}
 								
@@ -947,7 +938,7 @@ public partial class terraincomposer_save:MonoBehaviour
 							{
 								if(color[0]<previewcolor[0] && color[1]<previewcolor[1] && color[2]<previewcolor[2])
 								{
-									search=false;
+									draw_pixel=false;
 								}							
 								break;
 							}							
@@ -955,13 +946,13 @@ public partial class terraincomposer_save:MonoBehaviour
 							{
 								if(color[0]>previewcolor[0] && color[1]>previewcolor[1] && color[2]>previewcolor[2])
 								{
-									search=false;
+									draw_pixel=false;
 								}							
 								break;
 							}
 							
 							}
-							if(search)
+							if(draw_pixel)
 							{
 								 pattern_tool.output_texture.SetPixel((int)(dest.x),(int)(dest.y), color);	
 							}
@@ -982,9 +973,9 @@ public partial class terraincomposer_save:MonoBehaviour
 
 	public void normalize_splat(terrain_class preterrain1)
 	{
-		int 												sp;
+		int 												splat_count;
 		
-		sp=preterrain1.terrain.terrainData.splatPrototypes.Length;
+		splat_count=preterrain1.terrain.terrainData.splatPrototypes.Length;
 		
 		preterrain1.map=preterrain1.terrain.terrainData.GetAlphamaps( 0,0, preterrain1.terrain.terrainData.alphamapResolution, preterrain1.terrain.terrainData.alphamapResolution );
 		float 												sum;
@@ -994,13 +985,13 @@ public partial class terraincomposer_save:MonoBehaviour
 			{
 				// Calculate sum to normalize
 				sum = 0;
-				for (int k = 0; k < sp; k++)
+				for (int k = 0; k < splat_count; k++)
 				{
 					
 					sum += preterrain1.map[ j, i, k ];
 				}
 				// Set value back into alphamap
-				for (int k = 0; k < sp; k++)
+				for (int k = 0; k < splat_count; k++)
 				{
 					
 					preterrain1.map[ j, i, k ] = preterrain1.map[ j, i, k ] / sum;
