@@ -92,11 +92,11 @@ i++;
 prelayer3.x=prelayer3.prearea.area.x+prelayer3.break_x_value;
 while(prelayer3.x<=prelayer3.prearea.area.xMax){
 float x=prelayer3.x;
-float xc=prelayer3.counter_y;
+float y=prelayer3.counter_y;
 if(generate_world_mode || prelayer3.index>0){
 bool insummary=true;
 for(i=0;i<terrains.Count;i++){
-if(terrains[i].rect.Contains(new Vector2(x,xc))){
+if(terrains[i].rect.Contains(new Vector2(x,y))){
 insummary=false;
 preterrain=terrains[i];
 break;
@@ -108,14 +108,14 @@ continue;
 }
 }
 local_x=x-preterrain.rect.x;
-local_y=xc-preterrain.rect.y;
+local_y=y-preterrain.rect.y;
 if(prelayer3.prearea.rotation_active){
-Vector2 pointer=calc_rotation_pixel(x,xc,prelayer3.prearea.center.x,prelayer3.prearea.center.y,prelayer3.prearea.rotation.y);
+Vector2 pointer=calc_rotation_pixel(x,y,prelayer3.prearea.center.x,prelayer3.prearea.center.y,prelayer3.prearea.rotation.y);
 x=pointer.x;
-xc=pointer.y;
+y=pointer.y;
 }
 local_x_rot=x-preterrain.rect.x;
-local_y_rot=xc-preterrain.rect.y;
+local_y_rot=y-preterrain.rect.y;
 if(only_heightmap==false){
 if(settings.showTerrains){
 degree=calc_terrain_angle(preterrain,local_x_rot,local_y_rot,settings.smooth_angle)*settings.global_degree_strength+settings.global_degree_level;
@@ -125,7 +125,7 @@ normal=preterrain.terrain.terrainData.GetInterpolatedNormal(local_x_rot/preterra
 }
 }
 else{
-GetMeshHeightSlope(premesh,new Vector2(x,xc));
+GetMeshHeightSlope(premesh,new Vector2(x,y));
 if(mesh_measure.hit==false){
 prelayer3.x+=prelayer3.prearea.step.x;
 continue;
@@ -210,7 +210,7 @@ layer_y=local_y_rot;
 }
 //###########filter_2#############
 for(int k=0;k<current_layer.prefilter.filter_index.Count;k++){
-calc_filter_value(filter[current_layer.prefilter.filter_index[k]],xc,x);
+calc_filter_value(filter[current_layer.prefilter.filter_index[k]],y,x);
 }
 //###########outputs#############
 switch(current_layer.output){
@@ -235,11 +235,11 @@ tree_class current_tree=current_layer.tree_output.tree[treeindex];
 tree_placed.prototypeIndex=current_tree.prototypeindex;
 //##########ISEED##########
 if(current_layer.positionSeed){
-if(xc==0 || x==0){
-UnityEngine.Random.seed=(int)(seed-10+(xc+1)*(x+1)+10000000+v);
+if(y==0 || x==0){
+UnityEngine.Random.seed=(int)(seed-10+(y+1)*(x+1)+10000000+v);
 }
 else{
-UnityEngine.Random.seed=(int)(seed-10+xc*x+v);
+UnityEngine.Random.seed=(int)(seed-10+y*x+v);
 }
 }
 random_range2=UnityEngine.Random.value;
@@ -250,7 +250,7 @@ continue;
 //########FILTER2########
 filter_value=0;
 for(int j1=0;j1<current_tree.prefilter.filter_index.Count;j1++){
-calc_filter_value(filter[current_tree.prefilter.filter_index[j1]],xc,x);
+calc_filter_value(filter[current_tree.prefilter.filter_index[j1]],y,x);
 }
 //########HEIGHT########
 float height_range=current_tree.height_end-current_tree.height_start;
@@ -396,11 +396,11 @@ continue;
 }
 //##########ISEED##########
 if(current_layer.positionSeed){
-if(xc==0 || x==0){
-UnityEngine.Random.seed=(int)(seed-10+(xc+1)*(x+1)+10000000+v);
+if(y==0 || x==0){
+UnityEngine.Random.seed=(int)(seed-10+(y+1)*(x+1)+10000000+v);
 }
 else{
-UnityEngine.Random.seed=(int)(seed-10+xc*x+v);
+UnityEngine.Random.seed=(int)(seed-10+y*x+v);
 }
 }
 random_range2=UnityEngine.Random.Range(0.0f,1.0f);
@@ -410,7 +410,7 @@ continue;
 }
 bool place_object=true;
 Quaternion rot=Quaternion.identity;
-position=new Vector3(x,0,xc);
+position=new Vector3(x,0,y);
 //########object POSITION########
 Vector3 object_position=current_object.position_start;
 Vector3 object_position_end=current_object.position_end;
@@ -488,7 +488,7 @@ height_interpolated=preterrain.terrain.terrainData.GetInterpolatedHeight((local_
 position.y=height_interpolated+preterrain.terrain.transform.position.y+objectPosition.y;
 }
 else{
-GetMeshHeightSlope(premesh,new Vector2(x+objectPosition.x,xc+objectPosition.z));
+GetMeshHeightSlope(premesh,new Vector2(x+objectPosition.x,y+objectPosition.z));
 if(mesh_measure.hit==false){
 continue;
 }
