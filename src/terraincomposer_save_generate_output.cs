@@ -94,15 +94,15 @@ while(prelayer3.x<=prelayer3.prearea.area.xMax){
 float x=prelayer3.x;
 float y=prelayer3.counter_y;
 if(generate_world_mode || prelayer3.index>0){
-bool insummary=true;
+bool outside_terrains=true;
 for(i=0;i<terrains.Count;i++){
 if(terrains[i].rect.Contains(new Vector2(x,y))){
-insummary=false;
+outside_terrains=false;
 preterrain=terrains[i];
 break;
 }
 }
-if(insummary==true){
+if(outside_terrains==true){
 prelayer3.x+=prelayer3.prearea.step.x;
 continue;
 }
@@ -592,21 +592,21 @@ if(current_layer.nonOverlap==true){
 overlap=true;
 }
 //########place_object########
-GameObject gameObject222=null;
+GameObject object_instance=null;
 if(!current_object.objectStream){
-gameObject222=null;
-gameObject222=(GameObject)Instantiate(current_object.object1,position,Quaternion.identity);
-pointsRange.Add(new object_point_class(new Vector2(position.x, position.z), gameObject222));
+object_instance=null;
+object_instance=(GameObject)Instantiate(current_object.object1,position,Quaternion.identity);
+pointsRange.Add(new object_point_class(new Vector2(position.x, position.z), object_instance));
 if(current_object.lookAtObject!=null){
-gameObject222.transform.LookAt(current_object.lookAtObject);
-gameObject222.transform.eulerAngles=new Vector3(rot.eulerAngles.x,gameObject222.transform.eulerAngles.y+rot.eulerAngles.y,rot.eulerAngles.z);
+object_instance.transform.LookAt(current_object.lookAtObject);
+object_instance.transform.eulerAngles=new Vector3(rot.eulerAngles.x,object_instance.transform.eulerAngles.y+rot.eulerAngles.y,rot.eulerAngles.z);
 }
 else{
-gameObject222.transform.rotation=rot;
+object_instance.transform.rotation=rot;
 }
-gameObject222.transform.localScale=scale;
-gameObject222.SetActive(false);
-placedObjects.Add(gameObject222);
+object_instance.transform.localScale=scale;
+object_instance.SetActive(false);
+placedObjects.Add(object_instance);
 int material_index=0;
 if(current_object.object_material.active){
 material_index=0;
@@ -635,18 +635,18 @@ else{
 current_object.object_material.combine_parent[material_index].name=current_object.combine_parent_name+parent_name_mat;
 }
 }
-gameObject222.transform.parent=current_object.object_material.combine_parent[material_index].transform;
+object_instance.transform.parent=current_object.object_material.combine_parent[material_index].transform;
 }
 else{
 if(settings.parentObjectsTerrain==true){
-gameObject222.transform.parent=preterrain.objectParent.transform;
+object_instance.transform.parent=preterrain.objectParent.transform;
 }
 else{
-gameObject222.transform.parent=current_object.parent;
+object_instance.transform.parent=current_object.parent;
 }
 }
 current_object.object_material.combine_count[material_index]=current_object.object_material.combine_count[material_index]+1;
-gameObject222.name=current_object.object1.name+"_"+current_object.placed;
+object_instance.name=current_object.object1.name+"_"+current_object.placed;
 }
 if(distancecheck==true){
 current_layer.object_output.objects_placed.Add(position);
@@ -660,7 +660,7 @@ current_layer.object_output.placed=current_layer.object_output.placed+1;
 row_object_count=row_object_count+1;
 current_object.placed_reference.placed=current_object.placed;
 current_layer.object_output.placed_reference.placed=current_layer.object_output.placed;
-current_object.object2=gameObject222;
+current_object.object2=object_instance;
 if(current_object.prelayer_created==true&&prelayers[current_object.prelayer_index].prearea.active==true){
 set_object_child(current_object,rot.eulerAngles);
 prelayer3.x+=prelayer3.prearea.step.x;
