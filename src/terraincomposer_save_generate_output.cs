@@ -594,7 +594,6 @@ overlap=true;
 //########place_object########
 GameObject object_instance=null;
 if(!current_object.objectStream){
-object_instance=null;
 object_instance=(GameObject)Instantiate(current_object.object1,position,Quaternion.identity);
 pointsRange.Add(new object_point_class(new Vector2(position.x, position.z), object_instance));
 if(current_object.lookAtObject!=null){
@@ -746,7 +745,6 @@ int j5=0;
 if(splat_output==true){
 float sumsplat=0;
 int splatcount=preterrain.splat_layer.Length/4;
-sumsplat=0;
 for(int i5=0;i5<preterrain.splat_layer.Length;i5++){
 sumsplat+=preterrain.splat_layer[i5];
 }
