@@ -46,8 +46,8 @@ public partial class terraincomposer_save : MonoBehaviour
 	public void calc_filter_value (filter_class filter, float counter_y, float x) 
 	{	
 		// float
-		float rotation_value_x = 0f;
-		float rotation_value_z = 0f;
+		float deviation = 0f;
+		float amplitude = 0f;
 		
 		// color
 		Color value = new Color();
@@ -233,20 +233,20 @@ public partial class terraincomposer_save : MonoBehaviour
 		// Loop to all curves
 		for (int i = 0; i < filter.precurve_list.Count; i++) { 
 		
-			curve_type_enum fl_type = filter.precurve_list[i].type;
-			if (fl_type == curve_type_enum.Normal) {
+			curve_type_enum curve_type = filter.precurve_list[i].type;
+			if (curve_type == curve_type_enum.Normal) {
 				filter_input = filter.precurve_list[i].curve.Evaluate(filter_input);
 			
-			} else if (fl_type == curve_type_enum.Random) {
+			} else if (curve_type == curve_type_enum.Random) {
 				
-				rotation_value_x = filter.precurve_list[i].curve.Evaluate(filter_input);
+				deviation = filter.precurve_list[i].curve.Evaluate(filter_input);
 				if (!filter.precurve_list[i].abs) {
-					filter_input = filter_input + Random.Range(-rotation_value_x, rotation_value_x);
+					filter_input = filter_input + Random.Range(-deviation, deviation);
 				} else {
-					filter_input = filter_input + Random.Range(0, rotation_value_x);
+					filter_input = filter_input + Random.Range(0, deviation);
 				}
 					
-			} else if (fl_type == curve_type_enum.Perlin) {
+			} else if (curve_type == curve_type_enum.Perlin) {
 				Vector2 perlin_vector = new Vector2();
 
 				// Pixel Rotation
@@ -258,13 +258,13 @@ public partial class terraincomposer_save : MonoBehaviour
 				}
 				
 				// Check Noise values
-				rotation_value_z = filter.precurve_list[i].curve.Evaluate(filter_input);
-				rotation_value_x = perlin_noise(perlin_vector.x, perlin_vector.y, filter.precurve_list[i].offset.x, filter.precurve_list[i].offset.y, filter.precurve_list[i].frequency, filter.precurve_list[i].detail, filter.precurve_list[i].detail_strength) * rotation_value_z * filter.precurve_list[i].strength;
+				amplitude = filter.precurve_list[i].curve.Evaluate(filter_input);
+				deviation = perlin_noise(perlin_vector.x, perlin_vector.y, filter.precurve_list[i].offset.x, filter.precurve_list[i].offset.y, filter.precurve_list[i].frequency, filter.precurve_list[i].detail, filter.precurve_list[i].detail_strength) * amplitude * filter.precurve_list[i].strength;
 					
 				if (!filter.precurve_list[i].abs) {
-					filter_input = filter_input + rotation_value_x * 2 - rotation_value_z;
+					filter_input = filter_input + deviation * 2 - amplitude;
 				} else {
-					filter_input = filter_input + rotation_value_x;
+					filter_input = filter_input + deviation;
 				}	
 			}
 		}
