@@ -183,7 +183,7 @@ public partial class terraincomposer_save : MonoBehaviour
 	                                         filter.layerMask)) {
 							
 						// if layer is in Layer Mask
-						layerHit = (int)Mathf.Pow(2,(int)hit.transform.gameObject.layer);			
+						layerHit = (int)Mathf.Pow(2,hit.transform.gameObject.layer);			
 						if ((layerHit & filter.layerMask) != 0) {
 							filter_input = 0;
 						} else {
@@ -201,7 +201,7 @@ public partial class terraincomposer_save : MonoBehaviour
 													 filter.layerMask)) {
 						
 						// if layer is in Layer Mask
-						layerHit = (int)Mathf.Pow(2,(int)hit.transform.gameObject.layer);					
+						layerHit = (int)Mathf.Pow(2,hit.transform.gameObject.layer);					
 						if ((layerHit & filter.layerMask) != 0) {
 							filter_input = hit.point.y/preterrain.terrain.terrainData.size.y;
 						} else{

@@ -330,8 +330,8 @@ public void convert_16to8_bit (float value)
 {
 value *= 65535;
 ushort u = (ushort) value;
-byte_hi = (int)(u >> 8);
-byte_lo = (int)(u - (byte_hi << 8));
+byte_hi = u >> 8;
+byte_lo = u - (byte_hi << 8);
 }
 
 
@@ -368,7 +368,7 @@ Mesh mesh1 = ((MeshFilter)meshFilter1.GetComponent (typeof(MeshFilter))).sharedM
 if (mesh1) {
 Vector3[] meshvertices = mesh1.vertices;
 int[] meshtriangles = mesh1.triangles;
-Transform meshtransform = ((Component)meshFilter1).gameObject.transform;
+Transform meshtransform = meshFilter1.gameObject.transform;
 Vector3[] meshnormals = mesh1.normals;
 for (int i2 = 0; i2 < meshtriangles.Length / 3; i2++) {
 int i6 = meshtriangles[(i2 * 3) + 0];
@@ -447,8 +447,8 @@ return 1;
 
 public void Line (Texture2D tex, int x0, int y0, int x1, int y1, Color col)
 {
-int dy = (int)(y1 - y0);
-int dx = (int)(x1 - x0);
+int dy = y1 - y0;
+int dx = x1 - x0;
 int stepx, stepy;
 
 if (dy < 0) { dy = -dy; stepy = -1; } else { stepy = 1; }
