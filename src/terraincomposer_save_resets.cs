@@ -360,7 +360,7 @@ if (meshcapture_tool_pivot) { pivot = meshcapture_tool_pivot.transform.position;
 if (meshFilterList != null) {
 
 Color[] backgroundcolor = new Color[meshcapture_tool_image_width * meshcapture_tool_image_height];
-for (int o1 = 0; o1 < backgroundcolor.Length; o1++) { backgroundcolor[o1] = meshcapture_background_color; }
+for (int i = 0; i < backgroundcolor.Length; i++) { backgroundcolor[i] = meshcapture_background_color; }
 meshcapture_tool_image.SetPixels (backgroundcolor);
 
 foreach (MeshFilter meshFilter1 in meshFilterList) {
@@ -370,14 +370,14 @@ Vector3[] meshvertices = mesh1.vertices;
 int[] meshtriangles = mesh1.triangles;
 Transform meshtransform = meshFilter1.gameObject.transform;
 Vector3[] meshnormals = mesh1.normals;
-for (int i2 = 0; i2 < meshtriangles.Length / 3; i2++) {
-int i6 = meshtriangles[(i2 * 3) + 0];
-int i7 = meshtriangles[(i2 * 3) + 1];
-int i8 = meshtriangles[(i2 * 3) + 2];
-trianglepoints[0] = meshtransform.TransformPoint (meshvertices[i6]) - pivot;
-trianglepoints[1]= meshtransform.TransformPoint (meshvertices[i7]) - pivot;
-trianglepoints[2] = meshtransform.TransformPoint (meshvertices[i8]) - pivot;
-Vector3 normal = meshnormals[i6];
+for (int triangle = 0; triangle < meshtriangles.Length / 3; triangle++) {
+int vertex0 = meshtriangles[(triangle * 3) + 0];
+int vertex1 = meshtriangles[(triangle * 3) + 1];
+int vertex2 = meshtriangles[(triangle * 3) + 2];
+trianglepoints[0] = meshtransform.TransformPoint (meshvertices[vertex0]) - pivot;
+trianglepoints[1]= meshtransform.TransformPoint (meshvertices[vertex1]) - pivot;
+trianglepoints[2] = meshtransform.TransformPoint (meshvertices[vertex2]) - pivot;
+Vector3 normal = meshnormals[vertex0];
 normal.Normalize();
 color1 = meshcapture_tool_color;
 if (meshcapture_tool_shadows) {
