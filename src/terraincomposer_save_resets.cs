@@ -6,15 +6,15 @@ public partial class terraincomposer_save : MonoBehaviour
 
 public bool loop_raw_file (int raw_file_index, bool check_double, bool relink, bool mark_linked)
 {
-int checker = 0;
+int use_count = 0;
 if (mark_linked) { for (int i = 0; i < raw_files.Count; i++) { if (raw_files[i].created == false) { raw_files[i].linked = false; } } }
 
 for (int i = 0; i < terrains.Count; i++) {
 if (terrains[i].raw_file_index > -1) {
 if (mark_linked) { raw_files[terrains[i].raw_file_index].linked = true; }
 if (check_double) {
-if (terrains[i].raw_file_index == raw_file_index) { checker++; }
-if (checker > 1) { return true; }
+if (terrains[i].raw_file_index == raw_file_index) { use_count++; }
+if (use_count > 1) { return true; }
 }
 if (relink && terrains[i].raw_file_index == raw_files.Count) {
 terrains[i].raw_file_index = raw_file_index;
@@ -28,8 +28,8 @@ for (int q = 0; q < filter[i].raw.file_index.Count; q++) {
 if (filter[i].raw.file_index[q] > -1) {
 if (mark_linked) { raw_files[filter[i].raw.file_index[q]].linked = true; }
 if (check_double) {
-if (filter[i].raw.file_index[q] == raw_file_index) { checker++; }
-if (checker > 1) { return true; }
+if (filter[i].raw.file_index[q] == raw_file_index) { use_count++; }
+if (use_count > 1) { return true; }
 }
 if (relink && filter[i].raw.file_index[q] == raw_files.Count) {
 filter[i].raw.file_index[q] = raw_file_index;
@@ -45,8 +45,8 @@ for (int q = 0; q < subfilter[i].raw.file_index.Count; q++) {
 if (subfilter[i].raw.file_index[q] > -1) {
 if (mark_linked) { raw_files[subfilter[i].raw.file_index[q]].linked = true; }
 if (check_double) {
-if (subfilter[i].raw.file_index[q] == raw_file_index) { checker++; }
-if (checker > 1) { return true; }
+if (subfilter[i].raw.file_index[q] == raw_file_index) { use_count++; }
+if (use_count > 1) { return true; }
 }
 if (relink && subfilter[i].raw.file_index[q] == raw_files.Count) {
 subfilter[i].raw.file_index[q] = raw_file_index;
