@@ -171,21 +171,21 @@ public partial class terraincomposer_save : MonoBehaviour
     public void swap_color_range(precolor_range_class precolor_range1, int color_range_number1, precolor_range_class precolor_range2, int color_range_number2)
     {
         //color
-        color_range_class swap1 = precolor_range1.color_range[color_range_number1];
-        float swap2 = precolor_range1.color_range_value.value[color_range_number1];
-        bool swap3 = precolor_range1.color_range_value.active[color_range_number1];
+        color_range_class swap = precolor_range1.color_range[color_range_number1];
+        float value = precolor_range1.color_range_value.value[color_range_number1];
+        bool active = precolor_range1.color_range_value.active[color_range_number1];
 
         precolor_range1.color_range[color_range_number1] = precolor_range2.color_range[color_range_number2];
-        precolor_range2.color_range[color_range_number2] = swap1;
+        precolor_range2.color_range[color_range_number2] = swap;
         if (precolor_range1.color_range[color_range_number1].color_color_range[0] < 1.5f)
             precolor_range1.color_range[color_range_number1].color_color_range += new Color(1, 1, 1, 1);
         if (precolor_range2.color_range[color_range_number2].color_color_range[0] < 1.5f)
             precolor_range2.color_range[color_range_number2].color_color_range += new Color(1, 1, 1, 1);
 
         precolor_range1.color_range_value.value[color_range_number1] = precolor_range2.color_range_value.value[color_range_number2];
-        precolor_range2.color_range_value.value[color_range_number2] = swap2;
+        precolor_range2.color_range_value.value[color_range_number2] = value;
         precolor_range1.color_range_value.active[color_range_number1] = precolor_range2.color_range_value.active[color_range_number2];
-        precolor_range2.color_range_value.active[color_range_number2] = swap3;
+        precolor_range2.color_range_value.active[color_range_number2] = active;
 
         precolor_range1.color_range_value.calc_value();
         precolor_range1.set_precolor_range_curve();
