@@ -844,10 +844,10 @@ public partial class terraincomposer_save : MonoBehaviour
 
     public void strip_auto_search_file(auto_search_class auto_search)
     {
-        string num = new string("0"[0], auto_search.digits);
-        string format_string = auto_search.format.Replace("%x", auto_search.start_x.ToString(num));
-        format_string = format_string.Replace("%y", auto_search.start_y.ToString(num));
-        format_string = format_string.Replace("%n", auto_search.start_n.ToString(num));
+        string digits_format = new string('0', auto_search.digits);
+        string format_string = auto_search.format.Replace("%x", auto_search.start_x.ToString(digits_format));
+        format_string = format_string.Replace("%y", auto_search.start_y.ToString(digits_format));
+        format_string = format_string.Replace("%n", auto_search.start_n.ToString(digits_format));
 
         auto_search.filename = Path.GetFileNameWithoutExtension(auto_search.path_full).Replace(format_string, "");
         auto_search.extension = Path.GetExtension(auto_search.path_full);
