@@ -92,30 +92,30 @@ i++;
 prelayer3.x=prelayer3.prearea.area.x+prelayer3.break_x_value;
 while(prelayer3.x<=prelayer3.prearea.area.xMax){
 float x=prelayer3.x;
-float xc=prelayer3.counter_y;
+float y=prelayer3.counter_y;
 if(generate_world_mode || prelayer3.index>0){
-bool insummary=true;
+bool outside_terrains=true;
 for(i=0;i<terrains.Count;i++){
-if(terrains[i].rect.Contains(new Vector2(x,xc))){
-insummary=false;
+if(terrains[i].rect.Contains(new Vector2(x,y))){
+outside_terrains=false;
 preterrain=terrains[i];
 break;
 }
 }
-if(insummary==true){
+if(outside_terrains==true){
 prelayer3.x+=prelayer3.prearea.step.x;
 continue;
 }
 }
 local_x=x-preterrain.rect.x;
-local_y=xc-preterrain.rect.y;
+local_y=y-preterrain.rect.y;
 if(prelayer3.prearea.rotation_active){
-Vector2 pointer=calc_rotation_pixel(x,xc,prelayer3.prearea.center.x,prelayer3.prearea.center.y,prelayer3.prearea.rotation.y);
+Vector2 pointer=calc_rotation_pixel(x,y,prelayer3.prearea.center.x,prelayer3.prearea.center.y,prelayer3.prearea.rotation.y);
 x=pointer.x;
-xc=pointer.y;
+y=pointer.y;
 }
 local_x_rot=x-preterrain.rect.x;
-local_y_rot=xc-preterrain.rect.y;
+local_y_rot=y-preterrain.rect.y;
 if(only_heightmap==false){
 if(settings.showTerrains){
 degree=calc_terrain_angle(preterrain,local_x_rot,local_y_rot,settings.smooth_angle)*settings.global_degree_strength+settings.global_degree_level;
@@ -125,7 +125,7 @@ normal=preterrain.terrain.terrainData.GetInterpolatedNormal(local_x_rot/preterra
 }
 }
 else{
-GetMeshHeightSlope(premesh,new Vector2(x,xc));
+GetMeshHeightSlope(premesh,new Vector2(x,y));
 if(mesh_measure.hit==false){
 prelayer3.x+=prelayer3.prearea.step.x;
 continue;
@@ -210,7 +210,7 @@ layer_y=local_y_rot;
 }
 //###########filter_2#############
 for(int k=0;k<current_layer.prefilter.filter_index.Count;k++){
-calc_filter_value(filter[current_layer.prefilter.filter_index[k]],xc,x);
+calc_filter_value(filter[current_layer.prefilter.filter_index[k]],y,x);
 }
 //###########outputs#############
 switch(current_layer.output){
@@ -235,11 +235,11 @@ tree_class current_tree=current_layer.tree_output.tree[treeindex];
 tree_placed.prototypeIndex=current_tree.prototypeindex;
 //##########ISEED##########
 if(current_layer.positionSeed){
-if(xc==0 || x==0){
-UnityEngine.Random.seed=(int)(seed-10+(xc+1)*(x+1)+10000000+v);
+if(y==0 || x==0){
+UnityEngine.Random.seed=(int)(seed-10+(y+1)*(x+1)+10000000+v);
 }
 else{
-UnityEngine.Random.seed=(int)(seed-10+xc*x+v);
+UnityEngine.Random.seed=(int)(seed-10+y*x+v);
 }
 }
 random_range2=UnityEngine.Random.value;
@@ -250,7 +250,7 @@ continue;
 //########FILTER2########
 filter_value=0;
 for(int j1=0;j1<current_tree.prefilter.filter_index.Count;j1++){
-calc_filter_value(filter[current_tree.prefilter.filter_index[j1]],xc,x);
+calc_filter_value(filter[current_tree.prefilter.filter_index[j1]],y,x);
 }
 //########HEIGHT########
 float height_range=current_tree.height_end-current_tree.height_start;
@@ -396,11 +396,11 @@ continue;
 }
 //##########ISEED##########
 if(current_layer.positionSeed){
-if(xc==0 || x==0){
-UnityEngine.Random.seed=(int)(seed-10+(xc+1)*(x+1)+10000000+v);
+if(y==0 || x==0){
+UnityEngine.Random.seed=(int)(seed-10+(y+1)*(x+1)+10000000+v);
 }
 else{
-UnityEngine.Random.seed=(int)(seed-10+xc*x+v);
+UnityEngine.Random.seed=(int)(seed-10+y*x+v);
 }
 }
 random_range2=UnityEngine.Random.Range(0.0f,1.0f);
@@ -410,7 +410,7 @@ continue;
 }
 bool place_object=true;
 Quaternion rot=Quaternion.identity;
-position=new Vector3(x,0,xc);
+position=new Vector3(x,0,y);
 //########object POSITION########
 Vector3 object_position=current_object.position_start;
 Vector3 object_position_end=current_object.position_end;
@@ -488,7 +488,7 @@ height_interpolated=preterrain.terrain.terrainData.GetInterpolatedHeight((local_
 position.y=height_interpolated+preterrain.terrain.transform.position.y+objectPosition.y;
 }
 else{
-GetMeshHeightSlope(premesh,new Vector2(x+objectPosition.x,xc+objectPosition.z));
+GetMeshHeightSlope(premesh,new Vector2(x+objectPosition.x,y+objectPosition.z));
 if(mesh_measure.hit==false){
 continue;
 }
@@ -592,21 +592,20 @@ if(current_layer.nonOverlap==true){
 overlap=true;
 }
 //########place_object########
-GameObject gameObject222=null;
+GameObject object_instance=null;
 if(!current_object.objectStream){
-gameObject222=null;
-gameObject222=(GameObject)Instantiate(current_object.object1,position,Quaternion.identity);
-pointsRange.Add(new object_point_class(new Vector2(position.x, position.z), gameObject222));
+object_instance=(GameObject)Instantiate(current_object.object1,position,Quaternion.identity);
+pointsRange.Add(new object_point_class(new Vector2(position.x, position.z), object_instance));
 if(current_object.lookAtObject!=null){
-gameObject222.transform.LookAt(current_object.lookAtObject);
-gameObject222.transform.eulerAngles=new Vector3(rot.eulerAngles.x,gameObject222.transform.eulerAngles.y+rot.eulerAngles.y,rot.eulerAngles.z);
+object_instance.transform.LookAt(current_object.lookAtObject);
+object_instance.transform.eulerAngles=new Vector3(rot.eulerAngles.x,object_instance.transform.eulerAngles.y+rot.eulerAngles.y,rot.eulerAngles.z);
 }
 else{
-gameObject222.transform.rotation=rot;
+object_instance.transform.rotation=rot;
 }
-gameObject222.transform.localScale=scale;
-gameObject222.SetActive(false);
-placedObjects.Add(gameObject222);
+object_instance.transform.localScale=scale;
+object_instance.SetActive(false);
+placedObjects.Add(object_instance);
 int material_index=0;
 if(current_object.object_material.active){
 material_index=0;
@@ -635,18 +634,18 @@ else{
 current_object.object_material.combine_parent[material_index].name=current_object.combine_parent_name+parent_name_mat;
 }
 }
-gameObject222.transform.parent=current_object.object_material.combine_parent[material_index].transform;
+object_instance.transform.parent=current_object.object_material.combine_parent[material_index].transform;
 }
 else{
 if(settings.parentObjectsTerrain==true){
-gameObject222.transform.parent=preterrain.objectParent.transform;
+object_instance.transform.parent=preterrain.objectParent.transform;
 }
 else{
-gameObject222.transform.parent=current_object.parent;
+object_instance.transform.parent=current_object.parent;
 }
 }
 current_object.object_material.combine_count[material_index]=current_object.object_material.combine_count[material_index]+1;
-gameObject222.name=current_object.object1.name+"_"+current_object.placed;
+object_instance.name=current_object.object1.name+"_"+current_object.placed;
 }
 if(distancecheck==true){
 current_layer.object_output.objects_placed.Add(position);
@@ -660,7 +659,7 @@ current_layer.object_output.placed=current_layer.object_output.placed+1;
 row_object_count=row_object_count+1;
 current_object.placed_reference.placed=current_object.placed;
 current_layer.object_output.placed_reference.placed=current_layer.object_output.placed;
-current_object.object2=gameObject222;
+current_object.object2=object_instance;
 if(current_object.prelayer_created==true&&prelayers[current_object.prelayer_index].prearea.active==true){
 set_object_child(current_object,rot.eulerAngles);
 prelayer3.x+=prelayer3.prearea.step.x;
@@ -746,7 +745,6 @@ int j5=0;
 if(splat_output==true){
 float sumsplat=0;
 int splatcount=preterrain.splat_layer.Length/4;
-sumsplat=0;
 for(int i5=0;i5<preterrain.splat_layer.Length;i5++){
 sumsplat+=preterrain.splat_layer[i5];
 }

@@ -6,15 +6,15 @@ public partial class terraincomposer_save : MonoBehaviour
 
 public bool loop_raw_file (int raw_file_index, bool check_double, bool relink, bool mark_linked)
 {
-int checker = 0;
+int use_count = 0;
 if (mark_linked) { for (int i = 0; i < raw_files.Count; i++) { if (raw_files[i].created == false) { raw_files[i].linked = false; } } }
 
 for (int i = 0; i < terrains.Count; i++) {
 if (terrains[i].raw_file_index > -1) {
 if (mark_linked) { raw_files[terrains[i].raw_file_index].linked = true; }
 if (check_double) {
-if (terrains[i].raw_file_index == raw_file_index) { checker++; }
-if (checker > 1) { return true; }
+if (terrains[i].raw_file_index == raw_file_index) { use_count++; }
+if (use_count > 1) { return true; }
 }
 if (relink && terrains[i].raw_file_index == raw_files.Count) {
 terrains[i].raw_file_index = raw_file_index;
@@ -28,8 +28,8 @@ for (int q = 0; q < filter[i].raw.file_index.Count; q++) {
 if (filter[i].raw.file_index[q] > -1) {
 if (mark_linked) { raw_files[filter[i].raw.file_index[q]].linked = true; }
 if (check_double) {
-if (filter[i].raw.file_index[q] == raw_file_index) { checker++; }
-if (checker > 1) { return true; }
+if (filter[i].raw.file_index[q] == raw_file_index) { use_count++; }
+if (use_count > 1) { return true; }
 }
 if (relink && filter[i].raw.file_index[q] == raw_files.Count) {
 filter[i].raw.file_index[q] = raw_file_index;
@@ -45,8 +45,8 @@ for (int q = 0; q < subfilter[i].raw.file_index.Count; q++) {
 if (subfilter[i].raw.file_index[q] > -1) {
 if (mark_linked) { raw_files[subfilter[i].raw.file_index[q]].linked = true; }
 if (check_double) {
-if (subfilter[i].raw.file_index[q] == raw_file_index) { checker++; }
-if (checker > 1) { return true; }
+if (subfilter[i].raw.file_index[q] == raw_file_index) { use_count++; }
+if (use_count > 1) { return true; }
 }
 if (relink && subfilter[i].raw.file_index[q] == raw_files.Count) {
 subfilter[i].raw.file_index[q] = raw_file_index;
@@ -330,8 +330,8 @@ public void convert_16to8_bit (float value)
 {
 value *= 65535;
 ushort u = (ushort) value;
-byte_hi = (int)(u >> 8);
-byte_lo = (int)(u - (byte_hi << 8));
+byte_hi = u >> 8;
+byte_lo = u - (byte_hi << 8);
 }
 
 
@@ -360,7 +360,7 @@ if (meshcapture_tool_pivot) { pivot = meshcapture_tool_pivot.transform.position;
 if (meshFilterList != null) {
 
 Color[] backgroundcolor = new Color[meshcapture_tool_image_width * meshcapture_tool_image_height];
-for (int o1 = 0; o1 < backgroundcolor.Length; o1++) { backgroundcolor[o1] = meshcapture_background_color; }
+for (int i = 0; i < backgroundcolor.Length; i++) { backgroundcolor[i] = meshcapture_background_color; }
 meshcapture_tool_image.SetPixels (backgroundcolor);
 
 foreach (MeshFilter meshFilter1 in meshFilterList) {
@@ -368,16 +368,16 @@ Mesh mesh1 = ((MeshFilter)meshFilter1.GetComponent (typeof(MeshFilter))).sharedM
 if (mesh1) {
 Vector3[] meshvertices = mesh1.vertices;
 int[] meshtriangles = mesh1.triangles;
-Transform meshtransform = ((Component)meshFilter1).gameObject.transform;
+Transform meshtransform = meshFilter1.gameObject.transform;
 Vector3[] meshnormals = mesh1.normals;
-for (int i2 = 0; i2 < meshtriangles.Length / 3; i2++) {
-int i6 = meshtriangles[(i2 * 3) + 0];
-int i7 = meshtriangles[(i2 * 3) + 1];
-int i8 = meshtriangles[(i2 * 3) + 2];
-trianglepoints[0] = meshtransform.TransformPoint (meshvertices[i6]) - pivot;
-trianglepoints[1]= meshtransform.TransformPoint (meshvertices[i7]) - pivot;
-trianglepoints[2] = meshtransform.TransformPoint (meshvertices[i8]) - pivot;
-Vector3 normal = meshnormals[i6];
+for (int triangle = 0; triangle < meshtriangles.Length / 3; triangle++) {
+int vertex0 = meshtriangles[(triangle * 3) + 0];
+int vertex1 = meshtriangles[(triangle * 3) + 1];
+int vertex2 = meshtriangles[(triangle * 3) + 2];
+trianglepoints[0] = meshtransform.TransformPoint (meshvertices[vertex0]) - pivot;
+trianglepoints[1]= meshtransform.TransformPoint (meshvertices[vertex1]) - pivot;
+trianglepoints[2] = meshtransform.TransformPoint (meshvertices[vertex2]) - pivot;
+Vector3 normal = meshnormals[vertex0];
 normal.Normalize();
 color1 = meshcapture_tool_color;
 if (meshcapture_tool_shadows) {
@@ -447,8 +447,8 @@ return 1;
 
 public void Line (Texture2D tex, int x0, int y0, int x1, int y1, Color col)
 {
-int dy = (int)(y1 - y0);
-int dx = (int)(x1 - x0);
+int dy = y1 - y0;
+int dx = x1 - x0;
 int stepx, stepy;
 
 if (dy < 0) { dy = -dy; stepy = -1; } else { stepy = 1; }
