@@ -25,18 +25,13 @@ public partial class terraincomposer_save : MonoBehaviour {
 	public bool check_object_distance(List<distance_class> object_placed_list) {
 
 		float distance = 0;
-		float height_check = 0;
-
-		int check = 0;
 		
 		for (int i = object_placed_list.Count-1; i >= 0; i--) {
 			
 			distance = Vector3.Distance(object_info.position, object_placed_list[i].position);
-			height_check = object_placed_list[i].position.z - object_info.position.z;
 				
 			if (distance < object_info.min_distance.x && distance < object_placed_list[i].min_distance.x) {
-				check = 0;
-				return(check == 1);
+				return false;
 			}
 		}
 
@@ -50,8 +45,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 		object_placed_list[object_placed_list.Count-1].distance_mode = object_info.distance_mode;
 		object_placed_list[object_placed_list.Count-1].rotation_group = object_info.rotation_group;
 		
-		check = 1;
-		return(check == 1);
+		return true;
 	}
 	
 	//Relink Subfilter Function
@@ -98,7 +92,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 				for (int i = 0; i < prelayers[a].layer[e].prefilter.filter_index.Count; ++i) {
 					if (prelayers[a].layer[e].prefilter.filter_index[i] == filter_index) {
 						filter[filter_index].linked = true;
-						return(1 == 1);
+						return true;
 					}
 				}
 				
@@ -106,14 +100,14 @@ public partial class terraincomposer_save : MonoBehaviour {
 					for (int o = 0; o < prelayers[a].layer[e].tree_output.tree[i].prefilter.filter_index.Count; ++o) {
 						if (prelayers[a].layer[e].tree_output.tree[i].prefilter.filter_index[o] == filter_index) {
 							filter[filter_index].linked = true;
-							return(1 == 1);
+							return true;
 						}
 					}
 				}
 
 			}
 		}
-		return(1 == 0);
+		return false;
 	}
 
 	//Search for subfilters
@@ -123,12 +117,12 @@ public partial class terraincomposer_save : MonoBehaviour {
 			for (int e = 0; e < filter[a].presubfilter.subfilter_index.Count; ++e) {
 				if (filter[a].presubfilter.subfilter_index[e] == subfilter_index) {
 					subfilter[subfilter_index].linked = true;
-					return(1 == 1);
+					return true;
 				}
 			}
 		}
 		
-		return(1 == 0);
+		return false;
 	}
 
 	
