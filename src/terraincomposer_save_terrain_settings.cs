@@ -665,24 +665,24 @@ public partial class terraincomposer_save : MonoBehaviour
 	{
 		if(preterrain1.terrain)
 		{
-			bool settings_command = false;
+			bool size_command = false;
 			bool all_command = false;
-			bool detail_command = false;
+			bool resolution_command = false;
 			
 			if(command.IndexOf("(siz)") != -1)
 			{
-				settings_command = true;
+				size_command = true;
 			}
 			if(command.IndexOf("(res)") != -1)
 			{
-				detail_command = true;
+				resolution_command = true;
 			}
 			if(command.IndexOf("(all)") != -1)
 			{
 				all_command = true;
 			}	
 			
-			if(detail_command || all_command)
+			if(resolution_command || all_command)
 			{
 				if(preterrain1.terrain.terrainData.heightmapResolution != preterrain1.heightmap_resolution)
 				{
@@ -700,7 +700,7 @@ public partial class terraincomposer_save : MonoBehaviour
 				
 				preterrain1.terrain.terrainData.SetDetailResolution((int)preterrain1.detail_resolution, (int)preterrain1.detail_resolution_per_patch);
 			}
-			if(settings_command || all_command)
+			if(size_command || all_command)
 			{
 				Vector3 old_size = preterrain1.terrain.terrainData.size;
 				if(preterrain1.terrain.terrainData.size != preterrain1.size)
@@ -752,25 +752,25 @@ public partial class terraincomposer_save : MonoBehaviour
 	
 	public void set_all_terrain_settings(terrain_class preterrain1, string command)
 	{
-		bool settings_command = false;
-		bool detail_command = false;
+		bool size_command = false;
+		bool resolution_command = false;
 		
 		if(command.IndexOf("(siz)") != -1)
 		{
-			settings_command = true;
+			size_command = true;
 		}
 		if(command.IndexOf("(res)") != -1)
 		{
-			detail_command = true;
+			resolution_command = true;
 		}
 		
 		for(int e = 0; e < terrains.Count; e++)
 		{
-			if(settings_command)
+			if(size_command)
 			{
 				terrains[e].size = preterrain1.size;
 			}
-			if(detail_command)
+			if(resolution_command)
 			{
 				terrains[e].heightmap_resolution = preterrain1.heightmap_resolution;
 				terrains[e].splatmap_resolution = preterrain1.splatmap_resolution;
