@@ -333,24 +333,24 @@ public partial class terraincomposer_save : MonoBehaviour {
 			prelayer.counter_y = -1e+11f;
 			generate = false;
 		}else {
-			float a = 0f;
-			float b = 0f;
-			float aB = 0f;
-			float bB = 0f;
+			float height_lt = 0f;
+			float height_rt = 0f;
+			float height_lb = 0f;
+			float height_rb = 0f;
 
 			if (raw_files [raw.file_index [raw.raw_number]].mode == raw_mode_enum.Mac) {
-				a = (raw_files [raw.file_index [raw.raw_number]].bytes [lt] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [lt + 1]) / 65535f;
-				b = (raw_files [raw.file_index [raw.raw_number]].bytes [rt] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [rt + 1]) / 65535f;
-				aB = (raw_files [raw.file_index [raw.raw_number]].bytes [lb] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [lb + 1]) / 65535f;
-				bB = (raw_files [raw.file_index [raw.raw_number]].bytes [rb] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [rb + 1]) / 65535f;
+				height_lt = (raw_files [raw.file_index [raw.raw_number]].bytes [lt] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [lt + 1]) / 65535f;
+				height_rt = (raw_files [raw.file_index [raw.raw_number]].bytes [rt] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [rt + 1]) / 65535f;
+				height_lb = (raw_files [raw.file_index [raw.raw_number]].bytes [lb] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [lb + 1]) / 65535f;
+				height_rb = (raw_files [raw.file_index [raw.raw_number]].bytes [rb] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [rb + 1]) / 65535f;
 			}else if (raw_files [raw.file_index [raw.raw_number]].mode == raw_mode_enum.Windows) {
-				a = (raw_files [raw.file_index [raw.raw_number]].bytes [lt] + raw_files [raw.file_index [raw.raw_number]].bytes [lt + 1] * 256) / 65535f;
-				b = (raw_files [raw.file_index [raw.raw_number]].bytes [rt] + raw_files [raw.file_index [raw.raw_number]].bytes [rt + 1] * 256) / 65535f;
-				aB = (raw_files [raw.file_index [raw.raw_number]].bytes [lb] + raw_files [raw.file_index [raw.raw_number]].bytes [lb + 1] * 256) / 65535f;
-				bB = (raw_files [raw.file_index [raw.raw_number]].bytes [rb] + raw_files [raw.file_index [raw.raw_number]].bytes [rb + 1] * 256) / 65535f;
+				height_lt = (raw_files [raw.file_index [raw.raw_number]].bytes [lt] + raw_files [raw.file_index [raw.raw_number]].bytes [lt + 1] * 256) / 65535f;
+				height_rt = (raw_files [raw.file_index [raw.raw_number]].bytes [rt] + raw_files [raw.file_index [raw.raw_number]].bytes [rt + 1] * 256) / 65535f;
+				height_lb = (raw_files [raw.file_index [raw.raw_number]].bytes [lb] + raw_files [raw.file_index [raw.raw_number]].bytes [lb + 1] * 256) / 65535f;
+				height_rb = (raw_files [raw.file_index [raw.raw_number]].bytes [rb] + raw_files [raw.file_index [raw.raw_number]].bytes [rb + 1] * 256) / 65535f;
 			}
-			float top = a + (b - a) * fracX;
-			float bottom = aB + (bB - aB) * fracX;
+			float top = height_lt + (height_rt - height_lt) * fracX;
+			float bottom = height_lb + (height_rb - height_lb) * fracX;
 			raw.output_pos = top + (bottom - top) * fracY;
 		}	
 	}
@@ -358,7 +358,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 	public void generate_filter(filter_class filter){
 		Rect area = terrains[0].prearea.area;
 		Vector2 filter_step = new Vector2(area.width/128,area.height/128);
-		Color a = new Color(1,1,1,1);
+		Color pixel = new Color(1,1,1,1);
 
 		layer_class layer = new layer_class();
 		current_layer = layer;
@@ -368,10 +368,10 @@ public partial class terraincomposer_save : MonoBehaviour {
 			for(float e = area.xMin; e<area.xMax; e+=filter_step.x){
 				filter_value = 0f;
 				calc_filter_value(filter, i, e);
-				a[0] = filter_value;
-				a[1] = filter_value;
-				a[2] = filter_value;
-				filter.preview_texture.SetPixel((int)((e - area.xMin) / filter_step.x), (int)((i - area.yMin) / filter_step.y), a);
+				pixel[0] = filter_value;
+				pixel[1] = filter_value;
+				pixel[2] = filter_value;
+				filter.preview_texture.SetPixel((int)((e - area.xMin) / filter_step.x), (int)((i - area.yMin) / filter_step.y), pixel);
 			}
 		}
 		filter.preview_texture.Apply();
