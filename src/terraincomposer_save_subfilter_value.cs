@@ -470,7 +470,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 
 	public Color calc_image_value(image_class preimage, float local_x, float local_y){
 		Color alpha = get_image_pixel (preimage, local_x, local_y);	
-		float layer = 0f;
+		float output_value = 0f;
 		int s = 0;
 		int c = 0;
 
@@ -485,34 +485,34 @@ public partial class terraincomposer_save : MonoBehaviour {
 					Color color_end = preimage.precolor_range.color_range [count_color_range].color_end;
 
 					if (preimage.select_mode == select_mode_enum.free) {
-						layer = preimage.precolor_range.color_range [count_color_range].output;
+						output_value = preimage.precolor_range.color_range [count_color_range].output;
 					} else {
 						switch (current_layer.output) {
 						case layer_output_enum.color:					
-							layer = current_layer.color_output.precolor_range [0].color_range_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
+							output_value = current_layer.color_output.precolor_range [0].color_range_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
 							break;
 						case layer_output_enum.splat:						
 							if (current_layer.splat_output.splat.Count > 0) {
-								layer = current_layer.splat_output.splat_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
+								output_value = current_layer.splat_output.splat_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
 							}
 							break;
 						case layer_output_enum.tree:						
-							layer = current_layer.tree_output.tree_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
+							output_value = current_layer.tree_output.tree_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
 							break;
 						case layer_output_enum.grass:						
-							layer = current_layer.grass_output.grass_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
+							output_value = current_layer.grass_output.grass_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
 							break;
 						case layer_output_enum.@object:						
-							layer = current_layer.object_output.object_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
+							output_value = current_layer.object_output.object_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
 							break;
 						}
 					}
 					if (preimage.precolor_range.color_range [count_color_range].one_color) {
 						if (preimage.precolor_range.color_range [count_color_range].color_start == alpha && !preimage.precolor_range.color_range [count_color_range].invert) {
-							preimage.output_pos = layer;
+							preimage.output_pos = output_value;
 							preimage.output = true;
 						} else if (preimage.precolor_range.color_range [count_color_range].color_start != alpha && preimage.precolor_range.color_range [count_color_range].invert) {
-							preimage.output_pos = layer;	
+							preimage.output_pos = output_value;	
 							preimage.output = true;
 						}
 					} else if (color_in_range (alpha, color_start, color_end)) {
@@ -520,7 +520,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 							if (preimage.select_mode == select_mode_enum.free) {
 								preimage.output_pos = preimage.precolor_range.color_range [count_color_range].curve.Evaluate (calc_color_pos (alpha, color_start, color_end));
 							} else {
-								preimage.output_pos = layer;
+								preimage.output_pos = output_value;
 								preimage.output_alpha = calc_color_pos (alpha, color_start, color_end);
 								filter_strength = calc_color_pos (alpha, color_start, color_end);
 							}
@@ -531,7 +531,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 							preimage.output_pos = 1 - preimage.precolor_range.color_range [count_color_range].curve.Evaluate (calc_color_pos (alpha, color_start, color_end));
 							preimage.output = true;
 						} else {
-							preimage.output_pos = layer;
+							preimage.output_pos = output_value;
 							preimage.output_alpha = calc_color_pos (alpha, color_start, color_end);
 						}
 					}
@@ -579,8 +579,8 @@ public partial class terraincomposer_save : MonoBehaviour {
 								c = preimage.precolor_range.color_range[count_color_range].select_output;
 							}
 							if(!current_layer.splat_output.splat_custom[c].custom){
-								layer = current_layer.splat_output.splat[c];
-								preterrain.splat_calc[(int)layer] = preterrain.splat_calc[(int)layer] + 1f / (average.Length * 1f);
+								output_value = current_layer.splat_output.splat[c];
+								preterrain.splat_calc[(int)output_value] = preterrain.splat_calc[(int)output_value] + 1f / (average.Length * 1f);
 							}else{
 								for(int x = 0; x<preterrain.splat_calc.Length; x++){
                                     preterrain.splat_calc[x] = preterrain.splat_calc[x] + 1f / (average.Length * 1f) * (current_layer.splat_output.splat_custom[c].value[x] / current_layer.splat_output.splat_custom[c].totalValue);
