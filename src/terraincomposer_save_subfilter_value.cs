@@ -4,10 +4,10 @@ public partial class terraincomposer_save : MonoBehaviour {
 
 	public void calc_subfilter_value (filter_class filter, subfilter_class subfilter, float counter_y, float x){
 
-		float p = 0f;
-		float r = Random.Range (0f, 1f);
+		float input = 0f;
+		float random_value = Random.Range (0f, 1f);
 
-		float perlinY = 0f;
+		float curve_value = 0f;
 		float perlin = 0f;
 
 
@@ -17,31 +17,31 @@ public partial class terraincomposer_save : MonoBehaviour {
 
 			case condition_type_enum.RandomRange :
 				if (random_range >= subfilter.range_start && random_range <= subfilter.range_end) {
-					p = r;
+					input = random_value;
 					subfilter.range_count++;
 				}	
 				break;
 
 			case condition_type_enum.Random :
-				p = r;
+				input = random_value;
 				break;
 
 			case condition_type_enum.Height :
-				p = height;
+				input = height;
 				break;
 
 			case condition_type_enum.Steepness :
-				p = degree / 90f;
+				input = degree / 90f;
 				break;
 
 			case condition_type_enum.Always :
-				p = subfilter.curve_position;
+				input = subfilter.curve_position;
 				break;
 
 			case condition_type_enum.Image :
 				color = calc_image_value(subfilter.preimage, layer_x, layer_y);
 				if(subfilter.preimage.output){
-					p = subfilter.preimage.output_pos;
+					input = subfilter.preimage.output_pos;
 					if(current_layer.output == layer_output_enum.tree && subfilter.from_tree){
 						tree_color[0] = color[0] * subfilter.strength;
 						tree_color[1] = color[1] * subfilter.strength;
@@ -61,7 +61,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 
 			case condition_type_enum.RawHeightmap:
 				calc_raw_value(subfilter.raw, layer_x, layer_y);
-				p = subfilter.raw.output_pos;
+				input = subfilter.raw.output_pos;
 				break;
 
 			case condition_type_enum.MaxCount:
@@ -76,19 +76,19 @@ public partial class terraincomposer_save : MonoBehaviour {
 
 			case condition_type_enum.Splatmap :
 				if (splat_output) {
-					p = preterrain.splat_layer [subfilter.splat_index];
-					if (p < subfilter.curve_position) {
-						p = 0f;
+					input = preterrain.splat_layer [subfilter.splat_index];
+					if (input < subfilter.curve_position) {
+						input = 0f;
 					}
 				} else {
 					if (subfilter.splatmap < preterrain.splat_alpha.Length) {
 						color = preterrain.splat_alpha [subfilter.splatmap].GetPixel (map_x, map_y);
-						p = color [subfilter.splat_index - (subfilter.splatmap * 4)];
-						if (p < subfilter.curve_position) {
-							p = 0f;
+						input = color [subfilter.splat_index - (subfilter.splatmap * 4)];
+						if (input < subfilter.curve_position) {
+							input = 0f;
 						}
 					} else {
-						p = 1f;
+						input = 1f;
 					}
 				}
 				break;
@@ -99,12 +99,12 @@ public partial class terraincomposer_save : MonoBehaviour {
 						if (Physics.SphereCast (new Vector3 (x + prelayer.prearea.step.x / 2f, height * preterrain.size.y + subfilter.cast_height, prelayer.counter_y), prelayer.prearea.step.x / 2f * subfilter.ray_radius, subfilter.ray_direction, out hit, subfilter.ray_length, subfilter.layerMask)) {
 							layerHit = (int)Mathf.Pow (2f, hit.transform.gameObject.layer);
 							if ((layerHit & subfilter.layerMask) != 0) {
-								p = 0f;
+								input = 0f;
 							} else {
-								p = 1f;
+								input = 1f;
 							}
 						}else{
-							p = 1f;
+							input = 1f;
 						}
 						break;
 						
@@ -112,12 +112,12 @@ public partial class terraincomposer_save : MonoBehaviour {
 						if (Physics.Raycast (new Vector3 (x + prelayer.prearea.step.x / 2f, subfilter.cast_height, prelayer.counter_y), subfilter.ray_direction, out hit, subfilter.ray_length, subfilter.layerMask)) {
 							layerHit = (int)Mathf.Pow (2f, hit.transform.gameObject.layer);
 							if ((layerHit & subfilter.layerMask) != 0) {
-								p = hit.point.y / preterrain.terrain.terrainData.size.y;
+								input = hit.point.y / preterrain.terrain.terrainData.size.y;
 							} else {
-								p = 0f;
+								input = 0f;
 							}
 						} else {
-							p = 0f;
+							input = 0f;
 						}	
 						break;	
 				}
@@ -126,14 +126,14 @@ public partial class terraincomposer_save : MonoBehaviour {
 		for(b = 0; b < subfilter.precurve_list.Count; b++){
 			switch(subfilter.precurve_list[b].type){				
 			case curve_type_enum.Normal :
-				p = subfilter.precurve_list[b].curve.Evaluate(p);
+				input = subfilter.precurve_list[b].curve.Evaluate(input);
 				break;
 			case curve_type_enum.Random :
-				perlinY = subfilter.precurve_list[b].curve.Evaluate(p);
+				curve_value = subfilter.precurve_list[b].curve.Evaluate(input);
                 if (!subfilter.precurve_list[b].abs) {
-                    p += Random.Range(-perlinY, perlinY);
+                    input += Random.Range(-curve_value, curve_value);
                 }else{
-					p += Random.Range(0f, perlinY);
+					input += Random.Range(0f, curve_value);
 				}
 				break;
 			case curve_type_enum.Perlin :
@@ -143,12 +143,12 @@ public partial class terraincomposer_save : MonoBehaviour {
 				} else {
 					coord = new Vector2 (x, counter_y);
 				}
-				perlinY = subfilter.precurve_list[b].curve.Evaluate (p);
-				perlin = perlin_noise (coord.x, coord.y, subfilter.precurve_list[b].offset.x, subfilter.precurve_list[b].offset.y, subfilter.precurve_list[b].frequency, subfilter.precurve_list[b].detail, subfilter.precurve_list[b].detail_strength) * perlinY * subfilter.precurve_list[b].strength;
+				curve_value = subfilter.precurve_list[b].curve.Evaluate (input);
+				perlin = perlin_noise (coord.x, coord.y, subfilter.precurve_list[b].offset.x, subfilter.precurve_list[b].offset.y, subfilter.precurve_list[b].frequency, subfilter.precurve_list[b].detail, subfilter.precurve_list[b].detail_strength) * curve_value * subfilter.precurve_list[b].strength;
                 if (!subfilter.precurve_list[b].abs) {
-                    p += (perlin * 2f - perlinY);
+                    input += (perlin * 2f - curve_value);
                 }else{
-					p += perlin;
+					input += perlin;
 				}
 				break;
 			}
@@ -163,19 +163,19 @@ public partial class terraincomposer_save : MonoBehaviour {
 
 			if(Mathf.Abs(cur_x - filter.last_pos_x) <= prelayer.prearea.step.x){
 				if(subfilter.mode == subfilter_mode_enum.smooth){
-					output_x = Mathf.SmoothStep(filter.last_value_x[0], output_x, 1f - p) * subfilter.strength;
+					output_x = Mathf.SmoothStep(filter.last_value_x[0], output_x, 1f - input) * subfilter.strength;
 				}
 				if(subfilter.mode == subfilter_mode_enum.lerp){
-					output_x = Mathf.Lerp(filter.last_value_x[0], output_x, 1f - p) * subfilter.strength;
+					output_x = Mathf.Lerp(filter.last_value_x[0], output_x, 1f - input) * subfilter.strength;
 				}
 			}			
 			
             for (int c = 0; c < terrains.Count; c++) {
                 if (terrains[c].rect.Contains(new Vector2(Mathf.Round(x / preterrain.heightmap_conversion.x) * preterrain.heightmap_conversion.x, counter_y + preterrain.heightmap_conversion.y)) && c == preterrain.index) {
                     if (subfilter.mode == subfilter_mode_enum.smooth) {
-                        output_y = Mathf.SmoothStep(filter.last_value_y[cur_x], output_y, 1f - p) * subfilter.strength;
+                        output_y = Mathf.SmoothStep(filter.last_value_y[cur_x], output_y, 1f - input) * subfilter.strength;
                     } else if (subfilter.mode == subfilter_mode_enum.lerp) {
-						output_y = Mathf.Lerp(filter.last_value_y[cur_x], output_y, 1f - p) * subfilter.strength;
+						output_y = Mathf.Lerp(filter.last_value_y[cur_x], output_y, 1f - input) * subfilter.strength;
 					}
 				} 
 			}
@@ -183,23 +183,23 @@ public partial class terraincomposer_save : MonoBehaviour {
 		} else {
 			switch(subfilter.output){
 				case subfilter_output_enum.add :
-					subfilter_value = subfilter_value + p * subfilter.strength;
+					subfilter_value = subfilter_value + input * subfilter.strength;
 					break;
 				case subfilter_output_enum.subtract :
-					subfilter_value = subfilter_value - p * subfilter.strength;
+					subfilter_value = subfilter_value - input * subfilter.strength;
 					break;
 				case subfilter_output_enum.min :
-					if (p * subfilter.strength < subfilter_value) {
-						subfilter_value = p * subfilter.strength + subfilter_value * (1f - subfilter.strength);
+					if (input * subfilter.strength < subfilter_value) {
+						subfilter_value = input * subfilter.strength + subfilter_value * (1f - subfilter.strength);
 					}	
 					break;
 				case subfilter_output_enum.max :
-					if (p * subfilter.strength > subfilter_value) {
-						subfilter_value = p * subfilter.strength + subfilter_value * (1f - subfilter.strength);
+					if (input * subfilter.strength > subfilter_value) {
+						subfilter_value = input * subfilter.strength + subfilter_value * (1f - subfilter.strength);
 					}
 					break;
 				case subfilter_output_enum.average :
-					subfilter_value = subfilter_value + p * subfilter.strength / filter.presubfilter.subfilter_index.Count;
+					subfilter_value = subfilter_value + input * subfilter.strength / filter.presubfilter.subfilter_index.Count;
 					break;
 			}
 		}
