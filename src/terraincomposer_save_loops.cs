@@ -397,7 +397,7 @@ public partial class terraincomposer_save : MonoBehaviour
 							else current_filter1.preimage.set_image_auto_scale(terrains[0], prelayers[count_prelayer].prearea.area_old, 0);
 						}
 
-				if (unload_texture) if (current_filter1.preimage.image.Count > 0) for (int i1 = 0; i1 < current_filter1.preimage.image.Count; i1++) if ((bool)current_filter1.preimage.image[i1])
+				if (unload_texture) if (current_filter1.preimage.image.Count > 0) for (int i1 = 0; i1 < current_filter1.preimage.image.Count; i1++) if (current_filter1.preimage.image[i1])
 						{
 							Resources.UnloadAsset(current_filter1.preimage.image[i1]);
 						}
@@ -592,7 +592,7 @@ public partial class terraincomposer_save : MonoBehaviour
 
 	public void link_placed_reference()
 	{
-		if ((bool)script_base)
+		if (script_base)
 		{
 			int ct0 = 0, ct1 = 0, ct2 = 0;
 
@@ -699,12 +699,12 @@ public partial class terraincomposer_save : MonoBehaviour
 				{
 					int instanceID = root.gameObject.GetInstanceID();
 
-					Transform[] ts = (Transform[])root.GetComponentsInChildren<Transform>(true);
+					Transform[] ts = root.GetComponentsInChildren<Transform>(true);
 
 
 					if (!ReferenceEquals(ts, null))
 					{
-						IEnumerator enumerator = ((IEnumerable)ts).GetEnumerator();
+						IEnumerator enumerator = ts.GetEnumerator();
 
 						while (enumerator.MoveNext())
 						{
@@ -737,12 +737,12 @@ public partial class terraincomposer_save : MonoBehaviour
 		int ct0 = 0;
 		for (int ct = 0; ct < filter.Count; ct++)
 		{
-			for (ct0 = 0; ct0 < filter[ct].preimage.image.Count; ct0++) { if ((bool)filter[ct].preimage.image[ct0]) { Resources.UnloadAsset(filter[ct].preimage.image[ct0]); } }
+			for (ct0 = 0; ct0 < filter[ct].preimage.image.Count; ct0++) { if (filter[ct].preimage.image[ct0]) { Resources.UnloadAsset(filter[ct].preimage.image[ct0]); } }
 		}
 
 		for (int ct = 0; ct < subfilter.Count; ct++)
 		{
-			for (ct0 = 0; ct0 < subfilter[ct].preimage.image.Count; ct0++) { if ((bool)subfilter[ct].preimage.image[ct0]) { Resources.UnloadAsset(subfilter[ct].preimage.image[ct0]); } }
+			for (ct0 = 0; ct0 < subfilter[ct].preimage.image.Count; ct0++) { if (subfilter[ct].preimage.image[ct0]) { Resources.UnloadAsset(subfilter[ct].preimage.image[ct0]); } }
 		}
 
 		if (settings.showTerrains)
