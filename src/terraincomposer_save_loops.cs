@@ -355,8 +355,8 @@ public partial class terraincomposer_save : MonoBehaviour
 			if (foldout_filter)
 				if (prefilter1.filter_index[count_filter] == index)
 				{
-					int n = get_layer_description(prelayers[count_prelayer], count_layer);
-					if (n != -1) { prelayers[count_prelayer].predescription.description[n].foldout = true; }
+					int description_index = get_layer_description(prelayers[count_prelayer], count_layer);
+					if (description_index != -1) { prelayers[count_prelayer].predescription.description[description_index].foldout = true; }
 					prelayers[count_prelayer].foldout = true;
 					prelayers[count_prelayer].layer[count_layer].foldout = true;
 					if (call_from == 1) { prelayers[count_prelayer].layer[count_layer].tree_output.foldout = true; prelayers[count_prelayer].layer[count_layer].tree_output.tree[count_tree].foldout = true; }
@@ -451,8 +451,8 @@ public partial class terraincomposer_save : MonoBehaviour
 					if (foldout_subfilter)
 						if (current_filter1.presubfilter.subfilter_index[count_subfilter] == index)
 						{
-							int i = get_layer_description(prelayers[count_prelayer], count_layer);
-							if (i != -1) { prelayers[count_prelayer].predescription.description[i].foldout = true; }
+							int description_index = get_layer_description(prelayers[count_prelayer], count_layer);
+							if (description_index != -1) { prelayers[count_prelayer].predescription.description[description_index].foldout = true; }
 							prelayers[count_prelayer].foldout = true;
 							prelayers[count_prelayer].layer[count_layer].foldout = true;
 							if (call_from == 1) { prelayers[count_prelayer].layer[count_layer].tree_output.foldout = true; prelayers[count_prelayer].layer[count_layer].tree_output.tree[count_tree].foldout = true; }
