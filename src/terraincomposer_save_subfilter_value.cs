@@ -416,7 +416,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 		float flip_x = 1f;
 		float flip_y = 1f;
 
-		Color alpha =  new Color ();
+		Color pixel =  new Color ();
 
 		local_x -= prelayer.prearea.image_offset.x;
 		local_y -= prelayer.prearea.image_offset.y;
@@ -457,25 +457,25 @@ public partial class terraincomposer_save : MonoBehaviour {
 		}
 		if (preimage.clamp) {
 			if (imagePosition.x > preimage.image [preimage.image_number].width || imagePosition.x < 0 || imagePosition.y > preimage.image [preimage.image_number].height || imagePosition.y < 0) {
-				alpha = Color.black;
+				pixel = Color.black;
 			} else {
-				alpha = preimage.image [preimage.image_number].GetPixel ((int)imagePosition.x, (int)imagePosition.y);
+				pixel = preimage.image [preimage.image_number].GetPixel ((int)imagePosition.x, (int)imagePosition.y);
 			}
 		} else {
-			alpha = preimage.image [preimage.image_number].GetPixel ((int)imagePosition.x, (int)imagePosition.y);
+			pixel = preimage.image [preimage.image_number].GetPixel ((int)imagePosition.x, (int)imagePosition.y);
 		}
-		alpha *= preimage.image_color;
-		return alpha;
+		pixel *= preimage.image_color;
+		return pixel;
 	}
 
 	public Color calc_image_value(image_class preimage, float local_x, float local_y){
-		Color alpha = get_image_pixel (preimage, local_x, local_y);	
+		Color pixel = get_image_pixel (preimage, local_x, local_y);	
 		float output_value = 0f;
 		int s = 0;
 		int c = 0;
 
 		preimage.output = true;
-		preimage.output_pos = alpha[0];
+		preimage.output_pos = pixel[0];
 		if (!preimage.edge_blur || current_layer.output != layer_output_enum.splat) {
 			if (preimage.precolor_range.color_range.Count > 0) {
 				preimage.output = false;
@@ -508,31 +508,31 @@ public partial class terraincomposer_save : MonoBehaviour {
 						}
 					}
 					if (preimage.precolor_range.color_range [count_color_range].one_color) {
-						if (preimage.precolor_range.color_range [count_color_range].color_start == alpha && !preimage.precolor_range.color_range [count_color_range].invert) {
+						if (preimage.precolor_range.color_range [count_color_range].color_start == pixel && !preimage.precolor_range.color_range [count_color_range].invert) {
 							preimage.output_pos = output_value;
 							preimage.output = true;
-						} else if (preimage.precolor_range.color_range [count_color_range].color_start != alpha && preimage.precolor_range.color_range [count_color_range].invert) {
+						} else if (preimage.precolor_range.color_range [count_color_range].color_start != pixel && preimage.precolor_range.color_range [count_color_range].invert) {
 							preimage.output_pos = output_value;	
 							preimage.output = true;
 						}
-					} else if (color_in_range (alpha, color_start, color_end)) {
+					} else if (color_in_range (pixel, color_start, color_end)) {
 						if (!preimage.precolor_range.color_range [count_color_range].invert) {
 							if (preimage.select_mode == select_mode_enum.free) {
-								preimage.output_pos = preimage.precolor_range.color_range [count_color_range].curve.Evaluate (calc_color_pos (alpha, color_start, color_end));
+								preimage.output_pos = preimage.precolor_range.color_range [count_color_range].curve.Evaluate (calc_color_pos (pixel, color_start, color_end));
 							} else {
 								preimage.output_pos = output_value;
-								preimage.output_alpha = calc_color_pos (alpha, color_start, color_end);
-								filter_strength = calc_color_pos (alpha, color_start, color_end);
+								preimage.output_alpha = calc_color_pos (pixel, color_start, color_end);
+								filter_strength = calc_color_pos (pixel, color_start, color_end);
 							}
 							preimage.output = true;
 						}
 					} else if (preimage.precolor_range.color_range [count_color_range].invert) {
 						if (preimage.select_mode == select_mode_enum.free) {
-							preimage.output_pos = 1 - preimage.precolor_range.color_range [count_color_range].curve.Evaluate (calc_color_pos (alpha, color_start, color_end));
+							preimage.output_pos = 1 - preimage.precolor_range.color_range [count_color_range].curve.Evaluate (calc_color_pos (pixel, color_start, color_end));
 							preimage.output = true;
 						} else {
 							preimage.output_pos = output_value;
-							preimage.output_alpha = calc_color_pos (alpha, color_start, color_end);
+							preimage.output_alpha = calc_color_pos (pixel, color_start, color_end);
 						}
 					}
 					count_color_range++;
@@ -592,7 +592,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 				}
 			}	
 		}
-		return alpha;
+		return pixel;
 	}
 
 }
