@@ -4,10 +4,10 @@ public partial class terraincomposer_save : MonoBehaviour {
 
 	public void calc_subfilter_value (filter_class filter, subfilter_class subfilter, float counter_y, float x){
 
-		float p = 0f;
-		float r = Random.Range (0f, 1f);
+		float input = 0f;
+		float random_value = Random.Range (0f, 1f);
 
-		float perlinY = 0f;
+		float curve_value = 0f;
 		float perlin = 0f;
 
 
@@ -17,31 +17,31 @@ public partial class terraincomposer_save : MonoBehaviour {
 
 			case condition_type_enum.RandomRange :
 				if (random_range >= subfilter.range_start && random_range <= subfilter.range_end) {
-					p = r;
+					input = random_value;
 					subfilter.range_count++;
 				}	
 				break;
 
 			case condition_type_enum.Random :
-				p = r;
+				input = random_value;
 				break;
 
 			case condition_type_enum.Height :
-				p = height;
+				input = height;
 				break;
 
 			case condition_type_enum.Steepness :
-				p = degree / 90f;
+				input = degree / 90f;
 				break;
 
 			case condition_type_enum.Always :
-				p = subfilter.curve_position;
+				input = subfilter.curve_position;
 				break;
 
 			case condition_type_enum.Image :
 				color = calc_image_value(subfilter.preimage, layer_x, layer_y);
 				if(subfilter.preimage.output){
-					p = subfilter.preimage.output_pos;
+					input = subfilter.preimage.output_pos;
 					if(current_layer.output == layer_output_enum.tree && subfilter.from_tree){
 						tree_color[0] = color[0] * subfilter.strength;
 						tree_color[1] = color[1] * subfilter.strength;
@@ -61,7 +61,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 
 			case condition_type_enum.RawHeightmap:
 				calc_raw_value(subfilter.raw, layer_x, layer_y);
-				p = subfilter.raw.output_pos;
+				input = subfilter.raw.output_pos;
 				break;
 
 			case condition_type_enum.MaxCount:
@@ -76,19 +76,19 @@ public partial class terraincomposer_save : MonoBehaviour {
 
 			case condition_type_enum.Splatmap :
 				if (splat_output) {
-					p = preterrain.splat_layer [subfilter.splat_index];
-					if (p < subfilter.curve_position) {
-						p = 0f;
+					input = preterrain.splat_layer [subfilter.splat_index];
+					if (input < subfilter.curve_position) {
+						input = 0f;
 					}
 				} else {
 					if (subfilter.splatmap < preterrain.splat_alpha.Length) {
 						color = preterrain.splat_alpha [subfilter.splatmap].GetPixel (map_x, map_y);
-						p = color [subfilter.splat_index - (subfilter.splatmap * 4)];
-						if (p < subfilter.curve_position) {
-							p = 0f;
+						input = color [subfilter.splat_index - (subfilter.splatmap * 4)];
+						if (input < subfilter.curve_position) {
+							input = 0f;
 						}
 					} else {
-						p = 1f;
+						input = 1f;
 					}
 				}
 				break;
@@ -99,12 +99,12 @@ public partial class terraincomposer_save : MonoBehaviour {
 						if (Physics.SphereCast (new Vector3 (x + prelayer.prearea.step.x / 2f, height * preterrain.size.y + subfilter.cast_height, prelayer.counter_y), prelayer.prearea.step.x / 2f * subfilter.ray_radius, subfilter.ray_direction, out hit, subfilter.ray_length, subfilter.layerMask)) {
 							layerHit = (int)Mathf.Pow (2f, hit.transform.gameObject.layer);
 							if ((layerHit & subfilter.layerMask) != 0) {
-								p = 0f;
+								input = 0f;
 							} else {
-								p = 1f;
+								input = 1f;
 							}
 						}else{
-							p = 1f;
+							input = 1f;
 						}
 						break;
 						
@@ -112,12 +112,12 @@ public partial class terraincomposer_save : MonoBehaviour {
 						if (Physics.Raycast (new Vector3 (x + prelayer.prearea.step.x / 2f, subfilter.cast_height, prelayer.counter_y), subfilter.ray_direction, out hit, subfilter.ray_length, subfilter.layerMask)) {
 							layerHit = (int)Mathf.Pow (2f, hit.transform.gameObject.layer);
 							if ((layerHit & subfilter.layerMask) != 0) {
-								p = hit.point.y / preterrain.terrain.terrainData.size.y;
+								input = hit.point.y / preterrain.terrain.terrainData.size.y;
 							} else {
-								p = 0f;
+								input = 0f;
 							}
 						} else {
-							p = 0f;
+							input = 0f;
 						}	
 						break;	
 				}
@@ -126,14 +126,14 @@ public partial class terraincomposer_save : MonoBehaviour {
 		for(b = 0; b < subfilter.precurve_list.Count; b++){
 			switch(subfilter.precurve_list[b].type){				
 			case curve_type_enum.Normal :
-				p = subfilter.precurve_list[b].curve.Evaluate(p);
+				input = subfilter.precurve_list[b].curve.Evaluate(input);
 				break;
 			case curve_type_enum.Random :
-				perlinY = subfilter.precurve_list[b].curve.Evaluate(p);
+				curve_value = subfilter.precurve_list[b].curve.Evaluate(input);
                 if (!subfilter.precurve_list[b].abs) {
-                    p += Random.Range(-perlinY, perlinY);
+                    input += Random.Range(-curve_value, curve_value);
                 }else{
-					p += Random.Range(0f, perlinY);
+					input += Random.Range(0f, curve_value);
 				}
 				break;
 			case curve_type_enum.Perlin :
@@ -143,12 +143,12 @@ public partial class terraincomposer_save : MonoBehaviour {
 				} else {
 					coord = new Vector2 (x, counter_y);
 				}
-				perlinY = subfilter.precurve_list[b].curve.Evaluate (p);
-				perlin = perlin_noise (coord.x, coord.y, subfilter.precurve_list[b].offset.x, subfilter.precurve_list[b].offset.y, subfilter.precurve_list[b].frequency, subfilter.precurve_list[b].detail, subfilter.precurve_list[b].detail_strength) * perlinY * subfilter.precurve_list[b].strength;
+				curve_value = subfilter.precurve_list[b].curve.Evaluate (input);
+				perlin = perlin_noise (coord.x, coord.y, subfilter.precurve_list[b].offset.x, subfilter.precurve_list[b].offset.y, subfilter.precurve_list[b].frequency, subfilter.precurve_list[b].detail, subfilter.precurve_list[b].detail_strength) * curve_value * subfilter.precurve_list[b].strength;
                 if (!subfilter.precurve_list[b].abs) {
-                    p += (perlin * 2f - perlinY);
+                    input += (perlin * 2f - curve_value);
                 }else{
-					p += perlin;
+					input += perlin;
 				}
 				break;
 			}
@@ -163,19 +163,19 @@ public partial class terraincomposer_save : MonoBehaviour {
 
 			if(Mathf.Abs(cur_x - filter.last_pos_x) <= prelayer.prearea.step.x){
 				if(subfilter.mode == subfilter_mode_enum.smooth){
-					output_x = Mathf.SmoothStep(filter.last_value_x[0], output_x, 1f - p) * subfilter.strength;
+					output_x = Mathf.SmoothStep(filter.last_value_x[0], output_x, 1f - input) * subfilter.strength;
 				}
 				if(subfilter.mode == subfilter_mode_enum.lerp){
-					output_x = Mathf.Lerp(filter.last_value_x[0], output_x, 1f - p) * subfilter.strength;
+					output_x = Mathf.Lerp(filter.last_value_x[0], output_x, 1f - input) * subfilter.strength;
 				}
 			}			
 			
             for (int c = 0; c < terrains.Count; c++) {
                 if (terrains[c].rect.Contains(new Vector2(Mathf.Round(x / preterrain.heightmap_conversion.x) * preterrain.heightmap_conversion.x, counter_y + preterrain.heightmap_conversion.y)) && c == preterrain.index) {
                     if (subfilter.mode == subfilter_mode_enum.smooth) {
-                        output_y = Mathf.SmoothStep(filter.last_value_y[cur_x], output_y, 1f - p) * subfilter.strength;
+                        output_y = Mathf.SmoothStep(filter.last_value_y[cur_x], output_y, 1f - input) * subfilter.strength;
                     } else if (subfilter.mode == subfilter_mode_enum.lerp) {
-						output_y = Mathf.Lerp(filter.last_value_y[cur_x], output_y, 1f - p) * subfilter.strength;
+						output_y = Mathf.Lerp(filter.last_value_y[cur_x], output_y, 1f - input) * subfilter.strength;
 					}
 				} 
 			}
@@ -183,23 +183,23 @@ public partial class terraincomposer_save : MonoBehaviour {
 		} else {
 			switch(subfilter.output){
 				case subfilter_output_enum.add :
-					subfilter_value = subfilter_value + p * subfilter.strength;
+					subfilter_value = subfilter_value + input * subfilter.strength;
 					break;
 				case subfilter_output_enum.subtract :
-					subfilter_value = subfilter_value - p * subfilter.strength;
+					subfilter_value = subfilter_value - input * subfilter.strength;
 					break;
 				case subfilter_output_enum.min :
-					if (p * subfilter.strength < subfilter_value) {
-						subfilter_value = p * subfilter.strength + subfilter_value * (1f - subfilter.strength);
+					if (input * subfilter.strength < subfilter_value) {
+						subfilter_value = input * subfilter.strength + subfilter_value * (1f - subfilter.strength);
 					}	
 					break;
 				case subfilter_output_enum.max :
-					if (p * subfilter.strength > subfilter_value) {
-						subfilter_value = p * subfilter.strength + subfilter_value * (1f - subfilter.strength);
+					if (input * subfilter.strength > subfilter_value) {
+						subfilter_value = input * subfilter.strength + subfilter_value * (1f - subfilter.strength);
 					}
 					break;
 				case subfilter_output_enum.average :
-					subfilter_value = subfilter_value + p * subfilter.strength / filter.presubfilter.subfilter_index.Count;
+					subfilter_value = subfilter_value + input * subfilter.strength / filter.presubfilter.subfilter_index.Count;
 					break;
 			}
 		}
@@ -333,24 +333,24 @@ public partial class terraincomposer_save : MonoBehaviour {
 			prelayer.counter_y = -1e+11f;
 			generate = false;
 		}else {
-			float a = 0f;
-			float b = 0f;
-			float aB = 0f;
-			float bB = 0f;
+			float height_lt = 0f;
+			float height_rt = 0f;
+			float height_lb = 0f;
+			float height_rb = 0f;
 
 			if (raw_files [raw.file_index [raw.raw_number]].mode == raw_mode_enum.Mac) {
-				a = (raw_files [raw.file_index [raw.raw_number]].bytes [lt] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [lt + 1]) / 65535f;
-				b = (raw_files [raw.file_index [raw.raw_number]].bytes [rt] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [rt + 1]) / 65535f;
-				aB = (raw_files [raw.file_index [raw.raw_number]].bytes [lb] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [lb + 1]) / 65535f;
-				bB = (raw_files [raw.file_index [raw.raw_number]].bytes [rb] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [rb + 1]) / 65535f;
+				height_lt = (raw_files [raw.file_index [raw.raw_number]].bytes [lt] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [lt + 1]) / 65535f;
+				height_rt = (raw_files [raw.file_index [raw.raw_number]].bytes [rt] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [rt + 1]) / 65535f;
+				height_lb = (raw_files [raw.file_index [raw.raw_number]].bytes [lb] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [lb + 1]) / 65535f;
+				height_rb = (raw_files [raw.file_index [raw.raw_number]].bytes [rb] * 256 + raw_files [raw.file_index [raw.raw_number]].bytes [rb + 1]) / 65535f;
 			}else if (raw_files [raw.file_index [raw.raw_number]].mode == raw_mode_enum.Windows) {
-				a = (raw_files [raw.file_index [raw.raw_number]].bytes [lt] + raw_files [raw.file_index [raw.raw_number]].bytes [lt + 1] * 256) / 65535f;
-				b = (raw_files [raw.file_index [raw.raw_number]].bytes [rt] + raw_files [raw.file_index [raw.raw_number]].bytes [rt + 1] * 256) / 65535f;
-				aB = (raw_files [raw.file_index [raw.raw_number]].bytes [lb] + raw_files [raw.file_index [raw.raw_number]].bytes [lb + 1] * 256) / 65535f;
-				bB = (raw_files [raw.file_index [raw.raw_number]].bytes [rb] + raw_files [raw.file_index [raw.raw_number]].bytes [rb + 1] * 256) / 65535f;
+				height_lt = (raw_files [raw.file_index [raw.raw_number]].bytes [lt] + raw_files [raw.file_index [raw.raw_number]].bytes [lt + 1] * 256) / 65535f;
+				height_rt = (raw_files [raw.file_index [raw.raw_number]].bytes [rt] + raw_files [raw.file_index [raw.raw_number]].bytes [rt + 1] * 256) / 65535f;
+				height_lb = (raw_files [raw.file_index [raw.raw_number]].bytes [lb] + raw_files [raw.file_index [raw.raw_number]].bytes [lb + 1] * 256) / 65535f;
+				height_rb = (raw_files [raw.file_index [raw.raw_number]].bytes [rb] + raw_files [raw.file_index [raw.raw_number]].bytes [rb + 1] * 256) / 65535f;
 			}
-			float top = a + (b - a) * fracX;
-			float bottom = aB + (bB - aB) * fracX;
+			float top = height_lt + (height_rt - height_lt) * fracX;
+			float bottom = height_lb + (height_rb - height_lb) * fracX;
 			raw.output_pos = top + (bottom - top) * fracY;
 		}	
 	}
@@ -358,7 +358,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 	public void generate_filter(filter_class filter){
 		Rect area = terrains[0].prearea.area;
 		Vector2 filter_step = new Vector2(area.width/128,area.height/128);
-		Color a = new Color(1,1,1,1);
+		Color pixel = new Color(1,1,1,1);
 
 		layer_class layer = new layer_class();
 		current_layer = layer;
@@ -368,10 +368,10 @@ public partial class terraincomposer_save : MonoBehaviour {
 			for(float e = area.xMin; e<area.xMax; e+=filter_step.x){
 				filter_value = 0f;
 				calc_filter_value(filter, i, e);
-				a[0] = filter_value;
-				a[1] = filter_value;
-				a[2] = filter_value;
-				filter.preview_texture.SetPixel((int)((e - area.xMin) / filter_step.x), (int)((i - area.yMin) / filter_step.y), a);
+				pixel[0] = filter_value;
+				pixel[1] = filter_value;
+				pixel[2] = filter_value;
+				filter.preview_texture.SetPixel((int)((e - area.xMin) / filter_step.x), (int)((i - area.yMin) / filter_step.y), pixel);
 			}
 		}
 		filter.preview_texture.Apply();
@@ -416,7 +416,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 		float flip_x = 1f;
 		float flip_y = 1f;
 
-		Color alpha =  new Color ();
+		Color pixel =  new Color ();
 
 		local_x -= prelayer.prearea.image_offset.x;
 		local_y -= prelayer.prearea.image_offset.y;
@@ -457,25 +457,25 @@ public partial class terraincomposer_save : MonoBehaviour {
 		}
 		if (preimage.clamp) {
 			if (imagePosition.x > preimage.image [preimage.image_number].width || imagePosition.x < 0 || imagePosition.y > preimage.image [preimage.image_number].height || imagePosition.y < 0) {
-				alpha = Color.black;
+				pixel = Color.black;
 			} else {
-				alpha = preimage.image [preimage.image_number].GetPixel ((int)imagePosition.x, (int)imagePosition.y);
+				pixel = preimage.image [preimage.image_number].GetPixel ((int)imagePosition.x, (int)imagePosition.y);
 			}
 		} else {
-			alpha = preimage.image [preimage.image_number].GetPixel ((int)imagePosition.x, (int)imagePosition.y);
+			pixel = preimage.image [preimage.image_number].GetPixel ((int)imagePosition.x, (int)imagePosition.y);
 		}
-		alpha *= preimage.image_color;
-		return alpha;
+		pixel *= preimage.image_color;
+		return pixel;
 	}
 
 	public Color calc_image_value(image_class preimage, float local_x, float local_y){
-		Color alpha = get_image_pixel (preimage, local_x, local_y);	
-		float layer = 0f;
+		Color pixel = get_image_pixel (preimage, local_x, local_y);	
+		float output_value = 0f;
 		int s = 0;
 		int c = 0;
 
 		preimage.output = true;
-		preimage.output_pos = alpha[0];
+		preimage.output_pos = pixel[0];
 		if (!preimage.edge_blur || current_layer.output != layer_output_enum.splat) {
 			if (preimage.precolor_range.color_range.Count > 0) {
 				preimage.output = false;
@@ -485,54 +485,54 @@ public partial class terraincomposer_save : MonoBehaviour {
 					Color color_end = preimage.precolor_range.color_range [count_color_range].color_end;
 
 					if (preimage.select_mode == select_mode_enum.free) {
-						layer = preimage.precolor_range.color_range [count_color_range].output;
+						output_value = preimage.precolor_range.color_range [count_color_range].output;
 					} else {
 						switch (current_layer.output) {
 						case layer_output_enum.color:					
-							layer = current_layer.color_output.precolor_range [0].color_range_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
+							output_value = current_layer.color_output.precolor_range [0].color_range_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
 							break;
 						case layer_output_enum.splat:						
 							if (current_layer.splat_output.splat.Count > 0) {
-								layer = current_layer.splat_output.splat_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
+								output_value = current_layer.splat_output.splat_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
 							}
 							break;
 						case layer_output_enum.tree:						
-							layer = current_layer.tree_output.tree_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
+							output_value = current_layer.tree_output.tree_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
 							break;
 						case layer_output_enum.grass:						
-							layer = current_layer.grass_output.grass_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
+							output_value = current_layer.grass_output.grass_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
 							break;
 						case layer_output_enum.@object:						
-							layer = current_layer.object_output.object_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
+							output_value = current_layer.object_output.object_value.select_value [preimage.precolor_range.color_range [count_color_range].select_output];
 							break;
 						}
 					}
 					if (preimage.precolor_range.color_range [count_color_range].one_color) {
-						if (preimage.precolor_range.color_range [count_color_range].color_start == alpha && !preimage.precolor_range.color_range [count_color_range].invert) {
-							preimage.output_pos = layer;
+						if (preimage.precolor_range.color_range [count_color_range].color_start == pixel && !preimage.precolor_range.color_range [count_color_range].invert) {
+							preimage.output_pos = output_value;
 							preimage.output = true;
-						} else if (preimage.precolor_range.color_range [count_color_range].color_start != alpha && preimage.precolor_range.color_range [count_color_range].invert) {
-							preimage.output_pos = layer;	
+						} else if (preimage.precolor_range.color_range [count_color_range].color_start != pixel && preimage.precolor_range.color_range [count_color_range].invert) {
+							preimage.output_pos = output_value;	
 							preimage.output = true;
 						}
-					} else if (color_in_range (alpha, color_start, color_end)) {
+					} else if (color_in_range (pixel, color_start, color_end)) {
 						if (!preimage.precolor_range.color_range [count_color_range].invert) {
 							if (preimage.select_mode == select_mode_enum.free) {
-								preimage.output_pos = preimage.precolor_range.color_range [count_color_range].curve.Evaluate (calc_color_pos (alpha, color_start, color_end));
+								preimage.output_pos = preimage.precolor_range.color_range [count_color_range].curve.Evaluate (calc_color_pos (pixel, color_start, color_end));
 							} else {
-								preimage.output_pos = layer;
-								preimage.output_alpha = calc_color_pos (alpha, color_start, color_end);
-								filter_strength = calc_color_pos (alpha, color_start, color_end);
+								preimage.output_pos = output_value;
+								preimage.output_alpha = calc_color_pos (pixel, color_start, color_end);
+								filter_strength = calc_color_pos (pixel, color_start, color_end);
 							}
 							preimage.output = true;
 						}
 					} else if (preimage.precolor_range.color_range [count_color_range].invert) {
 						if (preimage.select_mode == select_mode_enum.free) {
-							preimage.output_pos = 1 - preimage.precolor_range.color_range [count_color_range].curve.Evaluate (calc_color_pos (alpha, color_start, color_end));
+							preimage.output_pos = 1 - preimage.precolor_range.color_range [count_color_range].curve.Evaluate (calc_color_pos (pixel, color_start, color_end));
 							preimage.output = true;
 						} else {
-							preimage.output_pos = layer;
-							preimage.output_alpha = calc_color_pos (alpha, color_start, color_end);
+							preimage.output_pos = output_value;
+							preimage.output_alpha = calc_color_pos (pixel, color_start, color_end);
 						}
 					}
 					count_color_range++;
@@ -579,8 +579,8 @@ public partial class terraincomposer_save : MonoBehaviour {
 								c = preimage.precolor_range.color_range[count_color_range].select_output;
 							}
 							if(!current_layer.splat_output.splat_custom[c].custom){
-								layer = current_layer.splat_output.splat[c];
-								preterrain.splat_calc[(int)layer] = preterrain.splat_calc[(int)layer] + 1f / (average.Length * 1f);
+								output_value = current_layer.splat_output.splat[c];
+								preterrain.splat_calc[(int)output_value] = preterrain.splat_calc[(int)output_value] + 1f / (average.Length * 1f);
 							}else{
 								for(int x = 0; x<preterrain.splat_calc.Length; x++){
                                     preterrain.splat_calc[x] = preterrain.splat_calc[x] + 1f / (average.Length * 1f) * (current_layer.splat_output.splat_custom[c].value[x] / current_layer.splat_output.splat_custom[c].totalValue);
@@ -592,7 +592,7 @@ public partial class terraincomposer_save : MonoBehaviour {
 				}
 			}	
 		}
-		return alpha;
+		return pixel;
 	}
 
 }
