@@ -5,9 +5,9 @@ using System.Collections.Generic;
 public partial class terraincomposer_save : MonoBehaviour {
 
     public float calc_terrain_angle(terrain_class preterrain1, float x, float y, int smooth) {
-        Vector3 size6 = preterrain1.terrain.terrainData.size;
-        float resolution7 = preterrain1.terrain.terrainData.heightmapResolution;
-        float pixelSize = size6.x / (resolution7 - 1);
+        Vector3 size = preterrain1.terrain.terrainData.size;
+        float resolution = preterrain1.terrain.terrainData.heightmapResolution;
+        float pixelSize = size.x / (resolution - 1);
         short x1 = (short) (x / pixelSize);
         short y1 = (short) (y / pixelSize);
         bool border = false;
@@ -28,37 +28,37 @@ public partial class terraincomposer_save : MonoBehaviour {
             if (preterrain1.neighbors[3] != null) {
                 preterrain2 = preterrain1.neighbors[3];
                 preterrain4 = preterrain2;
-                x2 = (short) (resolution7 - 1 + x2);
+                x2 = (short) (resolution - 1 + x2);
                 x4 = x2;
                 border = true;
             } else { x3 -= x2; x5 = x3; x2 = 0; x4 = x2;}
             
-        } else if (x3 > resolution7 - 1) {
+        } else if (x3 > resolution - 1) {
             if (preterrain1.neighbors[1] != null) {
                 preterrain3 = preterrain1.neighbors[1];
                 preterrain5 = preterrain3;
-                x3 = (short) (x3 - (resolution7 - 1));
+                x3 = (short) (x3 - (resolution - 1));
                 x5 = x3;
                 border = true;
-            } else { x2 = (short) (x2 - (x3 - (resolution7 - 1))); x4 = x2; x3 = (short) (resolution7 - 1); x5 = x3;}
+            } else { x2 = (short) (x2 - (x3 - (resolution - 1))); x4 = x2; x3 = (short) (resolution - 1); x5 = x3;}
         }
         
         if (y4 < 0) {
             if (preterrain2.neighbors[0] != null) {
                 preterrain4 = preterrain2.neighbors[0];
                 if (preterrain3.neighbors[0] != null) preterrain5 = preterrain3.neighbors[0];
-                y4 = (short) (resolution7 - 1 + y4);
+                y4 = (short) (resolution - 1 + y4);
                 y5 = y4;
                 border = true;
             } else { y2 -= y4; y3 = y2; y4 = 0; y5 = y4;}
-        } else if (y2 > resolution7 - 1) {
+        } else if (y2 > resolution - 1) {
             if (preterrain3.neighbors[2] != null) {
                 if (preterrain2.neighbors[2] != null) preterrain2 = preterrain2.neighbors[2];
                 preterrain3 = preterrain3.neighbors[2];
-                y2 = (short) (y2 - (resolution7 - 1));
+                y2 = (short) (y2 - (resolution - 1));
                 y3 = y2;
                 border = true;
-            } else { y4 = (short) (y4 - (y2 - (resolution7 - 1))); y5 = y4; y2 = (short) (resolution7 - 1); y3 = y2;}
+            } else { y4 = (short) (y4 - (y2 - (resolution - 1))); y5 = y4; y2 = (short) (resolution - 1); y3 = y2;}
         }
         	
 		float height1 = 0f;
@@ -108,7 +108,7 @@ public partial class terraincomposer_save : MonoBehaviour {
             minHeight = height4;
         }
         float quantisize = Mathf.Round((maxHeight - minHeight) * (101 - settings.round_angle)) / (101 - settings.round_angle);
-        float distance = ((size6.x / resolution7) * (smooth * 2 + 1));
+        float distance = ((size.x / resolution) * (smooth * 2 + 1));
 
         return Mathf.Atan(quantisize / distance) * Rad2Deg;
     }
