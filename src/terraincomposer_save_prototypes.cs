@@ -756,13 +756,13 @@ public partial class terraincomposer_save : MonoBehaviour
         {
 
             // save variables
-            treePrototype_class backup_texture = preterrain1.treePrototypes[tree_number1];
+            treePrototype_class backup_treePrototype = preterrain1.treePrototypes[tree_number1];
 
             // replace variables
 
             preterrain1.treePrototypes[tree_number1] = preterrain1.treePrototypes[tree_number2];
 
-            preterrain1.treePrototypes[tree_number2] = backup_texture;
+            preterrain1.treePrototypes[tree_number2] = backup_treePrototype;
         }
     }
 
