@@ -242,17 +242,17 @@ public partial class terraincomposer_save : MonoBehaviour {
 	                float counter_z2 = prelayer3.counter_y;
 	
 	                if (generate_world_mode || prelayer3.index > 0) {
-	                    bool terrain_found = true;
+	                    bool outside_terrains = true;
 	                    for (y = 0; y < terrains.Count; y++) {
 	                        if (terrains[y].rect.Contains(new Vector2(counter_x, counter_z2))) {
-	                            terrain_found = false;
+	                            outside_terrains = false;
 	                            preterrain = terrains[y];
 	                            break;
 	                        }
 	                    }
 	
 	                    //Skip positions outside all terrains, rotate the others if needed
-	                    if (terrain_found == false) {
+	                    if (outside_terrains == false) {
 	
 	                        if (prelayer3.prearea.rotation_active) {
 	                            //Rotate the pixel around the prearea center
@@ -368,12 +368,12 @@ public partial class terraincomposer_save : MonoBehaviour {
 	                }
 	                //Random range scale
 	
-	                float height_diff = obj_out.scale_end.x - obj_out.scale_start.x;
+	                float scale_width_diff = obj_out.scale_end.x - obj_out.scale_start.x;
 	
 	                scale.x = UnityEngine.Random.Range(obj_out.scale_start.x, obj_out.scale_end.x);
 	
 	                float diff1 = scale.x - obj_out.scale_start.x;
-	                float diff2 = height_diff == 0f ? 0f : diff1 / height_diff;
+	                float diff2 = scale_width_diff == 0f ? 0f : diff1 / scale_width_diff;
 	
 	                float scale_height_diff = obj_out.scale_end.y - obj_out.scale_start.y;
 	                float scale_y = scale_height_diff * diff2;
