@@ -19,17 +19,17 @@ public partial class terraincomposer_save : MonoBehaviour
 		if (terrains[0].size.y == 0) terrains[0].size.y = 500;
 		if (terrains[0].size.z == 0) terrains[0].size.z = 1000;
 
-		for (int t_x = 0; t_x < tiles.y; t_x++)
+		for (int t_z = 0; t_z < tiles.y; t_z++)
 		{
-			for (int t_y = 0; t_y < tiles.x; t_y++)
+			for (int t_x = 0; t_x < tiles.x; t_x++)
 			{
-				if (t_y != 0 || t_x != 0) terrains.Add(new terrain_class());
+				if (t_x != 0 || t_z != 0) terrains.Add(new terrain_class());
 				length = terrains.Count - 1;
 
-				if (t_y != 0 || t_x != 0) terrains[length] = copy_terrain(terrains[0]);
+				if (t_x != 0 || t_z != 0) terrains[length] = copy_terrain(terrains[0]);
 
-				terrains[length].tile_x = t_y;
-				terrains[length].tile_z = t_x;
+				terrains[length].tile_x = t_x;
+				terrains[length].tile_z = t_z;
 				terrains[length].tiles = tiles;
 				terrains[length].index = length;
 
@@ -39,7 +39,7 @@ public partial class terraincomposer_save : MonoBehaviour
 				Terrain terrain = (Terrain)g.AddComponent(typeof(Terrain));
 				TerrainCollider terrainCollider = (TerrainCollider)g.AddComponent(typeof(TerrainCollider));
 				
-				string postfix = "_x" + t_y.ToString() + "_y" + t_x.ToString();
+				string postfix = "_x" + t_x.ToString() + "_y" + t_z.ToString();
 				terrain.name = terrain_scene_name + postfix;
 
 				TerrainData terrainData = new TerrainData();
