@@ -10,7 +10,7 @@ public partial class terraincomposer_save : MonoBehaviour
 	#region CREATE_TERRAIN
 	public void create_terrain(terrain_class preterrain, Vector2 tiles)
 	{
-		int length = 0;
+		int index = 0;
 
 		DeleteTerrain(terrains[0]);
 		clear_terrain_list(true);
@@ -24,14 +24,14 @@ public partial class terraincomposer_save : MonoBehaviour
 			for (int t_x = 0; t_x < tiles.x; t_x++)
 			{
 				if (t_x != 0 || t_z != 0) terrains.Add(new terrain_class());
-				length = terrains.Count - 1;
+				index = terrains.Count - 1;
 
-				if (t_x != 0 || t_z != 0) terrains[length] = copy_terrain(terrains[0]);
+				if (t_x != 0 || t_z != 0) terrains[index] = copy_terrain(terrains[0]);
 
-				terrains[length].tile_x = t_x;
-				terrains[length].tile_z = t_z;
-				terrains[length].tiles = tiles;
-				terrains[length].index = length;
+				terrains[index].tile_x = t_x;
+				terrains[index].tile_z = t_z;
+				terrains[index].tiles = tiles;
+				terrains[index].index = index;
 
 				GameObject g = new GameObject();
 				if (terrain_parent) g.transform.parent = terrain_parent;
@@ -48,20 +48,20 @@ public partial class terraincomposer_save : MonoBehaviour
 				terrain.terrainData = terrainData;
 				terrainCollider.terrainData = terrainData;
 
-				terrains[length].terrain = terrain;
-				set_terrain_splat_textures(terrains[length], terrains[length]);
-				set_terrain_trees(terrains[length]);
-				set_terrain_details(terrains[length]);
-				set_terrain_settings(terrains[length], "(all)");
+				terrains[index].terrain = terrain;
+				set_terrain_splat_textures(terrains[index], terrains[index]);
+				set_terrain_trees(terrains[index]);
+				set_terrain_details(terrains[index]);
+				set_terrain_settings(terrains[index], "(all)");
 
 				if (settings.copy_terrain_material) terrain.materialTemplate = terrains[0].terrain.materialTemplate;
 
-				set_terrain_parameters(terrains[length], terrains[0]);
-				get_terrain_parameter_settings(terrains[length]);
+				set_terrain_parameters(terrains[index], terrains[0]);
+				get_terrain_parameter_settings(terrains[index]);
 
-				terrains[length].foldout = false;
+				terrains[index].foldout = false;
 
-				if (terrains[0].rtp_script) assign_rtp_single(terrains[length]);
+				if (terrains[0].rtp_script) assign_rtp_single(terrains[index]);
 			}
 		}
 
@@ -160,16 +160,16 @@ public partial class terraincomposer_save : MonoBehaviour
 		{
 			terrains.Clear();
 
-			int length = 0;
-			for (length = 0; length < terrain_objects.Length; length++ )
+			int i = 0;
+			for (i = 0; i < terrain_objects.Length; i++ )
 			{
-				string temp_string = terrain_objects[length].name;
+				string temp_string = terrain_objects[i].name;
 				string temp_number = Regex.Replace(temp_string, "[^0-9]", string.Empty);
 				float result = 0;
 				if (float.TryParse(temp_number, out result))
 				{
 					terrains.Add(new terrain_class());
-					terrains[terrains.Count - 1].terrain = terrain_objects[length];
+					terrains[terrains.Count - 1].terrain = terrain_objects[i];
 					terrains[terrains.Count - 1].name = terrains[terrains.Count - 1].terrain.name;
 					terrains[terrains.Count - 1].index = terrains.Count - 1;
 
