@@ -730,8 +730,8 @@ public partial class terraincomposer_save : MonoBehaviour
 
         float strength;
         int t;
-        int t1;
-        int t2;
+        int top_neighbor;
+        int left_neighbor;
         float mid1 = 0;
         float mid2 = 0;
         float mid3 = 0;
@@ -746,8 +746,8 @@ public partial class terraincomposer_save : MonoBehaviour
         strength = stitch_tool_strength;
         for (int t3=0; t3 < terrains.Count; t3++)
         {
-            t1 = -1;
-            t2 = -1;
+            top_neighbor = -1;
+            left_neighbor = -1;
             
             t =0;
             while (t < terrains.Count)
@@ -756,31 +756,31 @@ public partial class terraincomposer_save : MonoBehaviour
                 {
                     if (terrains[t].rect.Contains (new Vector2(terrains[t3].rect.center.x, terrains[t3].rect.yMax + terrains[t3].heightmap_conversion.y)))
                     {
-                        if (t1 == -1)
+                        if (top_neighbor == -1)
                         {
-                            t1 = t;
+                            top_neighbor = t;
                         }
                     }
                     if (terrains[t].rect.Contains (new Vector2(terrains[t3].rect.xMin - terrains[t3].heightmap_conversion.x, terrains[t3].rect.center.y)))
                     {
-                        if (t2 == -1)
+                        if (left_neighbor == -1)
                         {
-                            t2 = t;
+                            left_neighbor = t;
                         }
                     }
                 }
                 t ++;
             }
 
-            if (t1 != -1)
+            if (top_neighbor != -1)
             {
                 float[,] heightdata = terrains[t3].terrain.terrainData.GetHeights (0, (int)(terrains[t3].heightmap_resolution-border_influence2), (int)terrains[t3].heightmap_resolution, (int)border_influence2);
-                float[,] heightdataa = terrains[t1].terrain.terrainData.GetHeights (0, 0, (int)terrains[t3].heightmap_resolution, (int)border_influence2);
+                float[,] neighbor_heightdata = terrains[top_neighbor].terrain.terrainData.GetHeights (0, 0, (int)terrains[t3].heightmap_resolution, (int)border_influence2);
 
                 for (int z = 0; z < terrains[t3].heightmap_resolution; z++)
                 {
                     val = heightdata[0,z];
-                    neir = heightdataa[(int)(border_influence2-1),z];
+                    neir = neighbor_heightdata[(int)(border_influence2-1),z];
                     mid1 = 0;
 
                     while (mid1 < border_influence2-1)
@@ -788,37 +788,37 @@ public partial class terraincomposer_save : MonoBehaviour
                         if (mid1 == 0)
                         {
                             vala = heightdata[(int)(border_influence2-mid1-1),z];
-                            valb = heightdataa[(int)mid1,z];
+                            valb = neighbor_heightdata[(int)mid1,z];
                             mid2 = (val + neir) / 2;
         
                             valc = (val - mid2) / (border_influence2-1);
                             neirc = (neir - mid2) / (border_influence2-1);
 
                             heightdata[(int)(border_influence2-mid1-1),z] = mid2;
-                            heightdataa[(int)mid1,z] = mid2;
+                            neighbor_heightdata[(int)mid1,z] = mid2;
                         }
                         else
                         {
                             heightdata[(int)(border_influence2-mid1-1),z] = mid2 + valc * mid1;
-                            heightdataa[(int)mid1,z] = mid2 + neirc * mid1;
+                            neighbor_heightdata[(int)mid1,z] = mid2 + neirc * mid1;
                         }
                         mid1 ++;
                     }
                 }
                 terrains[t3].terrain.terrainData.SetHeights (0, (int)(terrains[t3].heightmap_resolution-border_influence2), heightdata);
-                terrains[t1].terrain.terrainData.SetHeights (0, 0, heightdataa);
+                terrains[top_neighbor].terrain.terrainData.SetHeights (0, 0, neighbor_heightdata);
 
             }
 
-            if (t2 != -1)
+            if (left_neighbor != -1)
             {
                 float[,] heightdata1 = terrains[t3].terrain.terrainData.GetHeights (0, 0, (int)border_influence1, (int)terrains[t3].heightmap_resolution);
-                float[,] heightdataaa = terrains[t2].terrain.terrainData.GetHeights ((int)(terrains[t3].heightmap_resolution-border_influence1), 0, (int)border_influence1, (int)terrains[t3].heightmap_resolution);
+                float[,] neighbor_heightdata1 = terrains[left_neighbor].terrain.terrainData.GetHeights ((int)(terrains[t3].heightmap_resolution-border_influence1), 0, (int)border_influence1, (int)terrains[t3].heightmap_resolution);
 
                 for (int z1 =0; z1<terrains[t3].heightmap_resolution; z1++)
                 {
                     val = heightdata1[z1, (int)(border_influence1-1)];
-                    neir = heightdataaa[z1, 0];
+                    neir = neighbor_heightdata1[z1, 0];
                     mid3 = 0;
                              
                     while (mid3 < border_influence1-1)
@@ -826,25 +826,25 @@ public partial class terraincomposer_save : MonoBehaviour
                         if (mid3 == 0)
                         {
                             vala = heightdata1[z1, (int)mid3];
-                            valb = heightdataaa[z1, (int)(border_influence1-mid3-1)];
+                            valb = neighbor_heightdata1[z1, (int)(border_influence1-mid3-1)];
                             mid4 = (val + neir) / 2;
                                 
                             valc = (val - mid4) / (border_influence1-1);
                             neirc = (neir - mid4) / (border_influence1-1);
                                 
                             heightdata1[z1, (int)mid3] = mid4;
-                            heightdataaa[z1, (int)(border_influence1-mid3-1)] = mid4;
+                            neighbor_heightdata1[z1, (int)(border_influence1-mid3-1)] = mid4;
                         }
                         else
                         {
                             heightdata1[z1, (int)mid3] = mid4 + valc * mid3;
-                            heightdataaa[z1, (int)(border_influence1-mid3-1)] = mid4 + neirc * mid3;
+                            neighbor_heightdata1[z1, (int)(border_influence1-mid3-1)] = mid4 + neirc * mid3;
                         }
                         mid3 ++;
                     }
                 }
                 terrains[t3].terrain.terrainData.SetHeights (0, 0, heightdata1);
-                terrains[t2].terrain.terrainData.SetHeights ((int)(terrains[t3].heightmap_resolution-border_influence1), 0, heightdataaa);
+                terrains[left_neighbor].terrain.terrainData.SetHeights ((int)(terrains[t3].heightmap_resolution-border_influence1), 0, neighbor_heightdata1);
             }
 
             if (terrains[t3].color_terrain[0] < 1.5f)
