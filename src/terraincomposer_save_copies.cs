@@ -324,7 +324,7 @@ public partial class terraincomposer_save : MonoBehaviour
         for (int f = 0; f < prelayers[prelayer_number].layer[layer_number].prefilter.filter_index.Count; f++)
         {
             // loop filter
-            script3.filters.Add (copy_filter (filter[prelayers[prelayer_number].layer[layer_number].prefilter.filter_index[f]], (bool)false));
+            script3.filters.Add (copy_filter (filter[prelayers[prelayer_number].layer[layer_number].prefilter.filter_index[f]], false));
             script3.prelayers[prelayer_number_save].layer[layer_number_save].prefilter.filter_index[f] = script3.filters.Count-1;
                 
             // loop subfilter
@@ -342,7 +342,7 @@ public partial class terraincomposer_save : MonoBehaviour
             for (int f1 = 0; f1 < prelayers[prelayer_number].layer[layer_number].tree_output.tree[t1].prefilter.filter_index.Count; f1++)
             {
                 // loop filter
-                script3.filters.Add (copy_filter (filter[prelayers[prelayer_number].layer[layer_number].tree_output.tree[t1].prefilter.filter_index[f1]], (bool)false));
+                script3.filters.Add (copy_filter (filter[prelayers[prelayer_number].layer[layer_number].tree_output.tree[t1].prefilter.filter_index[f1]], false));
                 script3.prelayers[prelayer_number_save].layer[layer_number_save].tree_output.tree[t1].prefilter.filter_index[f1] = script3.filters.Count-1;
                     
                 // loop subfilter
@@ -378,7 +378,7 @@ public partial class terraincomposer_save : MonoBehaviour
         for (int f = 0; f < script3.prelayers[prelayer_number_load].layer[layer_number_load].prefilter.filter_index.Count; f++)
         {
             // loop filter
-            filter.Add (copy_filter (script3.filters[script3.prelayers[prelayer_number_load].layer[layer_number_load].prefilter.filter_index[f]], (bool)false));
+            filter.Add (copy_filter (script3.filters[script3.prelayers[prelayer_number_load].layer[layer_number_load].prefilter.filter_index[f]], false));
             prelayers[prelayer_number].layer[layer_number].prefilter.filter_index[f] = filter.Count-1;
                 
             // loop subfilter
@@ -396,7 +396,7 @@ public partial class terraincomposer_save : MonoBehaviour
             for (int f1 = 0; f1 < script3.prelayers[prelayer_number_load].layer[layer_number_load].tree_output.tree[t].prefilter.filter_index.Count; f1++)
             {
                 // loop filter
-                filter.Add (copy_filter (script3.filters[script3.prelayers[prelayer_number_load].layer[layer_number_load].tree_output.tree[t].prefilter.filter_index[f1]], (bool)false));
+                filter.Add (copy_filter (script3.filters[script3.prelayers[prelayer_number_load].layer[layer_number_load].tree_output.tree[t].prefilter.filter_index[f1]], false));
                 prelayers[prelayer_number].layer[layer_number].tree_output.tree[t].prefilter.filter_index[f1] = filter.Count-1;
                     
                 // loop subfilter

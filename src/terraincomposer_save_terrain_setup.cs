@@ -617,7 +617,7 @@ public partial class terraincomposer_save : MonoBehaviour
 
 	public bool check_terrains_square()
 	{
-		float length = (float)terrains.Count;
+		float length = terrains.Count;
 		float root_result = Mathf.Round(Mathf.Sqrt(length));
 		
 		if (root_result == Mathf.Sqrt(length)) 
@@ -664,8 +664,8 @@ public partial class terraincomposer_save : MonoBehaviour
 	{
 		int result;
 		Vector3 size = preterrain1.size;
-		int length = (int)terrains.Count;
-		float tiles = Mathf.Round(Mathf.Sqrt((float)length));
+		int length = terrains.Count;
+		float tiles = Mathf.Round(Mathf.Sqrt(length));
 
 		Vector3 temp_vec3 = new Vector3();
 		Vector3 position = new Vector3();
@@ -680,7 +680,7 @@ public partial class terraincomposer_save : MonoBehaviour
 		
 		else 
 		{
-			if (tiles != Mathf.Sqrt((float)length))
+			if (tiles != Mathf.Sqrt(length))
 			{
 				reset_terrains_tiles(this);
 				result = -3;

@@ -737,12 +737,12 @@ public partial class terraincomposer_save : MonoBehaviour {
         float height_right = 0f;
         int assign = 0;
 
-        center = vertex[preterrain1.index].vertices[(int)(y * resolution)];
+        center = vertex[preterrain1.index].vertices[y * resolution];
 
         if (preterrain1.neighbor.left > -1) {
-            left_up = vertex[preterrain1.neighbor.left].vertices[(int)((resolution - 2) + (y - 1) * resolution)] - new Vector3(size.x, 0, 0);
-            left = vertex[preterrain1.neighbor.left].vertices[(int)((resolution - 2) + (y) * resolution)] - new Vector3(size.x, 0, 0);
-            left_down = vertex[preterrain1.neighbor.left].vertices[(int)((resolution - 2) + (y + 1) * resolution)] - new Vector3(size.x, 0, 0);
+            left_up = vertex[preterrain1.neighbor.left].vertices[(resolution - 2) + (y - 1) * resolution] - new Vector3(size.x, 0, 0);
+            left = vertex[preterrain1.neighbor.left].vertices[(resolution - 2) + (y) * resolution] - new Vector3(size.x, 0, 0);
+            left_down = vertex[preterrain1.neighbor.left].vertices[(resolution - 2) + (y + 1) * resolution] - new Vector3(size.x, 0, 0);
         } else {
             calc1 = false;
             calc4 = false;
@@ -750,11 +750,11 @@ public partial class terraincomposer_save : MonoBehaviour {
         }
 
 
-        up_up = vertex[preterrain1.index].vertices[(int)(y - 1) * resolution];
-        right_up = vertex[preterrain1.index].vertices[(int)(1 + (y - 1) * resolution)];
-        down_down = vertex[preterrain1.index].vertices[(int)((y + 1) * resolution)];
-        right_down = vertex[preterrain1.index].vertices[(int)(1 + (y + 1) * resolution)];
-        right = vertex[preterrain1.index].vertices[(int)(1 + y * resolution)];
+        up_up = vertex[preterrain1.index].vertices[(y - 1) * resolution];
+        right_up = vertex[preterrain1.index].vertices[1 + (y - 1) * resolution];
+        down_down = vertex[preterrain1.index].vertices[(y + 1) * resolution];
+        right_down = vertex[preterrain1.index].vertices[1 + (y + 1) * resolution];
+        right = vertex[preterrain1.index].vertices[1 + y * resolution];
         if (calc1 && calc2) {
             normalSide1 = Vector3.Cross(left_up - center, up_up - center);
             assign++;
