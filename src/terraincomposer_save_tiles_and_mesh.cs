@@ -236,9 +236,6 @@ public partial class terraincomposer_save : MonoBehaviour {
 	            for (; prelayer3.x <= prelayer3.prearea.area.xMax; prelayer3.x += prelayer3.prearea.step.x) {
 	            
 	                float counter_x = prelayer3.x;
-	                float align_x = 0;
-	                float align_z = 0;
-	                float align_degree = 0;
 	                float counter_z2 = prelayer3.counter_y;
 	
 	                if (generate_world_mode || prelayer3.index > 0) {
@@ -428,8 +425,6 @@ public partial class terraincomposer_save : MonoBehaviour {
 	                    continue;
 	                }
 	
-	                float yres = preterrain.size.z;
-	                yres = yres / preterrain.heightmap_resolution;
 	                obj_out.placed += 1;
 	                obj_out.placed_prelayer += 1;
 	                current_layer.object_output.placed = current_layer.object_output.placed + 1;
@@ -521,10 +516,8 @@ public partial class terraincomposer_save : MonoBehaviour {
         int xCount = 0;
         List<Mesh> terrainmeshes = new List<Mesh>();
         int count = 0;
-        int terrain_count = 0;
         terrain_class preterrain1 = terrains[0];
         Vector3 size1 = new Vector3();
-        float startTime = Time.realtimeSinceStartup;
         int terrains_selected = 0;
         xCount = 0;
         while (xCount < terrains.Count) {
@@ -604,7 +597,6 @@ public partial class terraincomposer_save : MonoBehaviour {
     
     
     public Mesh convert_terrain_to_mesh(terrain_class preterrain1, GameObject parent) {
-        float sTime = Time.realtimeSinceStartup;
         if (preterrain1.terrain && preterrain1.terrain.terrainData) {
             int res = preterrain1.terrain.terrainData.heightmapResolution;
             int num = res * res;
@@ -613,11 +605,8 @@ public partial class terraincomposer_save : MonoBehaviour {
             Vector2[] uvs = new Vector2[list.Length];
             float size_x = preterrain1.terrain.terrainData.size.x / (res - 1);
             float size_z = preterrain1.terrain.terrainData.size.z / (res - 1);
-            float size_y = preterrain1.terrain.terrainData.size.y;
             int yCount = 0;
             int xCount = 0;
-            float height = preterrain1.terrain.terrainData.size.y;
-            Vector3 pos_terrain = preterrain1.terrain.transform.position;
             for (yCount = 0; yCount < res; yCount++) {
                 for (xCount = 0; xCount < res; xCount++) {
                     list[pos] = new Vector3(xCount * size_x, preterrain1.terrain.terrainData.GetHeight(xCount, yCount), yCount * size_z);
@@ -626,7 +615,6 @@ public partial class terraincomposer_save : MonoBehaviour {
             }
             int[] array = new int[list.Length * 6];
             int index = 0;
-            int tmpY = 0;
             int tmpIndex = 0;
             for (yCount = 0; yCount < res - 1; yCount++) {
                 for (xCount = 0; xCount < res - 1; xCount++) {
@@ -651,8 +639,6 @@ public partial class terraincomposer_save : MonoBehaviour {
             m.vertices = list;
             m.triangles = array;
             m.uv = uvs;
-            float eTime = Time.realtimeSinceStartup - sTime;
-            float TimeCurrent = Time.realtimeSinceStartup - sTime;
             return m;
         }
         return null;
@@ -673,7 +659,6 @@ public partial class terraincomposer_save : MonoBehaviour {
         Vector3 right_down = new Vector3();
 
         Vector3 normalSide1 = new Vector3();
-        Vector4 tangent = new Vector4();
         float height_left = 0f;
         float height_right = 0f;
 
@@ -732,7 +717,6 @@ public partial class terraincomposer_save : MonoBehaviour {
         bool calc7 = true;
 
         Vector3 normalSide1 = Vector3.zero;
-        Vector4 tangent = new Vector4();
         float height_left = 0f;
         float height_right = 0f;
         int assign = 0;
