@@ -166,7 +166,6 @@ public partial class terraincomposer_save : MonoBehaviour
     public float get_scale_from_image (Texture2D image)
     {
         Color color_temp = new Color (0,0,0,0);
-        Color color = new Color (0,0,0,0);
 
         color_temp[0] = image.GetPixel(0,0)[3];
         color_temp[1] = image.GetPixel(1,0)[3];
@@ -738,8 +737,6 @@ public partial class terraincomposer_save : MonoBehaviour
         float mid4 = 0;
         float val = 0;
         float neir = 0;
-        float vala = 0;
-        float valb = 0;
         float valc = 0;
         float neirc = 0; 
         
@@ -787,8 +784,6 @@ public partial class terraincomposer_save : MonoBehaviour
                     {
                         if (mid1 == 0)
                         {
-                            vala = heightdata[(int)(border_influence2-mid1-1),z];
-                            valb = neighbor_heightdata[(int)mid1,z];
                             mid2 = (val + neir) / 2;
         
                             valc = (val - mid2) / (border_influence2-1);
@@ -825,8 +820,6 @@ public partial class terraincomposer_save : MonoBehaviour
                     {
                         if (mid3 == 0)
                         {
-                            vala = heightdata1[z1, (int)mid3];
-                            valb = neighbor_heightdata1[z1, (int)(border_influence1-mid3-1)];
                             mid4 = (val + neir) / 2;
                                 
                             valc = (val - mid4) / (border_influence1-1);

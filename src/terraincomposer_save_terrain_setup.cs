@@ -538,7 +538,7 @@ public partial class terraincomposer_save : MonoBehaviour
 
 					float myY = terrains[terrain_index].terrain.terrainData.GetInterpolatedHeight(instance.position.x, instance.position.z) / terrain_size.y;
 					Vector3 temp_vec3 = instance.position;
-					float temp_float = temp_vec3.y = myY;
+					temp_vec3.y = myY;
 					
 					instance.position = temp_vec3;
 
