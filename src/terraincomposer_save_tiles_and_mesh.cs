@@ -599,32 +599,31 @@ public partial class terraincomposer_save : MonoBehaviour {
     public Mesh convert_terrain_to_mesh(terrain_class preterrain1, GameObject parent) {
         if (preterrain1.terrain && preterrain1.terrain.terrainData) {
             int res = preterrain1.terrain.terrainData.heightmapResolution;
-            int num = res * res;
-            Vector3[] list = new Vector3[num];
+            Vector3[] vertices = new Vector3[res * res];
             int pos = 0;
-            Vector2[] uvs = new Vector2[list.Length];
+            Vector2[] uvs = new Vector2[vertices.Length];
             float size_x = preterrain1.terrain.terrainData.size.x / (res - 1);
             float size_z = preterrain1.terrain.terrainData.size.z / (res - 1);
             int yCount = 0;
             int xCount = 0;
             for (yCount = 0; yCount < res; yCount++) {
                 for (xCount = 0; xCount < res; xCount++) {
-                    list[pos] = new Vector3(xCount * size_x, preterrain1.terrain.terrainData.GetHeight(xCount, yCount), yCount * size_z);
+                    vertices[pos] = new Vector3(xCount * size_x, preterrain1.terrain.terrainData.GetHeight(xCount, yCount), yCount * size_z);
                     uvs[pos++] = new Vector2((float)xCount * 1f / res, (float)yCount * 1f / res);
                 }
             }
-            int[] array = new int[list.Length * 6];
+            int[] triangles = new int[vertices.Length * 6];
             int index = 0;
             int tmpIndex = 0;
             for (yCount = 0; yCount < res - 1; yCount++) {
                 for (xCount = 0; xCount < res - 1; xCount++) {
                     tmpIndex = yCount * res + xCount;
-                    array[index++] = tmpIndex + 1;
-                    array[index++] = tmpIndex;
-                    array[index++] = tmpIndex + res;
-                    array[index++] = tmpIndex + 1;
-                    array[index++] = tmpIndex + res;
-                    array[index++] = tmpIndex + res + 1;
+                    triangles[index++] = tmpIndex + 1;
+                    triangles[index++] = tmpIndex;
+                    triangles[index++] = tmpIndex + res;
+                    triangles[index++] = tmpIndex + 1;
+                    triangles[index++] = tmpIndex + res;
+                    triangles[index++] = tmpIndex + res + 1;
                 }
             }
             GameObject plane = new GameObject();
@@ -636,8 +635,8 @@ public partial class terraincomposer_save : MonoBehaviour {
             MeshRenderer meshRenderer1 = (MeshRenderer)plane.AddComponent(typeof(MeshRenderer));
             meshRenderer1.material = settings.mesh_material;
             meshFilter.mesh = m;
-            m.vertices = list;
-            m.triangles = array;
+            m.vertices = vertices;
+            m.triangles = triangles;
             m.uv = uvs;
             return m;
         }
