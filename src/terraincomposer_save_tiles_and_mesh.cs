@@ -644,7 +644,7 @@ public partial class terraincomposer_save : MonoBehaviour {
     }
 
     public normal_class calc_normal(float space, vertex_class vertex, int pos, int resolution) {
-        normal_class tangents = new normal_class();
+        normal_class result = new normal_class();
         Vector3 left_up = new Vector3();
         Vector3 up_up = new Vector3();
         Vector3 right_up = new Vector3();
@@ -685,16 +685,16 @@ public partial class terraincomposer_save : MonoBehaviour {
         normalSide1 = (normalSide1 / 8).normalized;
         normalSide1.y = normalSide1.y * -1;
 
-        tangents.normal = normalSide1;
+        result.normal = normalSide1;
 
         height_left = left.y;
         height_right = right.y;
-        tangents.tangent = (Vector3)new Vector4(-space, height_right - height_left, 0, -space).normalized;
+        result.tangent = (Vector3)new Vector4(-space, height_right - height_left, 0, -space).normalized;
 
-        return tangents;
+        return result;
     }
     public normal_class calc_normal_border_left(terrain_class preterrain1, float space, List<vertex_class> vertex, int y, int resolution, Vector3 size) {
-        normal_class tangents = new normal_class();
+        normal_class result = new normal_class();
         Vector3 left_up = new Vector3();
         Vector3 up_up = new Vector3();
         Vector3 right_up = new Vector3();
@@ -774,16 +774,16 @@ public partial class terraincomposer_save : MonoBehaviour {
 
         normalSide1.y = normalSide1.y * -1;
 
-        tangents.normal = normalSide1;
+        result.normal = normalSide1;
         if (calc4) {
             height_left = left.y;
         } else {
             height_left = center.y;
         }
         height_right = right.y;
-        tangents.tangent = (Vector3)new Vector4(-space, height_right - height_left, 0, -space).normalized;
+        result.tangent = (Vector3)new Vector4(-space, height_right - height_left, 0, -space).normalized;
 
-        return tangents;
+        return result;
     }
     
     
