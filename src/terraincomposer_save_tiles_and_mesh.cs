@@ -217,17 +217,17 @@ public partial class terraincomposer_save : MonoBehaviour {
 	        generate_call_time = Time.realtimeSinceStartup;
 	        
 	        float counter_z = prelayer3.counter_y;
-	        int y;
+	        int t;
 
 	        if (prelayer3.counter_y >= prelayer3.prearea.area.yMin) {
 
 	            //Marks the terrains on the current row
 	            if (generate_world_mode || prelayer3.index > 0) { 
-	                for (y = 0; y < terrains.Count; y++) {
-	                    if (terrains[y].rect.Contains(new Vector2(terrains[y].prearea.area.x, counter_z))) {
-	                        terrains[y].on_row = true;
+	                for (t = 0; t < terrains.Count; t++) {
+	                    if (terrains[t].rect.Contains(new Vector2(terrains[t].prearea.area.x, counter_z))) {
+	                        terrains[t].on_row = true;
 	                    } else {
-	                        terrains[y].on_row = false;
+	                        terrains[t].on_row = false;
 	                    }
 	                }
 	            }
@@ -240,10 +240,10 @@ public partial class terraincomposer_save : MonoBehaviour {
 	
 	                if (generate_world_mode || prelayer3.index > 0) {
 	                    bool outside_terrains = true;
-	                    for (y = 0; y < terrains.Count; y++) {
-	                        if (terrains[y].rect.Contains(new Vector2(counter_x, counter_z2))) {
+	                    for (t = 0; t < terrains.Count; t++) {
+	                        if (terrains[t].rect.Contains(new Vector2(counter_x, counter_z2))) {
 	                            outside_terrains = false;
-	                            preterrain = terrains[y];
+	                            preterrain = terrains[t];
 	                            break;
 	                        }
 	                    }
@@ -481,8 +481,8 @@ public partial class terraincomposer_save : MonoBehaviour {
 	
 	                if (generate_world_mode) {
 	                    generate = false;
-	                    for (y = 0; y < terrains.Count; y++) {
-	                        terrain_apply(terrains[y]);
+	                    for (t = 0; t < terrains.Count; t++) {
+	                        terrain_apply(terrains[t]);
 	                    }
 	                }
 	
