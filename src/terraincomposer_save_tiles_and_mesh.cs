@@ -5,9 +5,9 @@ using System.Collections.Generic;
 public partial class terraincomposer_save : MonoBehaviour {
 
     public float calc_terrain_angle(terrain_class preterrain1, float x, float y, int smooth) {
-        Vector3 size6 = preterrain1.terrain.terrainData.size;
-        float resolution7 = preterrain1.terrain.terrainData.heightmapResolution;
-        float pixelSize = size6.x / (resolution7 - 1);
+        Vector3 size = preterrain1.terrain.terrainData.size;
+        float resolution = preterrain1.terrain.terrainData.heightmapResolution;
+        float pixelSize = size.x / (resolution - 1);
         short x1 = (short) (x / pixelSize);
         short y1 = (short) (y / pixelSize);
         bool border = false;
@@ -28,37 +28,37 @@ public partial class terraincomposer_save : MonoBehaviour {
             if (preterrain1.neighbors[3] != null) {
                 preterrain2 = preterrain1.neighbors[3];
                 preterrain4 = preterrain2;
-                x2 = (short) (resolution7 - 1 + x2);
+                x2 = (short) (resolution - 1 + x2);
                 x4 = x2;
                 border = true;
             } else { x3 -= x2; x5 = x3; x2 = 0; x4 = x2;}
             
-        } else if (x3 > resolution7 - 1) {
+        } else if (x3 > resolution - 1) {
             if (preterrain1.neighbors[1] != null) {
                 preterrain3 = preterrain1.neighbors[1];
                 preterrain5 = preterrain3;
-                x3 = (short) (x3 - (resolution7 - 1));
+                x3 = (short) (x3 - (resolution - 1));
                 x5 = x3;
                 border = true;
-            } else { x2 = (short) (x2 - (x3 - (resolution7 - 1))); x4 = x2; x3 = (short) (resolution7 - 1); x5 = x3;}
+            } else { x2 = (short) (x2 - (x3 - (resolution - 1))); x4 = x2; x3 = (short) (resolution - 1); x5 = x3;}
         }
         
         if (y4 < 0) {
             if (preterrain2.neighbors[0] != null) {
                 preterrain4 = preterrain2.neighbors[0];
                 if (preterrain3.neighbors[0] != null) preterrain5 = preterrain3.neighbors[0];
-                y4 = (short) (resolution7 - 1 + y4);
+                y4 = (short) (resolution - 1 + y4);
                 y5 = y4;
                 border = true;
             } else { y2 -= y4; y3 = y2; y4 = 0; y5 = y4;}
-        } else if (y2 > resolution7 - 1) {
+        } else if (y2 > resolution - 1) {
             if (preterrain3.neighbors[2] != null) {
                 if (preterrain2.neighbors[2] != null) preterrain2 = preterrain2.neighbors[2];
                 preterrain3 = preterrain3.neighbors[2];
-                y2 = (short) (y2 - (resolution7 - 1));
+                y2 = (short) (y2 - (resolution - 1));
                 y3 = y2;
                 border = true;
-            } else { y4 = (short) (y4 - (y2 - (resolution7 - 1))); y5 = y4; y2 = (short) (resolution7 - 1); y3 = y2;}
+            } else { y4 = (short) (y4 - (y2 - (resolution - 1))); y5 = y4; y2 = (short) (resolution - 1); y3 = y2;}
         }
         	
 		float height1 = 0f;
@@ -108,7 +108,7 @@ public partial class terraincomposer_save : MonoBehaviour {
             minHeight = height4;
         }
         float quantisize = Mathf.Round((maxHeight - minHeight) * (101 - settings.round_angle)) / (101 - settings.round_angle);
-        float distance = ((size6.x / resolution7) * (smooth * 2 + 1));
+        float distance = ((size.x / resolution) * (smooth * 2 + 1));
 
         return Mathf.Atan(quantisize / distance) * Rad2Deg;
     }
@@ -217,17 +217,17 @@ public partial class terraincomposer_save : MonoBehaviour {
 	        generate_call_time = Time.realtimeSinceStartup;
 	        
 	        float counter_z = prelayer3.counter_y;
-	        int y;
+	        int t;
 
 	        if (prelayer3.counter_y >= prelayer3.prearea.area.yMin) {
 
 	            //Marks the terrains on the current row
 	            if (generate_world_mode || prelayer3.index > 0) { 
-	                for (y = 0; y < terrains.Count; y++) {
-	                    if (terrains[y].rect.Contains(new Vector2(terrains[y].prearea.area.x, counter_z))) {
-	                        terrains[y].on_row = true;
+	                for (t = 0; t < terrains.Count; t++) {
+	                    if (terrains[t].rect.Contains(new Vector2(terrains[t].prearea.area.x, counter_z))) {
+	                        terrains[t].on_row = true;
 	                    } else {
-	                        terrains[y].on_row = false;
+	                        terrains[t].on_row = false;
 	                    }
 	                }
 	            }
@@ -236,23 +236,20 @@ public partial class terraincomposer_save : MonoBehaviour {
 	            for (; prelayer3.x <= prelayer3.prearea.area.xMax; prelayer3.x += prelayer3.prearea.step.x) {
 	            
 	                float counter_x = prelayer3.x;
-	                float align_x = 0;
-	                float align_z = 0;
-	                float align_degree = 0;
 	                float counter_z2 = prelayer3.counter_y;
 	
 	                if (generate_world_mode || prelayer3.index > 0) {
-	                    bool terrain_found = true;
-	                    for (y = 0; y < terrains.Count; y++) {
-	                        if (terrains[y].rect.Contains(new Vector2(counter_x, counter_z2))) {
-	                            terrain_found = false;
-	                            preterrain = terrains[y];
+	                    bool outside_terrains = true;
+	                    for (t = 0; t < terrains.Count; t++) {
+	                        if (terrains[t].rect.Contains(new Vector2(counter_x, counter_z2))) {
+	                            outside_terrains = false;
+	                            preterrain = terrains[t];
 	                            break;
 	                        }
 	                    }
 	
 	                    //Skip positions outside all terrains, rotate the others if needed
-	                    if (terrain_found == false) {
+	                    if (outside_terrains == false) {
 	
 	                        if (prelayer3.prearea.rotation_active) {
 	                            //Rotate the pixel around the prearea center
@@ -368,12 +365,12 @@ public partial class terraincomposer_save : MonoBehaviour {
 	                }
 	                //Random range scale
 	
-	                float height_diff = obj_out.scale_end.x - obj_out.scale_start.x;
+	                float scale_width_diff = obj_out.scale_end.x - obj_out.scale_start.x;
 	
 	                scale.x = UnityEngine.Random.Range(obj_out.scale_start.x, obj_out.scale_end.x);
 	
 	                float diff1 = scale.x - obj_out.scale_start.x;
-	                float diff2 = height_diff == 0f ? 0f : diff1 / height_diff;
+	                float diff2 = scale_width_diff == 0f ? 0f : diff1 / scale_width_diff;
 	
 	                float scale_height_diff = obj_out.scale_end.y - obj_out.scale_start.y;
 	                float scale_y = scale_height_diff * diff2;
@@ -428,8 +425,6 @@ public partial class terraincomposer_save : MonoBehaviour {
 	                    continue;
 	                }
 	
-	                float yres = preterrain.size.z;
-	                yres = yres / preterrain.heightmap_resolution;
 	                obj_out.placed += 1;
 	                obj_out.placed_prelayer += 1;
 	                current_layer.object_output.placed = current_layer.object_output.placed + 1;
@@ -486,8 +481,8 @@ public partial class terraincomposer_save : MonoBehaviour {
 	
 	                if (generate_world_mode) {
 	                    generate = false;
-	                    for (y = 0; y < terrains.Count; y++) {
-	                        terrain_apply(terrains[y]);
+	                    for (t = 0; t < terrains.Count; t++) {
+	                        terrain_apply(terrains[t]);
 	                    }
 	                }
 	
@@ -521,10 +516,8 @@ public partial class terraincomposer_save : MonoBehaviour {
         int xCount = 0;
         List<Mesh> terrainmeshes = new List<Mesh>();
         int count = 0;
-        int terrain_count = 0;
         terrain_class preterrain1 = terrains[0];
         Vector3 size1 = new Vector3();
-        float startTime = Time.realtimeSinceStartup;
         int terrains_selected = 0;
         xCount = 0;
         while (xCount < terrains.Count) {
@@ -604,39 +597,33 @@ public partial class terraincomposer_save : MonoBehaviour {
     
     
     public Mesh convert_terrain_to_mesh(terrain_class preterrain1, GameObject parent) {
-        float sTime = Time.realtimeSinceStartup;
         if (preterrain1.terrain && preterrain1.terrain.terrainData) {
             int res = preterrain1.terrain.terrainData.heightmapResolution;
-            int num = res * res;
-            Vector3[] list = new Vector3[num];
+            Vector3[] vertices = new Vector3[res * res];
             int pos = 0;
-            Vector2[] uvs = new Vector2[list.Length];
+            Vector2[] uvs = new Vector2[vertices.Length];
             float size_x = preterrain1.terrain.terrainData.size.x / (res - 1);
             float size_z = preterrain1.terrain.terrainData.size.z / (res - 1);
-            float size_y = preterrain1.terrain.terrainData.size.y;
             int yCount = 0;
             int xCount = 0;
-            float height = preterrain1.terrain.terrainData.size.y;
-            Vector3 pos_terrain = preterrain1.terrain.transform.position;
             for (yCount = 0; yCount < res; yCount++) {
                 for (xCount = 0; xCount < res; xCount++) {
-                    list[pos] = new Vector3(xCount * size_x, preterrain1.terrain.terrainData.GetHeight(xCount, yCount), yCount * size_z);
+                    vertices[pos] = new Vector3(xCount * size_x, preterrain1.terrain.terrainData.GetHeight(xCount, yCount), yCount * size_z);
                     uvs[pos++] = new Vector2((float)xCount * 1f / res, (float)yCount * 1f / res);
                 }
             }
-            int[] array = new int[list.Length * 6];
+            int[] triangles = new int[vertices.Length * 6];
             int index = 0;
-            int tmpY = 0;
             int tmpIndex = 0;
             for (yCount = 0; yCount < res - 1; yCount++) {
                 for (xCount = 0; xCount < res - 1; xCount++) {
                     tmpIndex = yCount * res + xCount;
-                    array[index++] = tmpIndex + 1;
-                    array[index++] = tmpIndex;
-                    array[index++] = tmpIndex + res;
-                    array[index++] = tmpIndex + 1;
-                    array[index++] = tmpIndex + res;
-                    array[index++] = tmpIndex + res + 1;
+                    triangles[index++] = tmpIndex + 1;
+                    triangles[index++] = tmpIndex;
+                    triangles[index++] = tmpIndex + res;
+                    triangles[index++] = tmpIndex + 1;
+                    triangles[index++] = tmpIndex + res;
+                    triangles[index++] = tmpIndex + res + 1;
                 }
             }
             GameObject plane = new GameObject();
@@ -648,18 +635,16 @@ public partial class terraincomposer_save : MonoBehaviour {
             MeshRenderer meshRenderer1 = (MeshRenderer)plane.AddComponent(typeof(MeshRenderer));
             meshRenderer1.material = settings.mesh_material;
             meshFilter.mesh = m;
-            m.vertices = list;
-            m.triangles = array;
+            m.vertices = vertices;
+            m.triangles = triangles;
             m.uv = uvs;
-            float eTime = Time.realtimeSinceStartup - sTime;
-            float TimeCurrent = Time.realtimeSinceStartup - sTime;
             return m;
         }
         return null;
     }
 
     public normal_class calc_normal(float space, vertex_class vertex, int pos, int resolution) {
-        normal_class tangents = new normal_class();
+        normal_class result = new normal_class();
         Vector3 left_up = new Vector3();
         Vector3 up_up = new Vector3();
         Vector3 right_up = new Vector3();
@@ -673,7 +658,6 @@ public partial class terraincomposer_save : MonoBehaviour {
         Vector3 right_down = new Vector3();
 
         Vector3 normalSide1 = new Vector3();
-        Vector4 tangent = new Vector4();
         float height_left = 0f;
         float height_right = 0f;
 
@@ -701,16 +685,16 @@ public partial class terraincomposer_save : MonoBehaviour {
         normalSide1 = (normalSide1 / 8).normalized;
         normalSide1.y = normalSide1.y * -1;
 
-        tangents.normal = normalSide1;
+        result.normal = normalSide1;
 
         height_left = left.y;
         height_right = right.y;
-        tangents.tangent = (Vector3)new Vector4(-space, height_right - height_left, 0, -space).normalized;
+        result.tangent = (Vector3)new Vector4(-space, height_right - height_left, 0, -space).normalized;
 
-        return tangents;
+        return result;
     }
     public normal_class calc_normal_border_left(terrain_class preterrain1, float space, List<vertex_class> vertex, int y, int resolution, Vector3 size) {
-        normal_class tangents = new normal_class();
+        normal_class result = new normal_class();
         Vector3 left_up = new Vector3();
         Vector3 up_up = new Vector3();
         Vector3 right_up = new Vector3();
@@ -732,17 +716,16 @@ public partial class terraincomposer_save : MonoBehaviour {
         bool calc7 = true;
 
         Vector3 normalSide1 = Vector3.zero;
-        Vector4 tangent = new Vector4();
         float height_left = 0f;
         float height_right = 0f;
         int assign = 0;
 
-        center = vertex[preterrain1.index].vertices[(int)(y * resolution)];
+        center = vertex[preterrain1.index].vertices[y * resolution];
 
         if (preterrain1.neighbor.left > -1) {
-            left_up = vertex[preterrain1.neighbor.left].vertices[(int)((resolution - 2) + (y - 1) * resolution)] - new Vector3(size.x, 0, 0);
-            left = vertex[preterrain1.neighbor.left].vertices[(int)((resolution - 2) + (y) * resolution)] - new Vector3(size.x, 0, 0);
-            left_down = vertex[preterrain1.neighbor.left].vertices[(int)((resolution - 2) + (y + 1) * resolution)] - new Vector3(size.x, 0, 0);
+            left_up = vertex[preterrain1.neighbor.left].vertices[(resolution - 2) + (y - 1) * resolution] - new Vector3(size.x, 0, 0);
+            left = vertex[preterrain1.neighbor.left].vertices[(resolution - 2) + (y) * resolution] - new Vector3(size.x, 0, 0);
+            left_down = vertex[preterrain1.neighbor.left].vertices[(resolution - 2) + (y + 1) * resolution] - new Vector3(size.x, 0, 0);
         } else {
             calc1 = false;
             calc4 = false;
@@ -750,11 +733,11 @@ public partial class terraincomposer_save : MonoBehaviour {
         }
 
 
-        up_up = vertex[preterrain1.index].vertices[(int)(y - 1) * resolution];
-        right_up = vertex[preterrain1.index].vertices[(int)(1 + (y - 1) * resolution)];
-        down_down = vertex[preterrain1.index].vertices[(int)((y + 1) * resolution)];
-        right_down = vertex[preterrain1.index].vertices[(int)(1 + (y + 1) * resolution)];
-        right = vertex[preterrain1.index].vertices[(int)(1 + y * resolution)];
+        up_up = vertex[preterrain1.index].vertices[(y - 1) * resolution];
+        right_up = vertex[preterrain1.index].vertices[1 + (y - 1) * resolution];
+        down_down = vertex[preterrain1.index].vertices[(y + 1) * resolution];
+        right_down = vertex[preterrain1.index].vertices[1 + (y + 1) * resolution];
+        right = vertex[preterrain1.index].vertices[1 + y * resolution];
         if (calc1 && calc2) {
             normalSide1 = Vector3.Cross(left_up - center, up_up - center);
             assign++;
@@ -791,16 +774,16 @@ public partial class terraincomposer_save : MonoBehaviour {
 
         normalSide1.y = normalSide1.y * -1;
 
-        tangents.normal = normalSide1;
+        result.normal = normalSide1;
         if (calc4) {
             height_left = left.y;
         } else {
             height_left = center.y;
         }
         height_right = right.y;
-        tangents.tangent = (Vector3)new Vector4(-space, height_right - height_left, 0, -space).normalized;
+        result.tangent = (Vector3)new Vector4(-space, height_right - height_left, 0, -space).normalized;
 
-        return tangents;
+        return result;
     }
     
     
