@@ -136,29 +136,29 @@ public static class TerrainTool
 
 	public static string Run(string line)
 	{
-		List<string> w = Words(line.Trim());
-		if (w.Count == 0 || w[0].StartsWith("#")) return "";
+		List<string> words = Words(line.Trim());
+		if (words.Count == 0 || words[0].StartsWith("#")) return "";
 		try
 		{
-			switch (w[0])
+			switch (words[0])
 			{
 				case "set":
-					SetPath(Tool, Tokens(w[1]), 0, w[2]);
+					SetPath(Tool, Tokens(words[1]), 0, words[2]);
 					return "";
 				case "get":
-					return w[1] + " = " + Format(Eval(w[1]), 0) + "\n";
+					return words[1] + " = " + Format(Eval(words[1]), 0) + "\n";
 				case "call":
-					return Call(w[1], w.Skip(2).ToList());
+					return Call(words[1], words.Skip(2).ToList());
 				case "generate":
 					return Generate();
 				case "write":
-					File.WriteAllBytes(w[2].Trim('"'), (byte[])Eval(w[1]));
-					return "wrote " + new FileInfo(w[2].Trim('"')).Length + " bytes to " + w[2] + "\n";
+					File.WriteAllBytes(words[2].Trim('"'), (byte[])Eval(words[1]));
+					return "wrote " + new FileInfo(words[2].Trim('"')).Length + " bytes to " + words[2] + "\n";
 				case "quit":
 					Application.Quit();
 					return "";
 				default:
-					return "unknown command " + w[0] + "\n";
+					return "unknown command " + words[0] + "\n";
 			}
 		}
 		catch (Exception e)
