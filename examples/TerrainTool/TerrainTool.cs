@@ -207,20 +207,20 @@ public static class TerrainTool
 		return s.ToString();
 	}
 
-	static string F(float v) { return (v == 0 ? 0 : v).ToString("0.####", CultureInfo.InvariantCulture); }
+	static string FormatFloat(float v) { return (v == 0 ? 0 : v).ToString("0.####", CultureInfo.InvariantCulture); }
 
 	public static string Format(object v, int depth)
 	{
 		string pad = "\n" + new string(' ', 2 * (depth + 1));
 		if (v == null) return "null";
-		if (v is float) return F((float)v);
-		if (v is double) return F((float)(double)v);
+		if (v is float) return FormatFloat((float)v);
+		if (v is double) return FormatFloat((float)(double)v);
 		if (v is string) return "\"" + v + "\"";
 		if (v is float[,])
 		{
 			float[,] a = (float[,])v;
 			return a.GetLength(0) + "x" + a.GetLength(1) + string.Concat(Enumerable.Range(0, a.GetLength(0))
-				.Select(y => pad + string.Join(" ", Enumerable.Range(0, a.GetLength(1)).Select(x => F(a[y, x])))));
+				.Select(y => pad + string.Join(" ", Enumerable.Range(0, a.GetLength(1)).Select(x => FormatFloat(a[y, x])))));
 		}
 		if (v is int[,])
 		{
@@ -232,7 +232,7 @@ public static class TerrainTool
 		{
 			float[,,] a = (float[,,])v;
 			return string.Concat(Enumerable.Range(0, a.GetLength(2)).Select(l => pad + "layer " + l + ":" + string.Concat(Enumerable.Range(0, a.GetLength(0))
-				.Select(y => pad + "  " + string.Join(" ", Enumerable.Range(0, a.GetLength(1)).Select(x => F(a[y, x, l])))))));
+				.Select(y => pad + "  " + string.Join(" ", Enumerable.Range(0, a.GetLength(1)).Select(x => FormatFloat(a[y, x, l])))))));
 		}
 		if (v is byte[]) return ((byte[])v).Length + " bytes";
 		if (v is TerrainData)
@@ -250,7 +250,7 @@ public static class TerrainTool
 			Texture2D t = (Texture2D)v;
 			string head = "Texture2D " + t.width + "x" + t.height;
 			if (t.width * t.height > 4096) return head;
-			return head + string.Concat(Enumerable.Range(0, t.height).Select(y => pad + string.Join(" ", Enumerable.Range(0, t.width).Select(x => F(t.GetPixel(x, y).r)))));
+			return head + string.Concat(Enumerable.Range(0, t.height).Select(y => pad + string.Join(" ", Enumerable.Range(0, t.width).Select(x => FormatFloat(t.GetPixel(x, y).r)))));
 		}
 		if (v is UnityEngine.Object) return ((UnityEngine.Object)v).name + " (" + v.GetType().Name + ")";
 		if (v is IList)
