@@ -178,8 +178,7 @@ public static class TerrainTool
 		MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
 			.FirstOrDefault(x => x.Name == name && x.GetParameters().Length >= args.Count && x.GetParameters().Skip(args.Count).All(p => p.IsOptional));
 		if (m == null) throw new ArgumentException("no public method " + name + " with " + args.Count + " arguments");
-		ParameterInfo[] ps = m.GetParameters();
-		object[] values = ps.Select((p, i) => i < args.Count ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+		object[] values = m.GetParameters().Select((p, i) => i < args.Count ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray();
 		object result = Result = m.Invoke(target, values);
 		EngineHost.EndOfFrame();
 		return m.ReturnType == typeof(void) ? "called " + name + "\n" : name + " = " + Format(result, 0) + "\n";
