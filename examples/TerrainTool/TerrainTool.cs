@@ -136,29 +136,29 @@ public static class TerrainTool
 
 	public static string Run(string line)
 	{
-		List<string> w = Words(line.Trim());
-		if (w.Count == 0 || w[0].StartsWith("#")) return "";
+		List<string> words = Words(line.Trim());
+		if (words.Count == 0 || words[0].StartsWith("#")) return "";
 		try
 		{
-			switch (w[0])
+			switch (words[0])
 			{
 				case "set":
-					SetPath(Tool, Tokens(w[1]), 0, w[2]);
+					SetPath(Tool, Tokens(words[1]), 0, words[2]);
 					return "";
 				case "get":
-					return w[1] + " = " + Format(Eval(w[1]), 0) + "\n";
+					return words[1] + " = " + Format(Eval(words[1]), 0) + "\n";
 				case "call":
-					return Call(w[1], w.Skip(2).ToList());
+					return Call(words[1], words.Skip(2).ToList());
 				case "generate":
 					return Generate();
 				case "write":
-					File.WriteAllBytes(w[2].Trim('"'), (byte[])Eval(w[1]));
-					return "wrote " + new FileInfo(w[2].Trim('"')).Length + " bytes to " + w[2] + "\n";
+					File.WriteAllBytes(words[2].Trim('"'), (byte[])Eval(words[1]));
+					return "wrote " + new FileInfo(words[2].Trim('"')).Length + " bytes to " + words[2] + "\n";
 				case "quit":
 					Application.Quit();
 					return "";
 				default:
-					return "unknown command " + w[0] + "\n";
+					return "unknown command " + words[0] + "\n";
 			}
 		}
 		catch (Exception e)
@@ -178,8 +178,7 @@ public static class TerrainTool
 		MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
 			.FirstOrDefault(x => x.Name == name && x.GetParameters().Length >= args.Count && x.GetParameters().Skip(args.Count).All(p => p.IsOptional));
 		if (m == null) throw new ArgumentException("no public method " + name + " with " + args.Count + " arguments");
-		ParameterInfo[] ps = m.GetParameters();
-		object[] values = ps.Select((p, i) => i < args.Count ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+		object[] values = m.GetParameters().Select((p, i) => i < args.Count ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray();
 		object result = Result = m.Invoke(target, values);
 		EngineHost.EndOfFrame();
 		return m.ReturnType == typeof(void) ? "called " + name + "\n" : name + " = " + Format(result, 0) + "\n";
@@ -207,20 +206,20 @@ public static class TerrainTool
 		return s.ToString();
 	}
 
-	static string F(float v) { return (v == 0 ? 0 : v).ToString("0.####", CultureInfo.InvariantCulture); }
+	static string FormatFloat(float v) { return (v == 0 ? 0 : v).ToString("0.####", CultureInfo.InvariantCulture); }
 
 	public static string Format(object v, int depth)
 	{
 		string pad = "\n" + new string(' ', 2 * (depth + 1));
 		if (v == null) return "null";
-		if (v is float) return F((float)v);
-		if (v is double) return F((float)(double)v);
+		if (v is float) return FormatFloat((float)v);
+		if (v is double) return FormatFloat((float)(double)v);
 		if (v is string) return "\"" + v + "\"";
 		if (v is float[,])
 		{
 			float[,] a = (float[,])v;
 			return a.GetLength(0) + "x" + a.GetLength(1) + string.Concat(Enumerable.Range(0, a.GetLength(0))
-				.Select(y => pad + string.Join(" ", Enumerable.Range(0, a.GetLength(1)).Select(x => F(a[y, x])))));
+				.Select(y => pad + string.Join(" ", Enumerable.Range(0, a.GetLength(1)).Select(x => FormatFloat(a[y, x])))));
 		}
 		if (v is int[,])
 		{
@@ -232,7 +231,7 @@ public static class TerrainTool
 		{
 			float[,,] a = (float[,,])v;
 			return string.Concat(Enumerable.Range(0, a.GetLength(2)).Select(l => pad + "layer " + l + ":" + string.Concat(Enumerable.Range(0, a.GetLength(0))
-				.Select(y => pad + "  " + string.Join(" ", Enumerable.Range(0, a.GetLength(1)).Select(x => F(a[y, x, l])))))));
+				.Select(y => pad + "  " + string.Join(" ", Enumerable.Range(0, a.GetLength(1)).Select(x => FormatFloat(a[y, x, l])))))));
 		}
 		if (v is byte[]) return ((byte[])v).Length + " bytes";
 		if (v is TerrainData)
@@ -250,7 +249,7 @@ public static class TerrainTool
 			Texture2D t = (Texture2D)v;
 			string head = "Texture2D " + t.width + "x" + t.height;
 			if (t.width * t.height > 4096) return head;
-			return head + string.Concat(Enumerable.Range(0, t.height).Select(y => pad + string.Join(" ", Enumerable.Range(0, t.width).Select(x => F(t.GetPixel(x, y).r)))));
+			return head + string.Concat(Enumerable.Range(0, t.height).Select(y => pad + string.Join(" ", Enumerable.Range(0, t.width).Select(x => FormatFloat(t.GetPixel(x, y).r)))));
 		}
 		if (v is UnityEngine.Object) return ((UnityEngine.Object)v).name + " (" + v.GetType().Name + ")";
 		if (v is IList)
