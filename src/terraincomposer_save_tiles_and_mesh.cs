@@ -513,27 +513,27 @@ public partial class terraincomposer_save : MonoBehaviour {
         List<vertex_class> terrain_vertex = new List<vertex_class>();
         int res = 0;
         int yCount = 0;
-        int xCount = 0;
+        int t = 0;
         List<Mesh> terrainmeshes = new List<Mesh>();
         int count = 0;
         terrain_class preterrain1 = terrains[0];
         Vector3 size1 = new Vector3();
         int terrains_selected = 0;
-        xCount = 0;
-        while (xCount < terrains.Count) {
-            if (!terrains[xCount].terrain) {
+        t = 0;
+        while (t < terrains.Count) {
+            if (!terrains[t].terrain) {
                 return "All terrains must be assigned";
             }
-            if (!terrains[xCount].terrain.terrainData) {
+            if (!terrains[t].terrain.terrainData) {
                 return "All terrainData's must be assigned";
             }
-            if (terrains[xCount].terrain.terrainData.heightmapResolution > 129) {
+            if (terrains[t].terrain.terrainData.heightmapResolution > 129) {
                 return "Can only convert 33, 65 and 129 heightmap resolution at the moment";
             }
-            if (terrains[xCount].active) {
+            if (terrains[t].active) {
                 terrains_selected++;
             }
-            xCount++;
+            t++;
         }
         if (terrains_selected == 0) {
             return "Please activate at least 1 terrain";
@@ -541,14 +541,14 @@ public partial class terraincomposer_save : MonoBehaviour {
         terrains_selected = 0;
         GameObject terrain_parent = new GameObject();
         terrain_parent.name = "Terrains Mesh";
-        for (xCount = 0; xCount < terrains.Count; xCount++) {
-            if (terrains[xCount].active) {
-                res = terrains[xCount].terrain.terrainData.heightmapResolution;
+        for (t = 0; t < terrains.Count; t++) {
+            if (terrains[t].active) {
+                res = terrains[t].terrain.terrainData.heightmapResolution;
                 size1.x = preterrain1.terrain.terrainData.size.x / (res - 1);
                 size1.z = preterrain1.terrain.terrainData.size.z / (res - 1);
                 size1.y = preterrain1.terrain.terrainData.size.y;
-                terrains[xCount].index = xCount;
-                terrainmeshes.Add(convert_terrain_to_mesh(terrains[xCount], terrain_parent));
+                terrains[t].index = t;
+                terrainmeshes.Add(convert_terrain_to_mesh(terrains[t], terrain_parent));
                 terrain_vertex.Add(new vertex_class());
                 terrain_vertex[terrains_selected].vertices = terrainmeshes[terrains_selected].vertices;
                 terrains_selected++;
@@ -559,31 +559,31 @@ public partial class terraincomposer_save : MonoBehaviour {
         // and its side is read as an open edge.
         List<vertex_class> tile_vertex = new List<vertex_class>();
         terrains_selected = 0;
-        for (xCount = 0; xCount < terrains.Count; xCount++) {
-            tile_vertex.Add(terrains[xCount].active ? terrain_vertex[terrains_selected++] : null);
+        for (t = 0; t < terrains.Count; t++) {
+            tile_vertex.Add(terrains[t].active ? terrain_vertex[terrains_selected++] : null);
         }
         Func<int, int> active_tile = tile => tile > -1 && terrains[tile].active ? tile : -1;
         terrains_selected = 0;
-        for (xCount = 0; xCount < terrains.Count; xCount++) {
-            if (!terrains[xCount].active) continue;
-            neighbor_class neighbor = terrains[xCount].neighbor;
+        for (t = 0; t < terrains.Count; t++) {
+            if (!terrains[t].active) continue;
+            neighbor_class neighbor = terrains[t].neighbor;
             neighbor.left = active_tile(neighbor.left); neighbor.right = active_tile(neighbor.right);
             neighbor.top = active_tile(neighbor.top); neighbor.bottom = active_tile(neighbor.bottom);
             neighbor.top_left = active_tile(neighbor.top_left); neighbor.top_right = active_tile(neighbor.top_right);
             neighbor.bottom_left = active_tile(neighbor.bottom_left); neighbor.bottom_right = active_tile(neighbor.bottom_right);
-            res = terrains[xCount].terrain.terrainData.heightmapResolution;
-            Vector3 size = terrains[xCount].terrain.terrainData.size;
+            res = terrains[t].terrain.terrainData.heightmapResolution;
+            Vector3 size = terrains[t].terrain.terrainData.size;
             Vector3[] normals = new Vector3[res * res];
             Vector4[] tangents = new Vector4[res * res];
             for (count = 0; count < res * res; count++) {
                 int x = count % res;
                 yCount = count / res;
                 normal_class normal;
-                if (yCount == 0) { normal = calc_normal_border_bottom(terrains[xCount], size1.x, tile_vertex, x, res, size); }
-                else if (yCount == res - 1) { normal = calc_normal_border_top(terrains[xCount], size1.x, tile_vertex, x, res, size); }
-                else if (x == 0) { normal = calc_normal_border_left(terrains[xCount], size1.x, tile_vertex, yCount, res, size); }
-                else if (x == res - 1) { normal = calc_normal_border_right(terrains[xCount], size1.x, tile_vertex, yCount, res, size); }
-                else { normal = calc_normal(size1.x, tile_vertex[xCount], count, res); }
+                if (yCount == 0) { normal = calc_normal_border_bottom(terrains[t], size1.x, tile_vertex, x, res, size); }
+                else if (yCount == res - 1) { normal = calc_normal_border_top(terrains[t], size1.x, tile_vertex, x, res, size); }
+                else if (x == 0) { normal = calc_normal_border_left(terrains[t], size1.x, tile_vertex, yCount, res, size); }
+                else if (x == res - 1) { normal = calc_normal_border_right(terrains[t], size1.x, tile_vertex, yCount, res, size); }
+                else { normal = calc_normal(size1.x, tile_vertex[t], count, res); }
                 normals[count] = normal.normal;
                 tangents[count] = normal.tangent;
             }
